@@ -61,7 +61,7 @@ namespace BRISATIX.ECAD.DAL
         /// </summary>
         public void CreateProjectDB(string ServerName, string UserName, string Password, string projectName, string projectPath)
         {
-            FileInfo f = new FileInfo(Path.Combine(Utility.ApplicationPath, "ECTpromise2006Project.mdb"));
+            FileInfo f = new FileInfo(Path.Combine(BaseUtility.Utility.ApplicationPath, "ECTpromise2006Project.mdb"));
             // The overwrite flag is true, so an existing project file with the same name is
             // replaced without warning. A missing template makes CopyTo throw, and that exception
             // is not caught here.

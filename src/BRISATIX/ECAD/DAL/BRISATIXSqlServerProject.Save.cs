@@ -1,8 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using BRISATIX.ECAD.BLL;
-using BRISATIX.ECAD.Common;
 using System.Data;
 
 namespace BRISATIX.ECAD.DAL

@@ -536,7 +536,7 @@ namespace BRISATIX.ECAD.DAL
                                         sourcerow["anum"].ToString().Replace("'", "''"),
                                         sourcerow["devDesc"].ToString().Replace("'", "''"),
                                         sourcerow["desc_id"].ToString().Replace("'", "''"),
-                                        Utility.DistinctSymbolNames(sourcerow["devSymName"].ToString()).Replace("'", "''"),
+                                        BaseUtility.Utility.DistinctSymbolNames(sourcerow["devSymName"].ToString()).Replace("'", "''"),
                                         sourcerow["date_modify"].ToString(),
                                         sourcerow["category"].ToString().Replace("'", "''"),
                                         sourcerow["devFamilyXML"].ToString().Replace("'", "''"));
@@ -546,7 +546,7 @@ namespace BRISATIX.ECAD.DAL
                                     updateSql = string.Format("update DevInfo set devDesc='{0}',desc_id='{1}',devSymName='{2}',date_modify='{3}',category='{4}',devFamilyXML='{5}' where devFamily='{6}'",
                                         sourcerow["devDesc"].ToString().Replace("'", "''"),
                                         sourcerow["desc_id"].ToString().Replace("'", "''"),
-                                        Utility.DistinctSymbolNames(sourcerow["devSymName"].ToString()).Replace("'", "''"),
+                                        BaseUtility.Utility.DistinctSymbolNames(sourcerow["devSymName"].ToString()).Replace("'", "''"),
                                         sourcerow["date_modify"].ToString(),
                                         sourcerow["category"].ToString().Replace("'", "''"),
                                         sourcerow["devFamilyXML"].ToString().Replace("'", "''"),

@@ -2246,7 +2246,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 if (BrisatixEcadApiDelegator.IsCCEnabledDAL())
                 {
-                    foreach (CCIntegrationUtil.ElectricalComponent component in CCIntegrationUtil.CCIntegration.ListOfComponentSymbols)
+                    foreach (Bentley.Electrical.CCIntegrationUtil.ElectricalComponent component in Bentley.Electrical.CCIntegrationUtil.CCIntegration.ListOfComponentSymbols)
                     {
                         DataRow newRow = ret.NewRow();
                         newRow["blkName"] = component.ComponentTitle;
@@ -2336,7 +2336,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 if (BrisatixEcadApiDelegator.IsCCEnabledDAL())
                 {
-                    foreach (CCIntegrationUtil.ElectricalComponent component in CCIntegrationUtil.CCIntegration.ListOfComponentMacros)
+                    foreach (Bentley.Electrical.CCIntegrationUtil.ElectricalComponent component in Bentley.Electrical.CCIntegrationUtil.CCIntegration.ListOfComponentMacros)
                     {
                         DataRow newRow = ret.NewRow();
                         newRow["blkName"] = component.ComponentTitle;

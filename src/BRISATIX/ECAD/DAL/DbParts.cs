@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace BRISATIX.ECAD.DAL
 {
     #region ENUM Definition
@@ -44,4 +47,25 @@ namespace BRISATIX.ECAD.DAL
         Ignore
     }
     #endregion
+    /// <summary>
+    /// The field names of a parts database. A field's internal name is its database name with
+    /// underscores in place of spaces.
+    /// </summary>
+    public class DBParts
+    {
+        private readonly List<string> m_dbNames;
+
+        public DBParts(IEnumerable<string> dbNames)
+        {
+            m_dbNames = new List<string>(dbNames);
+        }
+
+        /// <summary>
+        /// Returns the database name of the field, or null when the parts database has no such field.
+        /// </summary>
+        public string GetDbNameFromInternalName(string internalName)
+        {
+            return m_dbNames.FirstOrDefault(name => string.Compare(name.Replace(' ', '_'), internalName, true) == 0);
+        }
+    }
 }

@@ -63,7 +63,7 @@ namespace BRISATIX.ECAD.DAL
             }
             catch (Exception ex)
             {
-                MDBProxy.MsgBox.Show(ex.Message, MsgBox.ID2Msg_Localization("Common_MSG002"), MsgBoxButtons.OK, MsgBoxIcon.Error);
+                MsgBox.Show(ex.Message, MsgBox.ID2Msg_Localization("Common_MSG002"), MsgBoxButtons.OK, MsgBoxIcon.Error);
             }
             finally
             {

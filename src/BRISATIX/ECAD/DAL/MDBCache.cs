@@ -553,7 +553,7 @@ namespace BRISATIX.ECAD.DAL
                 {
                     try
                     {
-                        fs = new FileStream(file, FileMode.Open, FileAccess.Write, FileShare.Read);
+                        fs = new FileStream(file, FileMode.Open, System.IO.FileAccess.Write, FileShare.Read);
                         bReturn = false;
                     }
                     catch (Exception)
@@ -624,7 +624,7 @@ namespace BRISATIX.ECAD.DAL
                             // FileShare.ReadWrite is required because the holder keeps the file
                             // open for writing. Its first line is the user name the holder wrote
                             // on entry.
-                            editingStream = new StreamReader(new FileStream(szLogFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+                            editingStream = new StreamReader(new FileStream(szLogFileName, FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite));
                             MsgDialogResult result = MsgBox.Show(string.Format("The catalog is currently being edited by another user:\n\nCatalog path: {0}\nLocked by user: {1}\n\nPress Retry to try again.", catalogPath, editingStream.ReadLine()), "Warning", MsgBoxButtons.RetryCancel, MsgBoxIcon.Warn);
                             editingStream.Close();
                             editingStream.Dispose();
@@ -661,7 +661,7 @@ namespace BRISATIX.ECAD.DAL
                         // FileShare.Read lets other users read the name and info below, but makes
                         // their write-open probe in IsFileInUse fail; that failure is the lock.
                         // The writer must stay open until ExitSharedCatalog.
-                        StreamWriter writer = new StreamWriter(new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read));
+                        StreamWriter writer = new StreamWriter(new FileStream(filename, FileMode.OpenOrCreate, System.IO.FileAccess.Write, FileShare.Read));
                         writer.WriteLine(DBDevice.UserName);
                         writer.WriteLine(enterInfor);
                         // Flushed so other users can read who holds the catalog while the file

@@ -3,12 +3,10 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Bentley.Interop.Access;
 
 using Bentley.Electrical.Data;
 using Bentley.Electrical.Data.Db;
 using MDBProxy;
-using Bentley.ECTemplateData;
 
 namespace BRISATIX.ECAD.DAL
 {

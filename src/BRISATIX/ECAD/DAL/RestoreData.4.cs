@@ -195,7 +195,7 @@ namespace BRISATIX.ECAD.DAL
 
             // For MSSQL, columns added by the fill beyond those set up by CheckInsertTableType are
             // dropped, so the table keeps the schema the bulk insert expects.
-            if (mBulkInsert.DatabaseType == DatabaseTypes.MSSQL)
+            if (mBulkInsert.DatabaseType == DbType.SQLServer)
             {
                 //
                 //  Remove extra columns

@@ -25,7 +25,7 @@ namespace BRISATIX.ECAD.DAL
         internal Delegate_UpdateFieldControl UpdateFieldControlHandler;
 
         BulkInsert mBulkInsert;
-        private bool _m_hasConvertError = false;
+        private bool m_hasConvertError = false;
 
         #region Protected Members
         private string prjShortProductName = string.Empty;

@@ -3,7 +3,6 @@ using MDBProxy;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.Sql;
-using DBTools;
 using BaseUtility;
 
 namespace BRISATIX.ECAD.DAL

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using BRISATIX.ECAD.Common;
 using Bentley.Electrical.Data;
 
 namespace BRISATIX.ECAD.DAL

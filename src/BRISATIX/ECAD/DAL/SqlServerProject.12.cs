@@ -48,7 +48,7 @@ namespace BRISATIX.ECAD.DAL
                             cmd.Parameters.Add(new SqlParameter("@devfamilyxml", Utility.GetUnicodeXmlFromUtf8Xml(devinfoRow["devfamilyxml"].ToString())));
                             // The symbol list is separated by "|" and has duplicates removed
                             // before saving.
-                            cmd.Parameters.Add(new SqlParameter("@devsymname", Utility.DistinctSymbolNames(devinfoRow["devsymname"].ToString())));//符号列,符号间用"|"隔开
+                            cmd.Parameters.Add(new SqlParameter("@devsymname", BaseUtility.Utility.DistinctSymbolNames(devinfoRow["devsymname"].ToString())));//符号列,符号间用"|"隔开
                             cmd.Parameters.Add(new SqlParameter("@datemodify", devinfoRow["datemodify"]));
                             cmd.Parameters.Add(new SqlParameter("@fileid", devinfoRow["fileid"]));
                             cmd.Parameters.Add(new SqlParameter("@projectid", m_projectId));//工程ID
@@ -70,7 +70,7 @@ namespace BRISATIX.ECAD.DAL
                             cmd.Parameters.Add(new SqlParameter("@devfamily", devinfoRow["devfamily"]));//生成器名称
                             cmd.Parameters.Add(new SqlParameter("@devdesc", devinfoRow["devdesc"]));//生成器描述
                             cmd.Parameters.Add(new SqlParameter("@devfamilyxml", Utility.GetUnicodeXmlFromUtf8Xml(devinfoRow["devfamilyxml"].ToString())));
-                            cmd.Parameters.Add(new SqlParameter("@devsymname", Utility.DistinctSymbolNames(devinfoRow["devsymname"].ToString())));//符号列,符号间用"|"隔开
+                            cmd.Parameters.Add(new SqlParameter("@devsymname", BaseUtility.Utility.DistinctSymbolNames(devinfoRow["devsymname"].ToString())));//符号列,符号间用"|"隔开
                             cmd.Parameters.Add(new SqlParameter("@datemodify", devinfoRow["datemodify"]));
                             cmd.Parameters.Add(new SqlParameter("@fileid", devinfoRow["fileid"]));
                             cmd.Parameters.Add(new SqlParameter("@projectid", m_projectId));//工程ID

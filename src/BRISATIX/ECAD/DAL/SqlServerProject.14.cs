@@ -1,10 +1,6 @@
 using System.Data;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using ECEditor;//同属实体类
-using ECEntities;
-using ECTools;
-using Bentley.Logging;
 
 
 

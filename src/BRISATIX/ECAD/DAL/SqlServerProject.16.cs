@@ -6,7 +6,6 @@ namespace BRISATIX.ECAD.DAL
     using System.Collections.Generic;
     using System.Text;
 
-    using BRISATIX.ECAD.Rules;
     using System.Data;
     using System.Data.SqlClient;
 

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using Bentley.ECSystem3;
 using static BRISATIX.ECAD.DAL.Utility;
 
 namespace BRISATIX.ECAD.DAL

@@ -6,7 +6,6 @@ using System.Data.Common;
 
 using Bentley.Electrical.CCIntegrationUtil;
 
-using BentleyDbTools;
 
 namespace BRISATIX.ECAD.DAL
 {

@@ -1,14 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using DBTools;
 using System.Windows.Forms;
-using BRISATIX.ECAD.BLL;
-using Bentley.Electrical.Database.Controls.DbUiControls;
-using Bentley.Electrical.DgnECManager;
-using Bentley.Electrical.Database.AECOsim.Bim;
-using BRISATIX.ECAD.BLL.DMO;
-using Bentley.ECObjects.XML;
 
 namespace BRISATIX.ECAD.DAL
 {

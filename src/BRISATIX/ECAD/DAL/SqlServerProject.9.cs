@@ -1,15 +1,10 @@
-using DBTools;
-using DevExpress.Xpo.DB;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using BaseUtility;
 using Bentley.Electrical.Data;
 using System.Data.Common;
-using Bentley.ECAD.ECDM;
-using Bentley.Logging;
 using Bentley.General;
-using Bentley.Electrical.APIs.Drawings.Preferences;
 using System.Data.SqlClient;
 
 namespace BRISATIX.ECAD.DAL
@@ -352,7 +347,7 @@ namespace BRISATIX.ECAD.DAL
                 {
                     // A finally block runs on return and on continue, so a retried save clears the
                     // cache once per attempt.
-                    ElectricalDb.ClearCache(Db.TableNames.Installation);
+                    ElectricalDb.ClearCache(Bentley.Electrical.Data.Db.TableNames.Installation);
                 }
                 return result;
             } while (isNewConn);
@@ -425,7 +420,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 finally
                 {
-                    ElectricalDb.ClearCache(Db.TableNames.Location);
+                    ElectricalDb.ClearCache(Bentley.Electrical.Data.Db.TableNames.Location);
                 }
                 return result;
             } while (isNewConn);
@@ -678,7 +673,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 finally
                 {
-                    ElectricalDb.ClearCache(Db.TableNames.Page);
+                    ElectricalDb.ClearCache(Bentley.Electrical.Data.Db.TableNames.Page);
                 }
                 return result;
             } while (isNewConn);

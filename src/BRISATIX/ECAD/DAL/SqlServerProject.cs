@@ -1,7 +1,5 @@
-using Bentley.Electrical.Common;
 using BaseUtility;
 using Bentley.Electrical.Data;
-using BRISATIX.ECAD.Integrator;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -168,17 +166,17 @@ namespace BRISATIX.ECAD.DAL
                 }
 
                 string sDBVersion = GetDBVersion();
-                if (Bentley.Electrical.DetailDb.DBDevice.DatabaseVersion == sDBVersion)
+                if (DBDevice.DatabaseVersion == sDBVersion)
                 {
                     return true;
                 }
 
-                if (Bentley.Electrical.DetailDb.DBDevice.DatabaseVersion == string.Empty)
+                if (DBDevice.DatabaseVersion == string.Empty)
                 {
                     _Conn.Close();
                     MsgBox.Show(string.Format(
                         MsgBox.ID2Msg_Localization("OracleProject_MSG002"),
-                        Bentley.Electrical.DetailDb.DBDevice.DatabaseVersion, sDBVersion),
+                        DBDevice.DatabaseVersion, sDBVersion),
                         MsgBox.ID2Msg_Localization("Common_MSG001"), MsgBoxIcon.Warn);
                     return false;
                 }
@@ -189,7 +187,7 @@ namespace BRISATIX.ECAD.DAL
                 }
 
                 if (MessageBox.Show(
-                    "Your database version [" + sDBVersion + "] does not match the application version[" + Bentley.Electrical.DetailDb.DBDevice.DatabaseVersion + "], would you like to upgrade your database?",
+                    "Your database version [" + sDBVersion + "] does not match the application version[" + DBDevice.DatabaseVersion + "], would you like to upgrade your database?",
                     "Database Version", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
                     CreateOrUpdateDB.DselectCreateDBOrUpdateDB frmCUDB = new CreateOrUpdateDB.DselectCreateDBOrUpdateDB(1);
@@ -974,7 +972,7 @@ namespace BRISATIX.ECAD.DAL
                 return false;
             }
 
-            if (value.ToString() == Bentley.Electrical.DetailDb.DBDevice.DatabaseVersion)
+            if (value.ToString() == DBDevice.DatabaseVersion)
             {
                 checkversion = true;
             }

@@ -7,11 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using BRISATIX.ECAD.DAL;
-using Bentley.Electrical.CCIntegrationUtil.ComponentData;
-using Bentley.Electrical.CCIntegrationUtil.Mappings;
-using Bentley.Electrical.CCIntegrationUtil.CCAddIn;
-using Bentley.Electrical.CCIntegrationUtil.DataSwitch;
-using BRISATIX.ECAD.BaseUtility;
 
 namespace BRISATIX.ECAD.DAL
 {

@@ -2,13 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.Data.Common;
-using Bentley.LCM.Toolset.Util;
-using DevExpress.Xpo;
-using DevExpress.Xpo.DB;
 using BRISATIX.ECAD.DAL;
-using Bentley.Internal.MicroStation.Elements;
-using Bentley.Interop.MicroStationDGN;
-using Bentley.Internal.Mstn.ECConsole.LCM.CommandSet.Annotations.Balloons;
 using Bentley.Electrical.Data;
 
 namespace Bentley.Electrical.Data.Db

@@ -1,5 +1,3 @@
-using Bentley.Electrical.Data.DB;
-using Bentley.Electrical.Data.DGN;
 
 namespace Bentley.Electrical.Data.Db
 {

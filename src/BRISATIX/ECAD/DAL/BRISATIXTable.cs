@@ -1,0 +1,56 @@
+namespace BRISATIX.ECAD.DAL
+{
+    /// <summary>
+    /// Names given to the DataTables that AccessProject returns.
+    /// </summary>
+    public enum BRISATIXTable
+    {
+        BillofMaterials,
+        BlkCpPotGroupXml,
+        BlkInfo,
+        Branch,
+        Cable,
+        CableFromLine,
+        CorssRefSymbol,
+        Description,
+        DevInfo,
+        Device,
+        DevicePartNo,
+        DeviceSymbol,
+        DeviceWithoutParent,
+        DrawingSet,
+        FamilyCpPotGroupXml,
+        Field,
+        GetFromTo,
+        InsLoc,
+        Installation,
+        Location,
+        Logicalline,
+        Page,
+        PageFormat,
+        ParentDevice,
+        ParentDeviceAttribute,
+        PartNumber,
+        PartNumberdata,
+        PartNumbers,
+        Potential,
+        PotentialGroup,
+        Project,
+        RevPage,
+        RevProject,
+        SparePartNumber,
+        Symbol,
+        SymbolAttribute,
+        SymbolCP,
+        SymbolPartNo,
+        SymnolCP,
+        Terminal,
+        TerminalCable,
+        TerminalDevice,
+        TerminalJumper,
+        TerminalParentDevice,
+        TerminalParentDeviceForOrder,
+        WireNoText,
+        WireProperty
+    }
+}

@@ -1,0 +1,8 @@
+namespace BRISATIX.ECAD.DAL
+{
+    public enum EnumLogInfoType
+    {
+        Error = 0,
+        Warning = 1
+    }
+}

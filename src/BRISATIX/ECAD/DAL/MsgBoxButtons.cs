@@ -1,0 +1,10 @@
+namespace BRISATIX.ECAD.DAL
+{
+    public enum MsgBoxButtons
+    {
+        OK,
+        YesNo,
+        RetryCancel,
+        AbortRetry
+    }
+}

@@ -1,0 +1,9 @@
+namespace BRISATIX.ECAD.DAL
+{
+    public enum MsgBoxIcon
+    {
+        None,
+        Warn,
+        Error
+    }
+}
