@@ -65,8 +65,11 @@ namespace BRISATIX.ECAD.DAL.FileAccess
                     // Plus 2 skips both commas, so a logo name may itself contain commas.
                     LogoFileName = logostr.Substring( logoItems[0].Length + logoItems[1].Length + 2 ).Trim();
                     // Everything from the marker on is cut from the content, so the logo line
-                    // never appears as address text.
+                    // never appears as address text; the line end before it goes too, as Save
+                    // writes it back.
                     xmlstring = xmlstring.Substring( 0, index );
+                    if ( xmlstring.EndsWith( Environment.NewLine ) )
+                        xmlstring = xmlstring.Substring( 0, xmlstring.Length - Environment.NewLine.Length );
                 }
 
                 Content = xmlstring.Split( new string[] { Environment.NewLine }, StringSplitOptions.None );
@@ -124,7 +127,7 @@ namespace BRISATIX.ECAD.DAL.FileAccess
 
         public string[] GetAllLogoFile()
         {
-            return Directory.GetFiles( m_strDirectoryPath, BaseUtility.ApplicationConfiguration.GetDrawingFileExtension() );
+            return Directory.GetFiles( m_strDirectoryPath, "*" + BaseUtility.ApplicationConfiguration.GetDrawingFileExtension() );
         }
     }
 }

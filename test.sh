@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds the data layer and its tests, and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build tests/BRISATIX.ECAD.DAL.Tests.csproj -nologo -v q
+runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe)
+status=0
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/BRISATIX.ECAD.DAL.Tests.dll -noshadow -xml tests/bin/results.xml || status=$?
+python3 - <<'PY'
+import xml.etree.ElementTree as ET
+a = ET.parse("tests/bin/results.xml").getroot().find("assembly")
+print(f"{a.get('passed')} passed, {int(a.get('failed')) + int(a.get('errors'))} failed, {a.get('skipped')} skipped")
+PY
+exit $status
