@@ -5,6 +5,7 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build tests/BRISATIX.ECAD.DAL.Tests.csproj -nologo -v q
 runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe)
+rm -rf tests/bin/Debug/net48/UserData
 status=0
 xvfb-run -a mono "$runner" tests/bin/Debug/net48/BRISATIX.ECAD.DAL.Tests.dll -noshadow -xml tests/bin/results.xml || status=$?
 python3 - <<'PY'

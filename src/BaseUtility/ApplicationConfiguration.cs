@@ -18,7 +18,7 @@ namespace BaseUtility
 
         /// <summary>
         /// The Configuration element of the setup XML (setting SetupXml, default Setup.xml in the
-        /// application data folder), read once.
+        /// application data folder), read once; $CommonDataPath$ in it stands for the common data folder.
         /// </summary>
         public static XmlNode SetupRootNode
         {
@@ -27,7 +27,8 @@ namespace BaseUtility
                 if (s_setup == null)
                 {
                     XmlDocument setup = new XmlDocument();
-                    setup.Load(GetPath("SetupXml", Path.Combine(GetApplicationDataPath(), "Setup.xml")));
+                    string text = File.ReadAllText(GetPath("SetupXml", Path.Combine(GetApplicationDataPath(), "Setup.xml")));
+                    setup.LoadXml(text.Replace("$CommonDataPath$", GetCommonDataPath()));
                     s_setup = setup;
                 }
                 return s_setup.DocumentElement;

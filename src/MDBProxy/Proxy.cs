@@ -182,7 +182,7 @@ namespace MDBProxy
         }
 
         /// <summary>
-        /// Makes the aggregated catalog of the connection's file: registers each catalog in
+        /// Makes the aggregated catalog of the connection's file anew: registers each catalog in
         /// FileInfo (but for the template), links its BlkInfo, MacroInfo, TitleBlockInfo and DevInfo
         /// tables from its local copy, and creates the procedures that unite them.
         /// </summary>
@@ -199,6 +199,14 @@ namespace MDBProxy
             List<string>[] selects = tables.Select(t => new List<string>()).ToArray();
 
             ClearViewsAndLinkTablesWow6432(connectionId);
+            foreach (DataRow row in GetOleDbSchemaTable(connectionId, OleDbSchemaGuid.Procedures, null).Rows)
+            {
+                if (tables.Contains(row["PROCEDURE_NAME"].ToString(), StringComparer.OrdinalIgnoreCase))
+                {
+                    ExecuteSQL(connectionId, "DROP PROCEDURE [" + row["PROCEDURE_NAME"] + "]");
+                }
+            }
+            ExecuteSQL(connectionId, "delete from FileInfo");
             for (int i = 0; i < catalogFiles.Count; i++)
             {
                 string file = catalogFiles[i];

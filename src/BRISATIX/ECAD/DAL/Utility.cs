@@ -196,9 +196,9 @@ namespace BRISATIX.ECAD.DAL
 
             else
             {
-                // A path with no colon gives IndexOf -1 and Substring throws, so a relative path
-                // cannot be passed here.
-                DriveInfo dr = new DriveInfo( path.Substring( 0, path.IndexOf( ':' ) ) );
+                // A path with no drive letter takes the drive of its root, as on systems without
+                // drive letters; a relative path has no root, so it cannot be passed here.
+                DriveInfo dr = new DriveInfo( path.IndexOf( ':' ) < 0 ? Path.GetPathRoot( path ) : path.Substring( 0, path.IndexOf( ':' ) ) );
 
                 if ( dr.DriveType != DriveType.Network )
                 {
