@@ -47,6 +47,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             DataTable titleBlocks = catalog.GetTitleBlocks();
             Assert.True(titleBlocks.Rows.Count > 1);
             Assert.NotNull(catalog.FindTitleBlockPath(titleBlocks.Rows[0]["blkname"].ToString()));
+            Assert.EndsWith("IEC", catalog.FindFamilyPath("RELAY").TrimEnd('\\', '/'));
             Assert.Empty(Dialogs.Shown);
         }
 
@@ -58,6 +59,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Null(catalog.GetSymbolXml("NO_SUCH_SYMBOL"));
             Assert.Null(catalog.GetFirstBlkInfo("NO_SUCH_SYMBOL"));
             Assert.Null(catalog.FindSymbolPath("NO_SUCH_SYMBOL"));
+            Assert.Null(catalog.FindFamilyPath("NO_SUCH_FAMILY"));
         }
     }
 }
