@@ -1,9 +1,11 @@
 #!/usr/bin/env bash
-# Builds the data layer and its tests, and runs the tests under Mono.
+# Builds the data layer and its tests, starts the SQL Server stand-in the tests use (port and login as
+# tests/App.config names them), and runs the tests under Mono.
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build tests/BRISATIX.ECAD.DAL.Tests.csproj -nologo -v q
+. stubs/SqlServer/start.sh 14331 ECADProjects StandIn-1
 runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe)
 rm -rf tests/bin/Debug/net48/UserData
 status=0

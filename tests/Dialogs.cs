@@ -16,8 +16,13 @@ namespace BRISATIX.ECAD.DAL.Tests
         public static readonly List<string> Shown = new List<string>();
         public static MsgDialogResult Reply = MsgDialogResult.OK;
 
+        /// <summary>
+        /// Answers from now on, with Reply, and forgets what was shown before.
+        /// </summary>
         public static void Answer()
         {
+            Shown.Clear();
+            Reply = MsgDialogResult.OK;
             MsgBox.ShowMessage = (text, caption, buttons, icon) =>
             {
                 lock (Shown)

@@ -32,6 +32,21 @@ namespace BRISATIX.ECAD.CreateOrUpdateDB
             CancelButton = cancel;
         }
 
+        /// <summary>
+        /// Shows the dialog; where the caller answers the library's message boxes (MsgBox.ShowMessage),
+        /// the question goes to it instead.
+        /// </summary>
+        public new DialogResult ShowDialog()
+        {
+            if (MsgBox.ShowMessage == null)
+            {
+                return base.ShowDialog();
+            }
+            DialogResult = MsgBox.Show(((Label)Controls[0]).Text, Text, MsgBoxButtons.YesNo) == MsgDialogResult.Yes ? DialogResult.OK : DialogResult.Cancel;
+            OnFormClosing(new FormClosingEventArgs(CloseReason.None, false));
+            return DialogResult;
+        }
+
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             if (DialogResult == DialogResult.OK && m_mode == 1)

@@ -157,7 +157,7 @@ namespace BRISATIX.ECAD.DAL
                 // 检测数据库名称是否与当前产品匹配
                 string preShortProku = GetShortProductName();
                 if (string.Compare(preShortProku, BaseUtility.ApplicationConfiguration.ShortProductName, true) != 0
-                    && preShortProku != string.Empty)
+                    && !string.IsNullOrEmpty(preShortProku))
                 {
                     MsgBox.Show(string.Format(MsgBox.ID2Msg_Localization("OracleProject_MSG001"), preShortProku),
                         MsgBox.ID2Msg_Localization("Common_MSG001"), MsgBoxIcon.Warn);
@@ -171,7 +171,7 @@ namespace BRISATIX.ECAD.DAL
                     return true;
                 }
 
-                if (DBDevice.DatabaseVersion == string.Empty)
+                if (string.IsNullOrEmpty(sDBVersion))
                 {
                     _Conn.Close();
                     MsgBox.Show(string.Format(
@@ -186,14 +186,14 @@ namespace BRISATIX.ECAD.DAL
                     return false;
                 }
 
-                if (MessageBox.Show(
+                if (MsgBox.Show(
                     "Your database version [" + sDBVersion + "] does not match the application version[" + DBDevice.DatabaseVersion + "], would you like to upgrade your database?",
-                    "Database Version", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                    "Database Version", MsgBoxButtons.YesNo) == MsgDialogResult.Yes)
                 {
                     CreateOrUpdateDB.DselectCreateDBOrUpdateDB frmCUDB = new CreateOrUpdateDB.DselectCreateDBOrUpdateDB(1);
                     if (frmCUDB.ShowDialog() != DialogResult.OK)
                     {
-                        MessageBox.Show("Cannot connect to database: Invalid version", "Version Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MsgBox.Show("Cannot connect to database: Invalid version", "Version Error", MsgBoxButtons.OK, MsgBoxIcon.Error);
                         _Conn.Close();
                         return false;
                     }
