@@ -286,7 +286,7 @@ namespace SqlServerStandIn
                         else if (w == "SELECT" && (prev == "UNION" || prev == "ALL" || prev == "EXCEPT" || prev == "INTERSECT" || prev == "AS" || prev == "FOR")) allowed = true;
                         else if ((w == "SELECT" || w == "EXEC" || w == "EXECUTE") && first == "INSERT" && !seenSelectOrValues) { allowed = true; seenSelectOrValues = true; }
                         else if (w == "SET" && first == "UPDATE" && !seenSet) { allowed = true; seenSet = true; }
-                        else if ((w == "DELETE" || w == "UPDATE") && prev == "ON") allowed = true;
+                        else if ((w == "DELETE" || w == "UPDATE") && prev == "ON" && first != "SET") allowed = true;
                         else if (isAlterTable && (w == "ALTER" || w == "DROP") && (At(i + 1, "COLUMN") || At(i + 1, "CONSTRAINT") || t[i + 1].IsName)) allowed = true;
                         else if (first == "WITH" && !seenMain && (w == "SELECT" || w == "INSERT" || w == "UPDATE" || w == "DELETE")) { allowed = true; seenMain = w != "SELECT" || true; }
                         else if (first == "SET" && w == "SET") allowed = false;

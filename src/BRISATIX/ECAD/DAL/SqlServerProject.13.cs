@@ -535,7 +535,7 @@ namespace BRISATIX.ECAD.DAL
         public void SaveDescriptionTable1(DataTable Description, string type, int ownerId)
         {
             DataView aDV = new DataView(Description, string.Empty, string.Empty, DataViewRowState.Added);
-            string strInsert = "insert into Description(name,[description],type,ownerId) values ";
+            string strInsert = "insert into Description(name,[description],type,ownerId,serialno,project_id) values ";
             string strValue = " ";
 
             // The command type is set once for all the text statements below, because the shared
@@ -551,7 +551,7 @@ namespace BRISATIX.ECAD.DAL
                 // insert. So the row is first inserted with the prefix only and renamed below.
                 cmd.Parameters.Add(new SqlParameter("@name", type + ".Description."));
                 cmd.Parameters.Add(new SqlParameter("@description", aRow["name"].ToString()));
-                strValue = "(@name,@description,'Project',0,1)";
+                strValue = "(@name,@description,'Project',0,1," + m_projectId + ")";
                 cmd.CommandText = strInsert + strValue;
                 cmd.ExecuteNonQuery();
 
@@ -572,7 +572,7 @@ namespace BRISATIX.ECAD.DAL
                 cmd.Parameters.Add(new SqlParameter("@description", aRow["value"].ToString()));
                 // The second row holds the value for this page. Its name is the row's own name,
                 // not the generated name, and ownerId is placed directly in the SQL text.
-                strValue = "(@name,@description,'Page'," + ownerId.ToString() + ",0)";
+                strValue = "(@name,@description,'Page'," + ownerId.ToString() + ",0," + m_projectId + ")";
                 cmd.CommandText = strInsert + strValue;
                 cmd.ExecuteNonQuery();
             }

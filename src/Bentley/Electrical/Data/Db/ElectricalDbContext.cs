@@ -1091,7 +1091,7 @@ namespace Bentley.Electrical.Data.Db
         [MethodImpl(MethodImplOptions.Synchronized)]
         public List<DrawingSet> GetDrawingSetByProject(int projectId)
         {
-            DataTable table = DbCache.GetInstance().Query(TableNames.DrawingSet, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId),
+            DataTable table = DbCache.GetInstance().Query(TableNames.DrawingSet, new DbCacheQueryOptions(DbCacheFilterOption.Project, projectId),
                 DrawingSetTable =>
                     (from myRow in DrawingSetTable.AsEnumerable()
                      where myRow.Field<int>("project_id") == projectId
@@ -1336,7 +1336,7 @@ namespace Bentley.Electrical.Data.Db
         [MethodImpl(MethodImplOptions.Synchronized)]
         public Installation GetInstallationByName(string name, int projectId)
         {
-            DataTable table = DbCache.GetInstance().Query(TableNames.Installation, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId),
+            DataTable table = DbCache.GetInstance().Query(TableNames.Installation, new DbCacheQueryOptions(DbCacheFilterOption.Project, projectId),
                 t =>
                     (from myRow in t.AsEnumerable()
                      where myRow.Field<int>("project_id") == projectId && myRow.Field<string>("name") == name
@@ -1446,7 +1446,7 @@ namespace Bentley.Electrical.Data.Db
         [MethodImpl(MethodImplOptions.Synchronized)]
         public List<Location> GetLocationByProject(int projectId)
         {
-            DataTable table = DbCache.GetInstance().Query(TableNames.Location, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId),
+            DataTable table = DbCache.GetInstance().Query(TableNames.Location, new DbCacheQueryOptions(DbCacheFilterOption.Project, projectId),
                 LocationTable =>
                     (from myRow in LocationTable.AsEnumerable()
                      where myRow.Field<int>("project_id") == projectId
