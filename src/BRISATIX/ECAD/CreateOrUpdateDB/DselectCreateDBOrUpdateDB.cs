@@ -14,6 +14,7 @@ namespace BRISATIX.ECAD.CreateOrUpdateDB
     public class DselectCreateDBOrUpdateDB : Form
     {
         private readonly int m_mode;
+        private readonly string m_question = "Update the project database to version " + DBDevice.DatabaseVersion + "?";
 
         public DselectCreateDBOrUpdateDB(int mode)
         {
@@ -25,7 +26,7 @@ namespace BRISATIX.ECAD.CreateOrUpdateDB
 
             Button ok = new Button { Text = "Update", DialogResult = DialogResult.OK, Location = new System.Drawing.Point(180, 50) };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new System.Drawing.Point(270, 50) };
-            Controls.Add(new Label { Text = "Update the project database to version " + DBDevice.DatabaseVersion + "?", AutoSize = true, Location = new System.Drawing.Point(12, 15) });
+            Controls.Add(new Label { Text = m_question, AutoSize = true, Location = new System.Drawing.Point(12, 15) });
             Controls.Add(ok);
             Controls.Add(cancel);
             AcceptButton = ok;
@@ -42,7 +43,7 @@ namespace BRISATIX.ECAD.CreateOrUpdateDB
             {
                 return base.ShowDialog();
             }
-            DialogResult = MsgBox.Show(((Label)Controls[0]).Text, Text, MsgBoxButtons.YesNo) == MsgDialogResult.Yes ? DialogResult.OK : DialogResult.Cancel;
+            DialogResult = MsgBox.Show(m_question, Text, MsgBoxButtons.YesNo) == MsgDialogResult.Yes ? DialogResult.OK : DialogResult.Cancel;
             OnFormClosing(new FormClosingEventArgs(CloseReason.None, false));
             return DialogResult;
         }

@@ -19,30 +19,27 @@ namespace BRISATIX.ECAD.DAL
         /// </summary>
         private void ProcessRequests(DataTable table)
         {
-            foreach (DataRow row in table.Rows)
+            foreach (KeyValuePair<string, string> request in mNewIdRequests.Where(r => table.Columns.Contains(r.Value)))
             {
-                foreach (KeyValuePair<string, string> request in mNewIdRequests)
+                TableNames type = (TableNames)Enum.Parse(typeof(TableNames), request.Key);
+                ValidateId condition = mNewIdValidations.Where(v => v.Key == request.Value).Select(v => v.Value).FirstOrDefault();
+                foreach (DataRow row in table.Rows)
                 {
-                    if (!table.Columns.Contains(request.Value) || row.IsNull(request.Value))
-                        continue;
-                    ValidateId condition = mNewIdValidations.Where(v => v.Key == request.Value).Select(v => v.Value).FirstOrDefault();
-                    if (condition != null && !condition(row[request.Value]))
-                        continue;
-                    TableNames type = (TableNames)Enum.Parse(typeof(TableNames), request.Key);
-                    row[request.Value] = GetNewIDByOldID(type, Convert.ToInt32(row[request.Value]));
+                    if (!row.IsNull(request.Value) && (condition == null || condition(row[request.Value])))
+                        row[request.Value] = GetNewIDByOldID(type, Convert.ToInt32(row[request.Value]));
                 }
+            }
 
-                foreach (KeyValuePair<string, RecalculateFieldValue> recalculation in mFieldRecalculations)
-                {
-                    if (table.Columns.Contains(recalculation.Key))
-                        row[recalculation.Key] = recalculation.Value(row[recalculation.Key]) ?? DBNull.Value;
-                }
+            foreach (KeyValuePair<string, RecalculateFieldValue> recalculation in mFieldRecalculations.Where(r => table.Columns.Contains(r.Key)))
+            {
+                foreach (DataRow row in table.Rows)
+                    row[recalculation.Key] = recalculation.Value(row[recalculation.Key]) ?? DBNull.Value;
+            }
 
-                foreach (string field in mStripXmlHeaderRequests)
-                {
-                    if (table.Columns.Contains(field) && !row.IsNull(field))
-                        row[field] = Regex.Replace(row[field].ToString(), @"^\s*<\?xml[^>]*\?>\s*", string.Empty);
-                }
+            foreach (string field in mStripXmlHeaderRequests.Where(table.Columns.Contains))
+            {
+                foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => !r.IsNull(field)))
+                    row[field] = Regex.Replace(row[field].ToString(), @"^\s*<\?xml[^>]*\?>\s*", string.Empty);
             }
         }
 
