@@ -1973,6 +1973,38 @@ SELECT Page.id, Page.name, Page.project_id
 FROM Page
 GO
 
+-- Row shapes of the symbol, connection-point, attribute, field and cross-reference readers: the
+-- column names of the Create* tables, which the savers read back, with the save flag and project.
+CREATE VIEW V_Symbol AS
+SELECT id, name, x, y, page_id AS pageid, device_id AS deviceid, field_id AS fieldid, pagecolumn, zone, line_no,
+    drawingmode, subtype, corename, type, handle, terminalno, scalex, scaley, mirror, angle,
+    blkinfo_id AS blkinfoid, balloongroup, saveflag, project_id
+FROM Symbol
+GO
+
+CREATE VIEW V_SymbolCP AS
+SELECT id, name, x, y, type, symbol_id AS symbolid, entHandle, config, PagePotential_id AS pagepotentialid, xmldata,
+    saveflag, project_id
+FROM SymbolCP
+GO
+
+CREATE VIEW V_SymbolAttribute AS
+SELECT id, name, symbol_id AS symbolid, type, value, lanno, subType AS subtype, visible, saveflag, project_id
+FROM SymbolAttribute
+GO
+
+CREATE VIEW V_Field AS
+SELECT id, name, x1, y1, x2, y2, parent_field_id AS parentfieldid, page_id AS pageid,
+    installation_id AS installationid, location_id AS locationid, handle, texthandle, saveflag, project_id
+FROM Field
+GO
+
+CREATE VIEW V_CrossRefSymbol AS
+SELECT id, name, isabs, x, y, type, subtype, paras, refsymbol_id, tosymbol_id, device_id AS deviceid,
+    page_id AS pageid, attname, attvalue, saveflag, project_id
+FROM CrossRefSymbol
+GO
+
 /* ======================================================================================
    4. Extended properties on table Project (read with ::fn_listextendedproperty)
    ====================================================================================== */
@@ -3133,6 +3165,1037 @@ BEGIN
       AND ((@dx >= x1 AND @dx <= x2) OR (@dx >= x2 AND @dx <= x1))
       AND ((@dy >= y1 AND @dy <= y2) OR (@dy >= y2 AND @dy <= y1))
     ORDER BY (x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1), id
+END
+GO
+
+/* ---- Symbols ---------------------------------------------------------------------------- */
+
+-- SaveSymbolTable sends no @corename.
+CREATE PROCEDURE AddSymbol
+    @name nvarchar(255),
+    @x float,
+    @y float,
+    @pageid int,
+    @deviceid int,
+    @fieldid int,
+    @pagecolumn nvarchar(50),
+    @zone nvarchar(50),
+    @lineno nvarchar(50),
+    @drawingmode nvarchar(50),
+    @subtype nvarchar(50),
+    @corename nvarchar(50) = NULL,
+    @type nvarchar(50),
+    @handle nvarchar(50),
+    @terminalno nvarchar(255),
+    @scalex float,
+    @scaley float,
+    @mirror int,
+    @angle float,
+    @blkinfoid int,
+    @saveflag int,
+    @balloongroup nvarchar(255),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Symbol (name, x, y, page_id, device_id, field_id, pagecolumn, zone, line_no, drawingmode, subtype,
+        corename, type, handle, terminalno, tmlno_anum, scalex, scaley, mirror, angle, blkinfo_id, saveflag,
+        balloongroup, project_id)
+    VALUES (@name, @x, @y, @pageid, @deviceid, @fieldid, @pagecolumn, @zone, @lineno, @drawingmode, @subtype,
+        @corename, @type, @handle, @terminalno, dbo.fn_GetOrderStr(@terminalno), @scalex, @scaley, @mirror, @angle,
+        @blkinfoid, @saveflag, @balloongroup, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- SaveSymbolTable sends no @corename: a NULL keeps the stored one.
+CREATE PROCEDURE UpdateSymbol
+    @name nvarchar(255),
+    @x float,
+    @y float,
+    @pageid int,
+    @deviceid int,
+    @fieldid int,
+    @pagecolumn nvarchar(50),
+    @zone nvarchar(50),
+    @lineno nvarchar(50),
+    @drawingmode nvarchar(50),
+    @subtype nvarchar(50),
+    @corename nvarchar(50) = NULL,
+    @type nvarchar(50),
+    @handle nvarchar(50),
+    @terminalno nvarchar(255),
+    @scalex float,
+    @scaley float,
+    @mirror int,
+    @angle float,
+    @blkinfoid int,
+    @saveflag int,
+    @balloongroup nvarchar(255),
+    @symbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Symbol SET name = @name, x = @x, y = @y, page_id = @pageid, device_id = @deviceid, field_id = @fieldid,
+        pagecolumn = @pagecolumn, zone = @zone, line_no = @lineno, drawingmode = @drawingmode, subtype = @subtype,
+        corename = COALESCE(@corename, corename), type = @type, handle = @handle, terminalno = @terminalno,
+        tmlno_anum = dbo.fn_GetOrderStr(@terminalno), scalex = @scalex, scaley = @scaley, mirror = @mirror,
+        angle = @angle, blkinfo_id = @blkinfoid, saveflag = @saveflag, balloongroup = @balloongroup
+    WHERE id = @symbolid
+END
+GO
+
+-- Deletes a symbol with its connection points, attributes and part numbers.
+CREATE PROCEDURE DeleteSymbol
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SingalPointCPs WHERE cp_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
+    DELETE FROM SymbolCP WHERE symbol_id = @symbolid
+    DELETE FROM SymbolAttribute WHERE symbol_id = @symbolid
+    DELETE FROM SymbolPartNo WHERE symbol_id = @symbolid
+    DELETE FROM Symbol WHERE id = @symbolid
+END
+GO
+
+CREATE PROCEDURE UpdateUUIDSymbol
+    @symbolid int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Symbol SET uuid = @uuid WHERE id = @symbolid
+END
+GO
+
+-- Clears what hangs on a symbol of a symbol template: its connection points, attributes, part
+-- numbers and the cross references to it.
+CREATE PROCEDURE ClearSymbolRelated
+    @symbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC ClearUnSymbolRelated @symbolid, @projectid
+    DELETE FROM CrossRefSymbol WHERE refsymbol_id = @symbolid AND (project_id = @projectid OR project_id = -@projectid)
+END
+GO
+
+-- As ClearSymbolRelated, but the cross references (the contacts shown on the other side) stay.
+CREATE PROCEDURE ClearUnSymbolRelated
+    @symbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SingalPointCPs WHERE cp_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
+    DELETE FROM SymbolCP WHERE symbol_id = @symbolid AND (project_id = @projectid OR project_id = -@projectid)
+    DELETE FROM SymbolAttribute WHERE symbol_id = @symbolid AND (project_id = @projectid OR project_id = -@projectid)
+    DELETE FROM SymbolPartNo WHERE symbol_id = @symbolid AND (project_id = @projectid OR project_id = -@projectid)
+END
+GO
+
+-- Symbol rows in the shape of V_Symbol; readers by a key other than the id leave out rows
+-- deleted temporarily.
+CREATE PROCEDURE GetSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolByType
+    @type nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE type = @type AND project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_id
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE id = @symbolid
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_handle
+    @handle nvarchar(50),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE handle = @handle AND pageid = @pageid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE pageid = @pageid AND project_id > 0 ORDER BY id
+END
+GO
+
+-- The flags of every symbol row of a page, those deleted temporarily included.
+CREATE PROCEDURE GetSymbolInfo_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, handle, type, saveflag, [mod], project_id FROM Symbol WHERE page_id = @pageid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_fieldid
+    @fieldid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE fieldid = @fieldid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_deviceid
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE deviceid = @deviceid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_parentdeviceid
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE deviceid IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid) AND project_id > 0
+    ORDER BY id
+END
+GO
+
+-- The symbols of a parent device that are deleted temporarily.
+CREATE PROCEDURE GetSymbol_P_parentdeviceid1
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE deviceid IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid) AND project_id < 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_parentdeviceid2
+    @parentdeviceid int,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE deviceid IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid) AND pageid = @pageid
+      AND project_id > 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_column
+    @pagecolumn nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE pagecolumn = @pagecolumn AND project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_lineno
+    @lineno nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE line_no = @lineno AND project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbol_P_column_lineno
+    @pagecolumn nvarchar(50),
+    @lineno nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol WHERE pagecolumn = @pagecolumn AND line_no = @lineno AND project_id = @projectid ORDER BY id
+END
+GO
+
+-- The symbol of a device on a page, by installation, location, device tag, sub id (Device.name)
+-- and role (subtype); an empty or NULL name matches a missing one.
+CREATE PROCEDURE GetSymbol_P_devicename
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @dev nvarchar(255),
+    @subid nvarchar(255),
+    @role nvarchar(50),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetSymbol_P_devicename2 @ins, @loc, @dev, @subid, @role, NULL, @pageid
+END
+GO
+
+-- As GetSymbol_P_devicename, with the core name; NULL for @corename takes any.
+CREATE PROCEDURE GetSymbol_P_devicename2
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @dev nvarchar(255),
+    @subid nvarchar(255),
+    @role nvarchar(50),
+    @corename nvarchar(50),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_Symbol.* FROM V_Symbol INNER JOIN Device ON Device.id = V_Symbol.deviceid
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE V_Symbol.pageid = @pageid AND V_Symbol.project_id > 0 AND ParentDevice.name = @dev
+      AND COALESCE(Installation.name, N'') = COALESCE(@ins, N'')
+      AND COALESCE(Location.name, N'') = COALESCE(@loc, N'')
+      AND COALESCE(Device.name, N'') = COALESCE(@subid, N'')
+      AND COALESCE(V_Symbol.subtype, N'') = COALESCE(@role, N'')
+      AND (@corename IS NULL OR V_Symbol.corename = @corename)
+    ORDER BY V_Symbol.id
+END
+GO
+
+-- The symbols with a connection point at an end of the logical line.
+CREATE PROCEDURE GetSymbolFromLine
+    @lineid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE project_id = @projectid
+      AND id IN (SELECT SymbolCP.symbol_id FROM SymbolCP INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+                     INNER JOIN LogicalLine ON LogicalLine.page_id = Symbol.page_id
+                 WHERE LogicalLine.id = @lineid
+                   AND ((SymbolCP.x = LogicalLine.x1 AND SymbolCP.y = LogicalLine.y1)
+                     OR (SymbolCP.x = LogicalLine.x2 AND SymbolCP.y = LogicalLine.y2)))
+    ORDER BY id
+END
+GO
+
+-- The symbols whose insertion point or one of whose connection points lies in the box;
+-- @pageid 0 searches every page.
+CREATE PROCEDURE GetSymbolInnerBox
+    @x1 float,
+    @y1 float,
+    @x2 float,
+    @y2 float,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE (@pageid = 0 OR pageid = @pageid) AND project_id > 0
+      AND ((((x >= @x1 AND x <= @x2) OR (x >= @x2 AND x <= @x1)) AND ((y >= @y1 AND y <= @y2) OR (y >= @y2 AND y <= @y1)))
+        OR id IN (SELECT symbol_id FROM SymbolCP
+                  WHERE ((x >= @x1 AND x <= @x2) OR (x >= @x2 AND x <= @x1))
+                    AND ((y >= @y1 AND y <= @y2) OR (y >= @y2 AND y <= @y1))))
+    ORDER BY id
+END
+GO
+
+-- The symbols of a type on a page with a connection point on the (straight) line.
+CREATE PROCEDURE GetSymbolOnLine
+    @x1 float,
+    @y1 float,
+    @x2 float,
+    @y2 float,
+    @pageid int,
+    @symtype nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE pageid = @pageid AND type = @symtype AND project_id > 0
+      AND id IN (SELECT symbol_id FROM SymbolCP
+                 WHERE ((x >= @x1 AND x <= @x2) OR (x >= @x2 AND x <= @x1))
+                   AND ((y >= @y1 AND y <= @y2) OR (y >= @y2 AND y <= @y1))
+                   AND ABS((@x2 - @x1) * (y - @y1) - (@y2 - @y1) * (x - @x1)) < 0.000001)
+    ORDER BY id
+END
+GO
+
+-- Wire-link (@type 0), cable (1) or both kinds (2) of symbols of a page.
+CREATE PROCEDURE GetWiringCableSymbol
+    @type int,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE pageid = @pageid AND project_id > 0
+      AND ((type = 'wirelink' AND @type IN (0, 2)) OR (type = 'cable' AND @type IN (1, 2)))
+    ORDER BY id
+END
+GO
+
+-- The symbols of a page that cross references refer to.
+CREATE PROCEDURE GetRefSymbolFromPage
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Symbol
+    WHERE pageid = @pageid AND project_id > 0
+      AND id IN (SELECT refsymbol_id FROM CrossRefSymbol WHERE refsymbol_id IS NOT NULL AND project_id > 0)
+    ORDER BY id
+END
+GO
+
+-- The symbol and connection point named @cptext of the device tagged @devtag in a location.
+CREATE PROCEDURE GetSymbolForWireLinkXRef
+    @locid int,
+    @devtag nvarchar(255),
+    @cptext nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_Symbol.*, SymbolCP.id AS symbolcpid, SymbolCP.name AS cpname
+    FROM V_Symbol INNER JOIN SymbolCP ON SymbolCP.symbol_id = V_Symbol.id
+        INNER JOIN Device ON Device.id = V_Symbol.deviceid
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE ParentDevice.location_id = @locid AND ParentDevice.name = @devtag AND SymbolCP.name = @cptext
+      AND V_Symbol.project_id > 0
+    ORDER BY V_Symbol.id
+END
+GO
+
+-- The attributes named @attname of the symbols of a device (by tag, installation and location
+-- names) on a page; @pageid 0 takes every page.
+CREATE PROCEDURE GetSymAttInfoByDeviceID
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @deviceid nvarchar(255),
+    @attname nvarchar(255),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_SymbolAttribute.*, Symbol.handle, Symbol.page_id AS pageid
+    FROM V_SymbolAttribute INNER JOIN Symbol ON Symbol.id = V_SymbolAttribute.symbolid
+        INNER JOIN Device ON Device.id = Symbol.device_id
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.name = @deviceid AND V_SymbolAttribute.name = @attname AND V_SymbolAttribute.project_id > 0
+      AND COALESCE(Installation.name, N'') = COALESCE(@ins, N'')
+      AND COALESCE(Location.name, N'') = COALESCE(@loc, N'')
+      AND (@pageid = 0 OR Symbol.page_id = @pageid)
+    ORDER BY V_SymbolAttribute.id
+END
+GO
+
+/* ---- Symbol attributes ------------------------------------------------------------------ */
+
+CREATE PROCEDURE AddSymbolAttribute
+    @name nvarchar(255),
+    @symbolid int,
+    @type nvarchar(50),
+    @value nvarchar(max),
+    @lanno nvarchar(50),
+    @subtype nvarchar(50),
+    @visible tinyint,
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SymbolAttribute (name, symbol_id, type, value, lanno, subType, visible, saveflag, project_id)
+    VALUES (@name, @symbolid, @type, @value, @lanno, @subtype, COALESCE(@visible, 1), @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateSymbolAttribute
+    @name nvarchar(255),
+    @symbolid int,
+    @type nvarchar(50),
+    @value nvarchar(max),
+    @lanno nvarchar(50),
+    @subtype nvarchar(50),
+    @visible tinyint,
+    @saveflag int,
+    @projectid int,
+    @attributeid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolAttribute SET name = @name, symbol_id = @symbolid, type = @type, value = @value, lanno = @lanno,
+        subType = @subtype, visible = COALESCE(@visible, visible), saveflag = @saveflag
+    WHERE id = @attributeid
+END
+GO
+
+CREATE PROCEDURE DeleteSymbolAttribute
+    @symbolattributeid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SymbolAttribute WHERE id = @symbolattributeid
+END
+GO
+
+CREATE PROCEDURE GetSymbolAttribute
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolAttribute WHERE project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolAttribute_P_id
+    @attrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolAttribute WHERE id = @attrid
+END
+GO
+
+CREATE PROCEDURE GetSymbolAttribute_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolAttribute WHERE symbolid = @symbolid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolAttribute_P_name
+    @symbolid int,
+    @name nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolAttribute WHERE symbolid = @symbolid AND name = @name AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolAttribute_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolAttribute
+    WHERE symbolid IN (SELECT id FROM Symbol WHERE page_id = @pageid) AND project_id > 0
+    ORDER BY id
+END
+GO
+
+/* ---- Connection points ------------------------------------------------------------------ */
+
+-- SaveSymbolCPTable sends no @xmldata.
+CREATE PROCEDURE AddSymbolCP
+    @name nvarchar(255),
+    @x float,
+    @y float,
+    @type nvarchar(50),
+    @symbolid int,
+    @entHandle nvarchar(50),
+    @config nvarchar(50),
+    @saveflag int,
+    @xmldata nvarchar(max) = NULL,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SymbolCP (name, x, y, type, symbol_id, entHandle, config, saveflag, xmldata, project_id)
+    VALUES (@name, @x, @y, @type, @symbolid, @entHandle, @config, @saveflag, @xmldata, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- SaveSymbolCPTable sends no @xmldata: a NULL keeps the stored one.
+CREATE PROCEDURE UpdateSymbolCP
+    @name nvarchar(255),
+    @x float,
+    @y float,
+    @type nvarchar(50),
+    @symbolid int,
+    @entHandle nvarchar(50),
+    @config nvarchar(50),
+    @saveflag int,
+    @xmldata nvarchar(max) = NULL,
+    @projectid int,
+    @symbolcpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolCP SET name = @name, x = @x, y = @y, type = @type, symbol_id = @symbolid, entHandle = @entHandle,
+        config = @config, saveflag = @saveflag, xmldata = COALESCE(@xmldata, xmldata)
+    WHERE id = @symbolcpid
+END
+GO
+
+CREATE PROCEDURE DeleteSymbolCP
+    @symbolcpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SingalPointCPs WHERE cp_id = @symbolcpid
+    DELETE FROM SymbolCP WHERE id = @symbolcpid
+END
+GO
+
+CREATE PROCEDURE GetSymbolCP
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolCP WHERE project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolCP_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolCP WHERE symbolid = @symbolid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolCP_P_deviceid
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolCP
+    WHERE symbolid IN (SELECT id FROM Symbol WHERE device_id = @deviceid) AND project_id > 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolCP_P_parentdeviceid
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolCP
+    WHERE symbolid IN (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                       WHERE Device.parent_device_id = @parentdeviceid)
+      AND project_id > 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetSymbolCP_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolCP
+    WHERE symbolid IN (SELECT id FROM Symbol WHERE page_id = @pageid) AND project_id > 0
+    ORDER BY id
+END
+GO
+
+-- The connection points of a page at a point.
+CREATE PROCEDURE GetSymbolCP_P_xy
+    @dx float,
+    @dy float,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_SymbolCP
+    WHERE symbolid IN (SELECT id FROM Symbol WHERE page_id = @pageid) AND project_id > 0
+      AND ABS(x - @dx) < 0.000001 AND ABS(y - @dy) < 0.000001
+    ORDER BY id
+END
+GO
+
+-- As GetSymbolCP_P_xy, with the type and role of each point's symbol.
+CREATE PROCEDURE GetSymbolCP_P_xy1
+    @dx float,
+    @dy float,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_SymbolCP.*, Symbol.type AS symboltype, Symbol.subtype AS symbolsubtype
+    FROM V_SymbolCP INNER JOIN Symbol ON Symbol.id = V_SymbolCP.symbolid
+    WHERE Symbol.page_id = @pageid AND V_SymbolCP.project_id > 0
+      AND ABS(V_SymbolCP.x - @dx) < 0.000001 AND ABS(V_SymbolCP.y - @dy) < 0.000001
+    ORDER BY V_SymbolCP.id
+END
+GO
+
+-- The connection points of a page with the type of their symbol, ordered by that type.
+CREATE PROCEDURE GetSymbolCPFromPageByType
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_SymbolCP.*, Symbol.type AS symboltype
+    FROM V_SymbolCP INNER JOIN Symbol ON Symbol.id = V_SymbolCP.symbolid
+    WHERE Symbol.page_id = @pageid AND V_SymbolCP.project_id > 0
+    ORDER BY Symbol.type, V_SymbolCP.id
+END
+GO
+
+-- The id of the connection point, of a symbol of type @type, that the logical line joins: one
+-- of the points of its branch (@isbranch = 1), or one lying at an end of the line.
+CREATE PROCEDURE GetSymbolCPFromLine
+    @lineid int,
+    @type nvarchar(50),
+    @isbranch int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT SymbolCP.id FROM SymbolCP INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+        INNER JOIN LogicalLine ON LogicalLine.page_id = Symbol.page_id
+        LEFT OUTER JOIN Branch ON Branch.id = LogicalLine.branch_id
+    WHERE LogicalLine.id = @lineid AND Symbol.type = @type AND SymbolCP.project_id > 0
+      AND ((@isbranch = 1 AND SymbolCP.id IN (Branch.cp1_id, Branch.cp2_id))
+        OR (@isbranch <> 1 AND ((SymbolCP.x = LogicalLine.x1 AND SymbolCP.y = LogicalLine.y1)
+                             OR (SymbolCP.x = LogicalLine.x2 AND SymbolCP.y = LogicalLine.y2))))
+    ORDER BY SymbolCP.id
+END
+GO
+
+/* ---- Blocks ----------------------------------------------------------------------------- */
+
+CREATE PROCEDURE AddBlkInfo
+    @blkname nvarchar(255),
+    @blkdesc nvarchar(255),
+    @type nvarchar(50),
+    @blksymxml xml,
+    @datemodify nvarchar(50),
+    @drawingfileid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO BlkInfo (blkname, anum, blkdesc, type, blkSymXML, date_modify, drawingfile_id, project_id)
+    VALUES (@blkname, dbo.fn_GetOrderStr(@blkname), @blkdesc, @type, @blksymxml, @datemodify, @drawingfileid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateBlkInfo
+    @blkname nvarchar(255),
+    @blkdesc nvarchar(255),
+    @type nvarchar(50),
+    @blksymxml xml,
+    @datemodify nvarchar(50),
+    @drawingfileid int,
+    @projectid int,
+    @blkinfoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE BlkInfo SET blkname = @blkname, anum = dbo.fn_GetOrderStr(@blkname), blkdesc = @blkdesc, type = @type,
+        blkSymXML = @blksymxml, date_modify = @datemodify, drawingfile_id = @drawingfileid
+    WHERE id = @blkinfoid
+END
+GO
+
+CREATE PROCEDURE DeleteBlkInfo
+    @blkinfoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM BlkInfo WHERE id = @blkinfoid
+END
+GO
+
+CREATE PROCEDURE GetBlkInfo_P_name
+    @name nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, blkname, blkdesc, type, blkSymXML AS blksymxml, date_modify AS datemodify,
+        drawingfile_id AS drawingfileid, potentialgroup, project_id
+    FROM BlkInfo
+    WHERE blkname = @name AND project_id = @projectid
+    ORDER BY id
+END
+GO
+
+/* ---- Fields ----------------------------------------------------------------------------- */
+
+CREATE PROCEDURE AddField
+    @name nvarchar(255),
+    @x1 float,
+    @y1 float,
+    @x2 float,
+    @y2 float,
+    @parentid int,
+    @pageid int,
+    @installationid int,
+    @locationid int,
+    @handle nvarchar(50),
+    @texthandle nvarchar(50),
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Field (name, x1, y1, x2, y2, parent_field_id, page_id, installation_id, location_id, handle, texthandle,
+        saveflag, project_id)
+    VALUES (@name, @x1, @y1, @x2, @y2, @parentid, @pageid, @installationid, @locationid, @handle, @texthandle,
+        @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateField
+    @name nvarchar(255),
+    @x1 float,
+    @y1 float,
+    @x2 float,
+    @y2 float,
+    @parentid int,
+    @pageid int,
+    @installationid int,
+    @locationid int,
+    @handle nvarchar(50),
+    @texthandle nvarchar(50),
+    @saveflag int,
+    @projectid int,
+    @fieldid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Field SET name = @name, x1 = @x1, y1 = @y1, x2 = @x2, y2 = @y2, parent_field_id = @parentid,
+        page_id = @pageid, installation_id = @installationid, location_id = @locationid, handle = @handle,
+        texthandle = @texthandle, saveflag = @saveflag
+    WHERE id = @fieldid
+END
+GO
+
+CREATE PROCEDURE DeleteField
+    @fieldid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Field WHERE id = @fieldid
+END
+GO
+
+CREATE PROCEDURE GetField
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetField_P_id
+    @fieldid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE id = @fieldid
+END
+GO
+
+CREATE PROCEDURE GetField_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE pageid = @pageid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetField_P_ins
+    @insid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE installationid = @insid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetField_P_loc
+    @locid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE locationid = @locid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetField_P_handle
+    @handle nvarchar(50),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE handle = @handle AND pageid = @pageid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetField_P_texthandle
+    @handle nvarchar(50),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_Field WHERE texthandle = @handle AND pageid = @pageid AND project_id > 0 ORDER BY id
+END
+GO
+
+/* ---- Cross references ------------------------------------------------------------------- */
+
+CREATE PROCEDURE AddCrossRefSymbol
+    @name nvarchar(255),
+    @isabs int,
+    @x float,
+    @y float,
+    @type nvarchar(50),
+    @subtype nvarchar(50),
+    @paras nvarchar(255),
+    @refsymbid int,
+    @tosymbid int,
+    @deviceid int,
+    @pageid int,
+    @attname nvarchar(255),
+    @attvalue nvarchar(255),
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO CrossRefSymbol (name, isabs, x, y, type, subtype, paras, refsymbol_id, tosymbol_id, device_id, page_id,
+        attname, attvalue, saveflag, project_id)
+    VALUES (@name, @isabs, @x, @y, @type, @subtype, @paras, @refsymbid, @tosymbid, @deviceid, @pageid,
+        @attname, @attvalue, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateCrossRefSymbol
+    @name nvarchar(255),
+    @isabs int,
+    @x float,
+    @y float,
+    @type nvarchar(50),
+    @subtype nvarchar(50),
+    @paras nvarchar(255),
+    @refsymbid int,
+    @tosymbid int,
+    @deviceid int,
+    @pageid int,
+    @attname nvarchar(255),
+    @attvalue nvarchar(255),
+    @saveflag int,
+    @refsymbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE CrossRefSymbol SET name = @name, isabs = @isabs, x = @x, y = @y, type = @type, subtype = @subtype,
+        paras = @paras, refsymbol_id = @refsymbid, tosymbol_id = @tosymbid, device_id = @deviceid, page_id = @pageid,
+        attname = @attname, attvalue = @attvalue, saveflag = @saveflag
+    WHERE id = @refsymbolid
+END
+GO
+
+CREATE PROCEDURE DeleteCrossRefSymbol
+    @refsymbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM CrossRefSymbol WHERE id = @refsymbolid
+END
+GO
+
+CREATE PROCEDURE GetCrossRefSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_CrossRefSymbol WHERE project_id = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetCrossRefSymbol_P_id
+    @crossrefsymbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_CrossRefSymbol WHERE id = @crossrefsymbolid
+END
+GO
+
+CREATE PROCEDURE GetCrossRefSymbol_P_name
+    @symname nvarchar(255),
+    @subtype nvarchar(50),
+    @refsymbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_CrossRefSymbol
+    WHERE name = @symname AND subtype = @subtype AND refsymbol_id = @refsymbolid AND project_id > 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetCrossRefSymbol_P_deviceid
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_CrossRefSymbol WHERE deviceid = @deviceid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetCrossRefSymbol_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_CrossRefSymbol WHERE pageid = @pageid AND project_id > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetCrossRefSymbol_P_subtype
+    @pageid int,
+    @subtype nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_CrossRefSymbol WHERE pageid = @pageid AND subtype = @subtype AND project_id > 0 ORDER BY id
 END
 GO
 

@@ -1008,9 +1008,10 @@ namespace BRISATIX.ECAD.DAL
             // themselves.
             ErrorLog.OutDB("GetBlkCpPotGroupXml", (blkNames == null) ? "0" : blkNames.Count.ToString(), true);
 
-            // Within the expiry window the cached table is returned without touching the database.
-            // On this path the blkNames argument does not take part.
-            if (!mCacheBlkCpPotGroup.IsExpired())
+            // Within the expiry window the cached table is returned without touching the database,
+            // when it was read for the same names.
+            string names = (blkNames == null) ? string.Empty : string.Join("\n", blkNames);
+            if (!mCacheBlkCpPotGroup.IsExpired() && names == mCacheBlkCpPotGroupNames)
                 return mCacheBlkCpPotGroup.Data;
 
             StringBuilder sb = new StringBuilder();
@@ -1038,6 +1039,7 @@ namespace BRISATIX.ECAD.DAL
             // straight into it. The expiration is set only after Fill succeeds, so a failed
             // attempt never stamps a fresh one-minute expiry on this table.
             this.mCacheBlkCpPotGroup.SetCache(new DataTable("BlkCpPotGroupXml"));
+            mCacheBlkCpPotGroupNames = names;
 
             bool bRetry = false;
             do

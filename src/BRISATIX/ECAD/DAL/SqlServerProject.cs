@@ -32,6 +32,7 @@ namespace BRISATIX.ECAD.DAL
         private DeadLockTrackingInfo mDeadLockTrack;
 
         private DataTableCache mCacheBlkCpPotGroup = new DataTableCache();
+        private string mCacheBlkCpPotGroupNames;
         private DataTableCache mCacheFamilyCpPotGroup = new DataTableCache();
 
         private Dictionary<string, object> m_lastRowCacheForUpdatePage = null;

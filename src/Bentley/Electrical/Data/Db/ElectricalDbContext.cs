@@ -2711,7 +2711,7 @@ namespace Bentley.Electrical.Data.Db
             //要求PageId列表为非空列表
 
             DbCache c = DbCache.GetInstance();
-            var symbols = GetSymbolByPages(pageIds);
+            var symbols = GetSymbolByPages(pageIds) ?? new List<Symbol>();
             var symbolIds = symbols.Select(s => s.id).ToList();
 
             // With no page ids the SQL has no where clause, so the load is not restricted by page.
@@ -2901,12 +2901,17 @@ namespace Bentley.Electrical.Data.Db
         {
             string sql = string.Format("insert into SingalPointCPs (cp_id, project_id) values ({0}, {1})", singleWireCP.cp_id, singleWireCP.project_id);
             Utility.s_db.ExecuteSQL(sql);
+            // IsSingleWireCP answers from the cached rows and the "nonSingleCps" list, so both go.
+            DbCache.GetInstance().ClearCache(TableNames.SingalPointCPs);
+            DbCache.GetInstance().SetCustomCache<int>("nonSingleCps", null);
         }
         
         public void DeleteSingleWireCP(SingalPointCP singleWireCP)
         {
             string sql = string.Format("delete from SingalPointCPs where cp_id = {0}", singleWireCP.cp_id);
             Utility.s_db.ExecuteSQL(sql);
+            DbCache.GetInstance().ClearCache(TableNames.SingalPointCPs);
+            DbCache.GetInstance().SetCustomCache<int>("nonSingleCps", null);
         }
 
         #endregion SingalPointCP
