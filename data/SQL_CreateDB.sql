@@ -4427,3 +4427,723 @@ BEGIN
     SELECT @dst AS newprojectid
 END
 GO
+
+/* ---- Logical lines (wire segments) ------------------------------------------------------ */
+
+-- SaveLogicalLineTable sends no @type; it is NULL then.
+CREATE PROCEDURE AddLogicalLine
+    @x1 float,
+    @y1 float,
+    @x2 float,
+    @y2 float,
+    @pageid int,
+    @potentialid int,
+    @branchid int,
+    @cableid int,
+    @type nvarchar(50) = NULL,
+    @drawingmode nvarchar(50),
+    @style nvarchar(50),
+    @color int,
+    @handle nvarchar(50),
+    @saveflag int,
+    @bias int,
+    @layer nvarchar(255),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO LogicalLine (x1, y1, x2, y2, page_id, potential_id, branch_id, cable_id, type, drawingmode, style,
+        color, handle, saveflag, bias, layer, project_id)
+    VALUES (@x1, @y1, @x2, @y2, @pageid, @potentialid, @branchid, @cableid, @type, @drawingmode, @style,
+        @color, @handle, @saveflag, COALESCE(@bias, 0), @layer, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- Two callers: SaveLogicalLine sends @potentialid, @branchid and @type; SaveLogicalLineTable
+-- sends @cp1id and @cp2id instead (a line stores no connection points). A parameter left out
+-- is NULL and keeps the stored value.
+CREATE PROCEDURE UpdateLogicalLine
+    @x1 float,
+    @y1 float,
+    @x2 float,
+    @y2 float,
+    @pageid int,
+    @cableid int,
+    @drawingmode nvarchar(50),
+    @style nvarchar(50),
+    @color int,
+    @handle nvarchar(50),
+    @saveflag int,
+    @bias int,
+    @layer nvarchar(255),
+    @projectid int,
+    @logicallineid int,
+    @potentialid int = NULL,
+    @branchid int = NULL,
+    @type nvarchar(50) = NULL,
+    @cp1id int = NULL,
+    @cp2id int = NULL
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE LogicalLine SET x1 = @x1, y1 = @y1, x2 = @x2, y2 = @y2, page_id = @pageid,
+        potential_id = COALESCE(@potentialid, potential_id), branch_id = COALESCE(@branchid, branch_id),
+        cable_id = @cableid, type = COALESCE(@type, type), drawingmode = @drawingmode, style = @style, color = @color,
+        handle = @handle, saveflag = @saveflag, bias = COALESCE(@bias, bias), layer = @layer
+    WHERE id = @logicallineid
+END
+GO
+
+-- Deletes a line with its wire-number texts.
+CREATE PROCEDURE DeleteLogicalLine
+    @logicallineid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM WireNoText WHERE logicalline_id = @logicallineid
+    DELETE FROM LogicalLine WHERE id = @logicallineid
+END
+GO
+
+/* ---- Wire numbers ---------------------------------------------------------------------- */
+
+-- anum is the natural-sort key of the tag.
+CREATE PROCEDURE AddWireNoText
+    @name nvarchar(255),
+    @ismanual int,
+    @tag nvarchar(255),
+    @branchlabel nvarchar(50),
+    @installationid int,
+    @locationid int,
+    @pageid int,
+    @handle nvarchar(50),
+    @handle2 nvarchar(50),
+    @logicallineid int,
+    @lineuse nvarchar(255),
+    @gauge nvarchar(255),
+    @color nvarchar(255),
+    @type nvarchar(255),
+    @voltage nvarchar(255),
+    @linecurrent nvarchar(255),
+    @partnumber nvarchar(255),
+    @user1 nvarchar(255),
+    @user2 nvarchar(255),
+    @user3 nvarchar(255),
+    @user4 nvarchar(255),
+    @user5 nvarchar(255),
+    @user6 nvarchar(255),
+    @user7 nvarchar(255),
+    @user8 nvarchar(255),
+    @user9 nvarchar(255),
+    @user10 nvarchar(255),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO WireNoText (name, IsManual, tag, anum, branchlabel, installation_id, location_id, page_id, handle, handle2,
+        logicalline_id, lineuse, gauge, color, type, voltage, linecurrent, partnumber,
+        user1, user2, user3, user4, user5, user6, user7, user8, user9, user10, project_id)
+    VALUES (@name, COALESCE(@ismanual, 0), @tag, dbo.fn_GetOrderStr(@tag), @branchlabel, @installationid, @locationid, @pageid,
+        @handle, @handle2, @logicallineid, @lineuse, @gauge, @color, @type, @voltage, @linecurrent, @partnumber,
+        @user1, @user2, @user3, @user4, @user5, @user6, @user7, @user8, @user9, @user10, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateWireNoText
+    @name nvarchar(255),
+    @ismanual int,
+    @tag nvarchar(255),
+    @branchlabel nvarchar(50),
+    @installationid int,
+    @locationid int,
+    @pageid int,
+    @handle nvarchar(50),
+    @handle2 nvarchar(50),
+    @logicallineid int,
+    @lineuse nvarchar(255),
+    @gauge nvarchar(255),
+    @color nvarchar(255),
+    @type nvarchar(255),
+    @voltage nvarchar(255),
+    @linecurrent nvarchar(255),
+    @partnumber nvarchar(255),
+    @user1 nvarchar(255),
+    @user2 nvarchar(255),
+    @user3 nvarchar(255),
+    @user4 nvarchar(255),
+    @user5 nvarchar(255),
+    @user6 nvarchar(255),
+    @user7 nvarchar(255),
+    @user8 nvarchar(255),
+    @user9 nvarchar(255),
+    @user10 nvarchar(255),
+    @projectid int,
+    @textid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE WireNoText SET name = @name, IsManual = COALESCE(@ismanual, 0), tag = @tag, anum = dbo.fn_GetOrderStr(@tag),
+        branchlabel = @branchlabel, installation_id = @installationid, location_id = @locationid, page_id = @pageid,
+        handle = @handle, handle2 = @handle2, logicalline_id = @logicallineid, lineuse = @lineuse, gauge = @gauge,
+        color = @color, type = @type, voltage = @voltage, linecurrent = @linecurrent, partnumber = @partnumber,
+        user1 = @user1, user2 = @user2, user3 = @user3, user4 = @user4, user5 = @user5, user6 = @user6, user7 = @user7,
+        user8 = @user8, user9 = @user9, user10 = @user10
+    WHERE id = @textid
+END
+GO
+
+CREATE PROCEDURE DeleteWireNoText
+    @textid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM WireNoText WHERE id = @textid
+END
+GO
+
+-- The readers give wire-number rows in the DataTable shape of CreateWireNoText (plus project_id),
+-- the shape SaveWireNoText takes back.
+CREATE PROCEDURE GetWireNoText
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+    WHERE WireNoText.project_id = @projectid
+    ORDER BY WireNoText.anum
+END
+GO
+
+-- Wire numbers with the names of their page, installation and location.
+CREATE PROCEDURE GetWireNoTextInfo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT WireNoText.id, WireNoText.tag, WireNoText.branchlabel, WireNoText.IsManual AS ismanual,
+        WireNoText.logicalline_id AS logicallineid, WireNoText.page_id AS pageid, Page.name AS page,
+        Installation.name AS installation, Location.name AS location
+    FROM WireNoText LEFT OUTER JOIN Page ON Page.id = WireNoText.page_id
+        LEFT OUTER JOIN Installation ON Installation.id = WireNoText.installation_id
+        LEFT OUTER JOIN Location ON Location.id = WireNoText.location_id
+    WHERE WireNoText.project_id = @projectid
+    ORDER BY WireNoText.anum
+END
+GO
+
+CREATE PROCEDURE GetWireNoText_P_id
+    @textid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+    WHERE WireNoText.id = @textid
+END
+GO
+
+CREATE PROCEDURE GetWireNoText_P_lineid
+    @lineid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+    WHERE WireNoText.logicalline_id = @lineid AND WireNoText.project_id > 0
+    ORDER BY WireNoText.id
+END
+GO
+
+-- The wire numbers of every line on the same branch (@isbranch = 1) or on the same potential
+-- (@isbranch = 0) as the line.
+CREATE PROCEDURE GetWireNoText_P_lineid1
+    @lineid int,
+    @isbranch int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+        INNER JOIN LogicalLine ON LogicalLine.id = WireNoText.logicalline_id
+        INNER JOIN LogicalLine AS Line ON Line.id = @lineid
+    WHERE WireNoText.project_id > 0
+      AND (LogicalLine.id = @lineid
+        OR (@isbranch = 1 AND LogicalLine.branch_id = Line.branch_id)
+        OR (@isbranch = 0 AND LogicalLine.potential_id = Line.potential_id))
+    ORDER BY WireNoText.id
+END
+GO
+
+CREATE PROCEDURE GetWireNoText_P_pagepotid
+    @pagepotentialid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+        INNER JOIN LogicalLine ON LogicalLine.id = WireNoText.logicalline_id
+    WHERE LogicalLine.PagePotential_id = @pagepotentialid AND WireNoText.project_id > 0
+    ORDER BY WireNoText.id
+END
+GO
+
+-- The wire number whose text (handle) or second text (handle2) has this handle on the page.
+CREATE PROCEDURE GetWireNoText_P_handle
+    @handle nvarchar(50),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+    WHERE WireNoText.page_id = @pageid AND (WireNoText.handle = @handle OR WireNoText.handle2 = @handle)
+      AND WireNoText.project_id > 0
+END
+GO
+
+CREATE PROCEDURE GetWireNoText_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateWireNoText.*, WireNoText.project_id
+    FROM CreateWireNoText INNER JOIN WireNoText ON WireNoText.id = CreateWireNoText.id
+    WHERE WireNoText.page_id = @pageid AND WireNoText.project_id > 0
+    ORDER BY WireNoText.anum
+END
+GO
+
+-- The wire-number tags beginning with @textname on lines of the drawing mode, in natural order.
+-- @isall = 1: numbered over all installations and locations (one row a tag); 0: one row a tag
+-- in each installation and location.
+CREATE PROCEDURE GetSortedWireNoText
+    @textname nvarchar(255),
+    @drawingmode nvarchar(50),
+    @isall int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DISTINCT WireNoText.tag, WireNoText.anum,
+        CASE WHEN @isall = 1 THEN NULL ELSE WireNoText.installation_id END AS installationid,
+        CASE WHEN @isall = 1 THEN NULL ELSE WireNoText.location_id END AS locationid
+    FROM WireNoText INNER JOIN LogicalLine ON LogicalLine.id = WireNoText.logicalline_id
+    WHERE WireNoText.project_id = @projectid AND WireNoText.tag LIKE @textname + '%'
+      AND (LogicalLine.drawingmode = @drawingmode OR @drawingmode IS NULL)
+    ORDER BY WireNoText.anum
+END
+GO
+
+/* ---- Cables ---------------------------------------------------------------------------- */
+
+-- The cable (cable symbol, its device and parent device) on the line, or else on another line
+-- of the line's branch (@isbranch = 1) or potential (@isbranch = 0).
+CREATE PROCEDURE GetCableFromLine
+    @lineid int,
+    @isbranch int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, Symbol.id AS symbolid, Symbol.corename, Symbol.device_id AS deviceid
+    FROM LogicalLine INNER JOIN LogicalLine AS Line ON Line.id = @lineid
+        INNER JOIN Symbol ON Symbol.id = LogicalLine.cable_id
+        INNER JOIN Device ON Device.id = Symbol.device_id
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE LogicalLine.id = @lineid
+       OR (@isbranch = 1 AND LogicalLine.branch_id = Line.branch_id)
+       OR (@isbranch = 0 AND LogicalLine.potential_id = Line.potential_id)
+    ORDER BY CASE WHEN LogicalLine.id = @lineid THEN 0 ELSE 1 END, LogicalLine.id
+END
+GO
+
+CREATE PROCEDURE GetCableFromBranch
+    @branchid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, Symbol.id AS symbolid, Symbol.corename, Symbol.device_id AS deviceid
+    FROM LogicalLine INNER JOIN Symbol ON Symbol.id = LogicalLine.cable_id
+        INNER JOIN Device ON Device.id = Symbol.device_id
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE LogicalLine.branch_id = @branchid
+    ORDER BY LogicalLine.id
+END
+GO
+
+/* ---- Page links (wire links across pages) ---------------------------------------------- */
+
+CREATE PROCEDURE AddPageLink
+    @symbolcpid int,
+    @symbolid int,
+    @deviceid int,
+    @parentdeviceid int,
+    @type int,
+    @group_name nvarchar(50),
+    @cablesymbolid int,
+    @wirenotextid int,
+    @layer nvarchar(50),
+    @targetcpid int,
+    @pagepotentialid int,
+    @pageid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PageLink (symbolcp_id, symbol_id, device_id, parent_device_id, type, group_name, cable_symbol_id,
+        wirenotext_id, layer, targetcp_id, pagepotential_id, page_id, project_id)
+    VALUES (@symbolcpid, @symbolid, @deviceid, @parentdeviceid, @type, @group_name, @cablesymbolid,
+        @wirenotextid, @layer, @targetcpid, @pagepotentialid, @pageid, @projectid)
+END
+GO
+
+-- A page link is keyed by its connection point.
+CREATE PROCEDURE UpdatePageLink
+    @symbolid int,
+    @deviceid int,
+    @parentdeviceid int,
+    @type int,
+    @group_name nvarchar(50),
+    @cablesymbolid int,
+    @wirenotextid int,
+    @layer nvarchar(50),
+    @targetcpid int,
+    @pagepotentialid int,
+    @pageid int,
+    @projectid int,
+    @symbolcpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PageLink SET symbol_id = @symbolid, device_id = @deviceid, parent_device_id = @parentdeviceid, type = @type,
+        group_name = @group_name, cable_symbol_id = @cablesymbolid, wirenotext_id = @wirenotextid, layer = @layer,
+        targetcp_id = @targetcpid, pagepotential_id = @pagepotentialid, page_id = @pageid
+    WHERE symbolcp_id = @symbolcpid AND project_id = @projectid
+END
+GO
+
+CREATE PROCEDURE DeletePageLink
+    @symbolcpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PageLink WHERE symbolcp_id = @symbolcpid
+END
+GO
+
+-- The readers give page-link rows in the DataTable shape of CreatePageLink.
+CREATE PROCEDURE GetPageLink
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreatePageLink WHERE projectid = @projectid ORDER BY symbolcpid
+END
+GO
+
+CREATE PROCEDURE GetPageLink_p_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreatePageLink WHERE symbolid = @symbolid AND projectid > 0 ORDER BY symbolcpid
+END
+GO
+
+CREATE PROCEDURE GetPageLink_p_potentialid
+    @potentialid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreatePageLink WHERE pagepotentialid = @potentialid AND projectid > 0 ORDER BY symbolcpid
+END
+GO
+
+CREATE PROCEDURE GetPageLink_p_parentdevice
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreatePageLink WHERE parentdeviceid = @parentdeviceid AND projectid > 0 ORDER BY symbolcpid
+END
+GO
+
+CREATE PROCEDURE GetPageLink_p_symbolcpid
+    @symbolcpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreatePageLink WHERE symbolcpid = @symbolcpid AND projectid > 0
+END
+GO
+
+-- The link groups (index = group name) of a wire-link device, with their link type.
+CREATE PROCEDURE GetPageLinkIndex
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DISTINCT group_name, type FROM PageLink
+    WHERE parent_device_id = @parentdeviceid AND project_id > 0 AND group_name IS NOT NULL
+    ORDER BY group_name
+END
+GO
+
+-- Where the symbols of a wire-link device stand: symbol, handle and page.
+CREATE PROCEDURE GetWireLinkUsage
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Symbol.handle, Symbol.page_id AS pageid, Page.name AS page, Symbol.wirelinkgroup
+    FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+        INNER JOIN Page ON Page.id = Symbol.page_id
+    WHERE Device.parent_device_id = @parentdeviceid AND Symbol.project_id > 0
+    ORDER BY Symbol.page_id, Symbol.id
+END
+GO
+
+-- Sets the link type and group of the project's page links from the session table
+-- #UpdateSymbolPageLink(symid, type, groupname) that the caller has filled (symid: the link
+-- symbol; type 0 pair, 2 star primary, 3 star secondary, 4 multi-reference).
+CREATE PROCEDURE UpdateForceWireLink
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PageLink SET type = (SELECT MIN(type) FROM #UpdateSymbolPageLink WHERE symid = PageLink.symbol_id),
+        group_name = (SELECT MIN(groupname) FROM #UpdateSymbolPageLink WHERE symid = PageLink.symbol_id)
+    WHERE project_id = @projectid AND symbol_id IN (SELECT symid FROM #UpdateSymbolPageLink)
+END
+GO
+
+/* ---- Potentials and branches ----------------------------------------------------------- */
+
+-- Reserves a new potential id.
+CREATE PROCEDURE AddTempPotential
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO TempPotential (project_id) VALUES (@projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE AddBranch
+    @groupindex int,
+    @potentialid int,
+    @cp1id int,
+    @cp2id int,
+    @isforce int,
+    @pageid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Branch (group_index, potential_id, cp1_id, cp2_id, isforce, page_id, project_id)
+    VALUES (@groupindex, @potentialid, @cp1id, @cp2id, COALESCE(@isforce, 0), @pageid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- The page of a branch stays as added.
+CREATE PROCEDURE UpdateBranch
+    @groupindex int,
+    @potentialid int,
+    @cp1id int,
+    @cp2id int,
+    @isforce int,
+    @projectid int,
+    @branchid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Branch SET group_index = @groupindex, potential_id = @potentialid, cp1_id = @cp1id, cp2_id = @cp2id,
+        isforce = COALESCE(@isforce, 0)
+    WHERE id = @branchid
+END
+GO
+
+-- Deletes a branch; its lines lose their branch.
+CREATE PROCEDURE DeleteBranch
+    @branchid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE LogicalLine SET branch_id = NULL WHERE branch_id = @branchid
+    DELETE FROM Branch WHERE id = @branchid
+END
+GO
+
+-- Deletes the branches that end at a connection point of the parent device's symbols.
+CREATE PROCEDURE DeleteBranchByPDevID
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @cps TABLE (id int)
+    INSERT INTO @cps (id)
+    SELECT SymbolCP.id FROM SymbolCP INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+        INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE Device.parent_device_id = @parentdeviceid
+    UPDATE LogicalLine SET branch_id = NULL
+    WHERE branch_id IN (SELECT id FROM Branch WHERE cp1_id IN (SELECT id FROM @cps) OR cp2_id IN (SELECT id FROM @cps))
+    DELETE FROM Branch WHERE cp1_id IN (SELECT id FROM @cps) OR cp2_id IN (SELECT id FROM @cps)
+END
+GO
+
+-- The readers give branch rows in the DataTable shape of CreateBranch.
+CREATE PROCEDURE GetBranch
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreateBranch WHERE projectid = @projectid ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetBranch_P_potentialid
+    @potentialid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreateBranch WHERE potentialid = @potentialid AND projectid > 0 ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetBranch_P_id
+    @branchid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreateBranch WHERE id = @branchid
+END
+GO
+
+-- The branches that end at the connection point.
+CREATE PROCEDURE GetBranch_P_cpid
+    @cpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM CreateBranch WHERE (cp1id = @cpid OR cp2id = @cpid) AND projectid > 0 ORDER BY id
+END
+GO
+
+-- The branch of the line.
+CREATE PROCEDURE GetBranch_P_logicallineid
+    @logicallineid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT CreateBranch.* FROM CreateBranch INNER JOIN LogicalLine ON LogicalLine.branch_id = CreateBranch.id
+    WHERE LogicalLine.id = @logicallineid
+END
+GO
+
+CREATE PROCEDURE AddPageBranch
+    @pagepotentialid int,
+    @pageid int,
+    @cp1id int,
+    @cp2id int,
+    @groupindex int,
+    @isforce int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PageBranch (PagePotential_id, page_id, cp1_id, cp2_id, group_index, isforce, project_id)
+    VALUES (@pagepotentialid, @pageid, @cp1id, @cp2id, @groupindex, COALESCE(@isforce, 0), @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdatePageBranch
+    @pagepotentialid int,
+    @pageid int,
+    @cp1id int,
+    @cp2id int,
+    @groupindex int,
+    @isforce int,
+    @projectid int,
+    @pagebranchid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PageBranch SET PagePotential_id = @pagepotentialid, page_id = @pageid, cp1_id = @cp1id, cp2_id = @cp2id,
+        group_index = @groupindex, isforce = COALESCE(@isforce, 0)
+    WHERE id = @pagebranchid
+END
+GO
+
+-- Deletes a page branch; its lines lose it.
+CREATE PROCEDURE DeletePageBranch
+    @pagebranchid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE LogicalLine SET PageBranch_id = NULL WHERE PageBranch_id = @pagebranchid
+    DELETE FROM PageBranch WHERE id = @pagebranchid
+END
+GO
+
+/* ---- Page-to-page wiring (RW_) --------------------------------------------------------- */
+
+-- The project's pages that hold wire links to other pages.
+CREATE PROCEDURE GetRW_Page
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DISTINCT Page.id, Page.name
+    FROM Page INNER JOIN PageLink ON PageLink.page_id = Page.id
+    WHERE Page.project_id = @projectid AND PageLink.targetcp_id IS NOT NULL
+    ORDER BY Page.id
+END
+GO
+
+-- The wire links that lead from one of the two pages to the other.
+CREATE PROCEDURE GetRW_Way
+    @projectid int,
+    @page1id int,
+    @page2id int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PageLink.symbolcp_id AS symbolcpid, PageLink.targetcp_id AS targetcpid, PageLink.page_id AS pageid,
+        Symbol.page_id AS targetpageid, PageLink.group_name, PageLink.type
+    FROM PageLink INNER JOIN SymbolCP ON SymbolCP.id = PageLink.targetcp_id
+        INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+    WHERE PageLink.project_id = @projectid
+      AND ((PageLink.page_id = @page1id AND Symbol.page_id = @page2id) OR (PageLink.page_id = @page2id AND Symbol.page_id = @page1id))
+    ORDER BY PageLink.symbolcp_id
+END
+GO
+
+-- The branches that join a connection point on one of the two pages to one on the other.
+CREATE PROCEDURE GetRW_Branch
+    @projectid int,
+    @page1id int,
+    @page2id int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Branch.id, Branch.potential_id AS potentialid, Branch.cp1_id AS cp1id, Branch.cp2_id AS cp2id,
+        Symbol1.page_id AS page1id, Symbol2.page_id AS page2id
+    FROM Branch INNER JOIN SymbolCP AS CP1 ON CP1.id = Branch.cp1_id
+        INNER JOIN Symbol AS Symbol1 ON Symbol1.id = CP1.symbol_id
+        INNER JOIN SymbolCP AS CP2 ON CP2.id = Branch.cp2_id
+        INNER JOIN Symbol AS Symbol2 ON Symbol2.id = CP2.symbol_id
+    WHERE Branch.project_id = @projectid
+      AND ((Symbol1.page_id = @page1id AND Symbol2.page_id = @page2id) OR (Symbol1.page_id = @page2id AND Symbol2.page_id = @page1id))
+    ORDER BY Branch.id
+END
+GO

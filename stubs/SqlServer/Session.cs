@@ -750,6 +750,7 @@ namespace SqlServerStandIn
                 return;
             }
             if (k < toks.Count && toks[k].Is("OUTPUT")) throw new SqlError(50000, 16, "The OUTPUT clause is not supported by this server.");
+            if (k < toks.Count && toks[k].Is("VALUES")) ConvertToIntegerColumns(toks, k + 1, cols, Catalog.LoadTable(this, real, temp));
             pending = new List<SqliteParameter>();
             var tr = new Translator(this);
             string sql = tr.Translate(toks);
@@ -761,6 +762,36 @@ namespace SqlServerStandIn
                 frame.ScopeIdentity = lastIdentity;
             }
             DoneCount(n);
+        }
+
+        /// <summary>
+        /// INSERT ... VALUES converts each value for an integer column to the column's type, as SQL
+        /// Server does (text that is no number fails with error 245): the rows from VALUES at k on
+        /// get CONVERT(type, value) around such values.
+        /// </summary>
+        static void ConvertToIntegerColumns(List<Tok> toks, int k, List<string> cols, TableDef def)
+        {
+            if (def == null) return;
+            var names = cols ?? def.Cols.Where(c => !c.Identity && c.Computed == null).Select(c => c.Name).ToList();
+            while (k < toks.Count && toks[k].K == TK.LP)
+            {
+                int close = TokUtil.Close(toks, k);
+                var items = TokUtil.SplitCommas(toks.GetRange(k + 1, close - k - 1));
+                var row = new List<Tok>();
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (i > 0) row.Add(new Tok(TK.Comma, ","));
+                    var cd = i < names.Count ? def.Col(names[i]) : null;
+                    bool convert = cd != null && cd.Type.IsInteger && !(items[i].Count == 1 && items[i][0].Is("DEFAULT"));
+                    if (convert) row.AddRange(new[] { new Tok(TK.Ident, "CONVERT"), new Tok(TK.LP, "("), new Tok(TK.Ident, cd.Type.Name), new Tok(TK.Comma, ",") });
+                    row.AddRange(items[i]);
+                    if (convert) row.Add(new Tok(TK.RP, ")"));
+                }
+                toks.RemoveRange(k + 1, close - k - 1);
+                toks.InsertRange(k + 1, row);
+                k = TokUtil.Close(toks, k) + 1;
+                if (k < toks.Count && toks[k].K == TK.Comma) k++;
+            }
         }
 
         /// <summary>Maps a T-SQL table name (#temp, @tablevar, dbo.X) to the SQLite table.</summary>

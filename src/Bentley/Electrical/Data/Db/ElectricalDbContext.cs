@@ -107,7 +107,7 @@ namespace Bentley.Electrical.Data.Db
         {
             DataTable table = DbCache.GetInstance().Query(TableNames.PageBranch, new DbCacheQueryOptions(DbCacheFilterOption.Page, pageId), t =>
                 (from myRow in t.AsEnumerable()
-                 where myRow.Field<int>("page_id") == pageId
+                 where myRow.Field<int?>("page_id") == pageId
                  orderby myRow.Field<int>("id")
                  select myRow));
 
@@ -636,9 +636,8 @@ namespace Bentley.Electrical.Data.Db
 
             if (table != null && table.Rows.Count > 0)
             {
-                // A direct cast: a null branch_id in a found row throws here instead of yielding
-                // 0.
-                branch_id = (int)table.Rows[0]["branch_id"];
+                // A wire without a branch keeps 0, which no branch has.
+                branch_id = table.Rows[0].Field<int?>("branch_id") ?? 0;
             }
 
             table = c.Query(TableNames.Branch, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId), t =>
@@ -682,7 +681,7 @@ namespace Bentley.Electrical.Data.Db
         {
             DataTable table = DbCache.GetInstance().Query(TableNames.Branch, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId), t =>
                 (from myRow in t.AsEnumerable()
-                 where myRow.Field<int>("potential_id") == potentialId
+                 where myRow.Field<int?>("potential_id") == potentialId
                  orderby myRow.Field<int>("id")
                  select myRow));
 
@@ -779,7 +778,7 @@ namespace Bentley.Electrical.Data.Db
                     .Append(!branch.group_index.HasValue ? "null" : branch.group_index.ToString())
                     .Append(",").Append(!branch.potential_id.HasValue ? "null" : branch.potential_id.ToString())
                     .Append(",").Append(!branch.wireproperty_id.HasValue ? "null" : branch.wireproperty_id.ToString())
-                    .Append(",").Append(branch.cp1_id).Append(",").Append(branch.cp2_id).Append(",").Append(branch.isforce)
+                    .Append(",").Append(branch.cp1_id).Append(",").Append(branch.cp2_id).Append(",").Append(!branch.isforce.HasValue ? "null" : branch.isforce.ToString())
                     .Append(",").Append(!branch.page_id.HasValue ? "null" : branch.page_id.ToString()).Append(",").Append(branch.project_id).Append(")");
 
                 string sql = sb.ToString();
@@ -802,7 +801,7 @@ namespace Bentley.Electrical.Data.Db
                 .Append("group_index=").Append(!branch.group_index.HasValue ? "null" : branch.group_index.ToString())
                 .Append(", potential_id=").Append(!branch.potential_id.HasValue ? "null" : branch.potential_id.ToString())
                 .Append(", wireproperty_id=").Append(!branch.wireproperty_id.HasValue ? "null" : branch.wireproperty_id.ToString())
-                .Append(",cp1_id=").Append(branch.cp1_id).Append(",cp2_id=").Append(branch.cp2_id).Append(",isforce=").Append(branch.isforce)
+                .Append(",cp1_id=").Append(branch.cp1_id).Append(",cp2_id=").Append(branch.cp2_id).Append(",isforce=").Append(!branch.isforce.HasValue ? "null" : branch.isforce.ToString())
                 .Append(",page_id=").Append(!branch.page_id.HasValue ? "null" : branch.page_id.ToString()).Append(",project_id=").Append(branch.project_id)
                 .Append(" WHERE id=").Append(branch.id);
             string sql = sb.ToString();
