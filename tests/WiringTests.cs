@@ -181,6 +181,14 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal(coilToLink, Convert.ToInt32(db.GetBranchByLogicalLineId(line)["id"]));
             Assert.Equal(across, Convert.ToInt32(db.GetRW_Branch(d.Page2, d.Page1).Rows.Cast<DataRow>().Single()["id"]));
 
+            // the wire number and wire property of a branch come from its potential when it has none
+            db.SaveWireNoText(d.WireNumber(line, d.Page1, "W5", "T5"), Add);
+            TwoPages.Scalar("UPDATE LogicalLine SET wireproperty_id = @p0 WHERE id = @p1", TwoPages.Insert("WireProperty", "gauge, project_id", "0.75", d.ProjectId), line);
+            Assert.Equal("W5", db.GetWireNoFromBranch(linkToLamp, PotentialBranchMode.PotentialMode)["tag"]);
+            Assert.Null(db.GetWireNoFromBranch(linkToLamp, PotentialBranchMode.BranchMode));
+            Assert.Equal("0.75", db.GetFullWirePropertyFromBranch(linkToLamp, PotentialBranchMode.PotentialMode)["gauge"]);
+            Assert.Null(db.GetFullWirePropertyFromBranch(linkToLamp, PotentialBranchMode.BranchMode));
+
             DataRow branch = db.GetBranchById(coilToLink);
             branch["group_index"] = 2;
             db.SaveBranch(branch, Update);
