@@ -4427,3 +4427,354 @@ BEGIN
     SELECT @dst AS newprojectid
 END
 GO
+
+/* ---- Bulk insert, update and delete (BulkInsert.cs) ---------------------------------- */
+
+-- Insert<Table>Table adds the rows of @inputTable with new ids and returns the new ids in the
+-- order of the rows; InsertR<Table>Table keeps the ids it is given and returns them.
+-- Update<Table>Table sets, in the rows matched on id, only the columns named in @fieldNameTable.
+-- Delete<Table>Table removes the rows whose ids are in @inputTable.
+
+CREATE PROCEDURE InsertPageLinkTable
+    @inputTable PageLinkTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PageLink (symbolcp_id, symbol_id, device_id, parent_device_id, type, group_name, cable_symbol_id,
+        wirenotext_id, layer, targetcp_id, pagepotential_id, page_id, project_id)
+    SELECT symbolcp_id, symbol_id, device_id, parent_device_id, type, group_name, cable_symbol_id,
+        wirenotext_id, layer, targetcp_id, pagepotential_id, page_id, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertTerminalJumperTable
+    @inputTable TerminalJumperTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO TerminalJumper (name, cp1_id, cp2_id, isauto, project_id)
+    OUTPUT inserted.id
+    SELECT name, cp1_id, cp2_id, isauto, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRTerminalJumperTable
+    @inputTable TerminalJumperTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT TerminalJumper ON
+    INSERT INTO TerminalJumper (id, name, cp1_id, cp2_id, isauto, project_id)
+    OUTPUT inserted.id
+    SELECT id, name, cp1_id, cp2_id, isauto, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT TerminalJumper OFF
+END
+GO
+
+CREATE PROCEDURE UpdateTerminalJumperTable
+    @inputTable TerminalJumperTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE TerminalJumper SET
+        name = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'name') THEN i.name ELSE TerminalJumper.name END,
+        cp1_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp1_id') THEN i.cp1_id ELSE TerminalJumper.cp1_id END,
+        cp2_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp2_id') THEN i.cp2_id ELSE TerminalJumper.cp2_id END,
+        isauto = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'isauto') THEN i.isauto ELSE TerminalJumper.isauto END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE TerminalJumper.project_id END
+    FROM TerminalJumper INNER JOIN @inputTable i ON i.id = TerminalJumper.id
+END
+GO
+
+CREATE PROCEDURE DeleteTerminalJumperTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM TerminalJumper WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertForceConnectionTable
+    @inputTable ForceConnectionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ForceConnection (cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRForceConnectionTable
+    @inputTable ForceConnectionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT ForceConnection ON
+    INSERT INTO ForceConnection (id, cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT id, cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT ForceConnection OFF
+END
+GO
+
+CREATE PROCEDURE UpdateForceConnectionTable
+    @inputTable ForceConnectionTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ForceConnection SET
+        cp1_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp1_id') THEN i.cp1_id ELSE ForceConnection.cp1_id END,
+        cp2_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp2_id') THEN i.cp2_id ELSE ForceConnection.cp2_id END,
+        line_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'line_id') THEN i.line_id ELSE ForceConnection.line_id END,
+        cable_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cable_id') THEN i.cable_id ELSE ForceConnection.cable_id END,
+        IsRacewayResult = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'IsRacewayResult') THEN i.IsRacewayResult ELSE ForceConnection.IsRacewayResult END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE ForceConnection.project_id END
+    FROM ForceConnection INNER JOIN @inputTable i ON i.id = ForceConnection.id
+END
+GO
+
+CREATE PROCEDURE DeleteForceConnectionTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM ForceConnection WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertForceConnection_GroupIndexTable
+    @inputTable ForceConnection_GroupIndexTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ForceConnection_GroupIndex (cp1_id, cp2_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT cp1_id, cp2_id, IsRacewayResult, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRForceConnection_GroupIndexTable
+    @inputTable ForceConnection_GroupIndexTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT ForceConnection_GroupIndex ON
+    INSERT INTO ForceConnection_GroupIndex (id, cp1_id, cp2_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT id, cp1_id, cp2_id, IsRacewayResult, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT ForceConnection_GroupIndex OFF
+END
+GO
+
+CREATE PROCEDURE UpdateForceConnection_GroupIndexTable
+    @inputTable ForceConnection_GroupIndexTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ForceConnection_GroupIndex SET
+        cp1_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp1_id') THEN i.cp1_id ELSE ForceConnection_GroupIndex.cp1_id END,
+        cp2_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp2_id') THEN i.cp2_id ELSE ForceConnection_GroupIndex.cp2_id END,
+        IsRacewayResult = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'IsRacewayResult') THEN i.IsRacewayResult ELSE ForceConnection_GroupIndex.IsRacewayResult END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE ForceConnection_GroupIndex.project_id END
+    FROM ForceConnection_GroupIndex INNER JOIN @inputTable i ON i.id = ForceConnection_GroupIndex.id
+END
+GO
+
+CREATE PROCEDURE DeleteForceConnection_GroupIndexTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM ForceConnection_GroupIndex WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertParent_ChildTable
+    @inputTable Parent_ChildTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Parent_Child (node1_id, node2_id, movetype, project_id)
+    SELECT node1_id, node2_id, movetype, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertSingalPointCPsTable
+    @inputTable SingalPointCPsTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SingalPointCPs (cp_id, project_id)
+    SELECT cp_id, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertDescriptionTable
+    @inputTable DescriptionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Description (name, description, lanno, type, ownerId, serialno, project_id)
+    OUTPUT inserted.id
+    SELECT name, description, lanno, type, ownerId, serialno, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRDescriptionTable
+    @inputTable DescriptionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT Description ON
+    INSERT INTO Description (id, name, description, lanno, type, ownerId, serialno, project_id)
+    OUTPUT inserted.id
+    SELECT id, name, description, lanno, type, ownerId, serialno, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT Description OFF
+END
+GO
+
+CREATE PROCEDURE UpdateDescriptionTable
+    @inputTable DescriptionTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Description SET
+        name = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'name') THEN i.name ELSE Description.name END,
+        description = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'description') THEN i.description ELSE Description.description END,
+        lanno = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'lanno') THEN i.lanno ELSE Description.lanno END,
+        type = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'type') THEN i.type ELSE Description.type END,
+        ownerId = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'ownerId') THEN i.ownerId ELSE Description.ownerId END,
+        serialno = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'serialno') THEN i.serialno ELSE Description.serialno END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE Description.project_id END
+    FROM Description INNER JOIN @inputTable i ON i.id = Description.id
+END
+GO
+
+CREATE PROCEDURE DeleteDescriptionTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Description WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertPendingCommandTable
+    @inputTable PendingCommandTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PendingCommand (name, para1, para2, frompage_id, topage_id, project_id)
+    OUTPUT inserted.id
+    SELECT name, para1, para2, frompage_id, topage_id, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRPendingCommandTable
+    @inputTable PendingCommandTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT PendingCommand ON
+    INSERT INTO PendingCommand (id, name, para1, para2, frompage_id, topage_id, project_id)
+    OUTPUT inserted.id
+    SELECT id, name, para1, para2, frompage_id, topage_id, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT PendingCommand OFF
+END
+GO
+
+CREATE PROCEDURE UpdatePendingCommandTable
+    @inputTable PendingCommandTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PendingCommand SET
+        name = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'name') THEN i.name ELSE PendingCommand.name END,
+        para1 = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'para1') THEN i.para1 ELSE PendingCommand.para1 END,
+        para2 = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'para2') THEN i.para2 ELSE PendingCommand.para2 END,
+        frompage_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'frompage_id') THEN i.frompage_id ELSE PendingCommand.frompage_id END,
+        topage_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'topage_id') THEN i.topage_id ELSE PendingCommand.topage_id END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE PendingCommand.project_id END
+    FROM PendingCommand INNER JOIN @inputTable i ON i.id = PendingCommand.id
+END
+GO
+
+CREATE PROCEDURE DeletePendingCommandTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PendingCommand WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertSymbolBalloonGroupTable
+    @inputTable SymbolBalloonGroupTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SymbolBalloonGroup (symbol_id, page_id, modelHandle, balloonGroup, project_id)
+    OUTPUT inserted.id
+    SELECT symbol_id, page_id, modelHandle, balloonGroup, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRSymbolBalloonGroupTable
+    @inputTable SymbolBalloonGroupTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT SymbolBalloonGroup ON
+    INSERT INTO SymbolBalloonGroup (id, symbol_id, page_id, modelHandle, balloonGroup, project_id)
+    OUTPUT inserted.id
+    SELECT id, symbol_id, page_id, modelHandle, balloonGroup, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT SymbolBalloonGroup OFF
+END
+GO
+
+CREATE PROCEDURE UpdateSymbolBalloonGroupTable
+    @inputTable SymbolBalloonGroupTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolBalloonGroup SET
+        symbol_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'symbol_id') THEN i.symbol_id ELSE SymbolBalloonGroup.symbol_id END,
+        page_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'page_id') THEN i.page_id ELSE SymbolBalloonGroup.page_id END,
+        modelHandle = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'modelHandle') THEN i.modelHandle ELSE SymbolBalloonGroup.modelHandle END,
+        balloonGroup = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'balloonGroup') THEN i.balloonGroup ELSE SymbolBalloonGroup.balloonGroup END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE SymbolBalloonGroup.project_id END
+    FROM SymbolBalloonGroup INNER JOIN @inputTable i ON i.id = SymbolBalloonGroup.id
+END
+GO
+
+CREATE PROCEDURE DeleteSymbolBalloonGroupTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SymbolBalloonGroup WHERE id IN (SELECT id FROM @inputTable)
+END
+GO

@@ -749,10 +749,36 @@ namespace SqlServerStandIn
                 DoneCount(total);
                 return;
             }
-            if (k < toks.Count && toks[k].Is("OUTPUT")) throw new SqlError(50000, 16, "The OUTPUT clause is not supported by this server.");
+            string returning = null;
+            if (k < toks.Count && toks[k].Is("OUTPUT"))
+            {
+                // OUTPUT inserted.column [AS alias], ... becomes SQLite's RETURNING, one row per inserted row
+                int end = k + 1;
+                while (end < toks.Count && !(toks[end].Is("SELECT") || toks[end].Is("VALUES") || toks[end].Is("DEFAULT"))) end++;
+                var items = new List<string>();
+                foreach (var item in TokUtil.SplitCommas(toks.GetRange(k + 1, end - k - 1)))
+                {
+                    if (item.Count < 3 || !item[0].Is("inserted") || item[1].K != TK.Dot || (item.Count != 3 && !(item.Count == 5 && item[3].Is("AS"))))
+                        throw new SqlError(50000, 16, "Only OUTPUT inserted.column [AS alias] is supported by this server.");
+                    items.Add(Q(item[2].S) + " AS " + Q(item[item.Count - 1].S));
+                }
+                returning = " RETURNING " + string.Join(", ", items);
+                toks.RemoveRange(k, end - k);
+            }
             pending = new List<SqliteParameter>();
             var tr = new Translator(this);
             string sql = tr.Translate(toks);
+            if (returning != null && !dry)
+            {
+                var rs = Query(sql + returning, null, pending);
+                if (rs.Rows.Count > 0 && Catalog.HasIdentity(this, real, temp))
+                {
+                    lastIdentity = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
+                    frame.ScopeIdentity = lastIdentity;
+                }
+                SendResult(rs);
+                return;
+            }
             if (Server.Verbose) Console.Error.WriteLine("  sqlite> " + sql);
             int n = NonQuery(sql, pending);
             if (n > 0 && Catalog.HasIdentity(this, real, temp))

@@ -129,6 +129,12 @@ namespace BRISATIX.ECAD.DAL
             AddSlots(staging.m_nNames, "int", columns, slots);
             AddSlots(staging.m_fNames, "float", columns, slots);
             AddSlots(staging.m_sNames, "str", columns, slots);
+            if (!columns.Contains("project_id", System.StringComparer.OrdinalIgnoreCase))
+            {
+                // The staging layout keeps only the columns of the table's Create view, which has no project_id.
+                columns.Add("project_id");
+                slots.Add("project_id");
+            }
 
             string sql = "INSERT INTO [" + table + "] (" + string.Join(",", columns.Select(c => "[" + c + "]"))
                 + ") VALUES (" + string.Join(",", slots.Select(s => "@" + s)) + ")";
@@ -139,12 +145,8 @@ namespace BRISATIX.ECAD.DAL
                 cmd.CommandText = sql;
                 for (int i = 0; i < slots.Count; i++)
                 {
-                    object value = staged[slots[i]];
-                    if (string.Compare(columns[i], "project_id", true) == 0)
-                    {
-                        value = projectID;
-                    }
-                    else if (value is string)
+                    object value = string.Compare(columns[i], "project_id", true) == 0 ? projectID : staged[slots[i]];
+                    if (value is string)
                     {
                         // The staging layout doubles quotes for SQL text; a parameter takes the plain value.
                         value = ((string)value).Replace("''", "'");

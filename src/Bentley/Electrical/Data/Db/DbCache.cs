@@ -564,17 +564,11 @@ namespace Bentley.Electrical.Data.Db
         }
 
         /// <summary>
-        /// Removes only the first log entry for the table, so entries for other filter options on
-        /// the same table stay.
+        /// Removes every log entry for the table, whatever its filter option.
         /// </summary>
         private void ClearLog(TableNames queryTable) 
         {
-            var logForTable = queryLog.Where(l => l.Table == queryTable);
-            DbCacheQueryLog logToDelete = null;
-            if (0 < logForTable.Count())
-                logToDelete = logForTable.First();
-            if (logToDelete != null)
-                queryLog.Remove(logToDelete);
+            queryLog.RemoveAll(l => l.Table == queryTable);
         }
 
         /// <summary>
