@@ -37,9 +37,17 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal(first, catalog.GetFirstBlkInfo(first)["blkName"]);
             Assert.EndsWith("IEC", catalog.FindSymbolPath(first).TrimEnd('\\', '/'));
 
-            string type = symbols.Rows[0]["type"].ToString();
-            DataTable sameType = catalog.GetSymbolsWithFilter("type = '" + type + "'", -1, null, string.Empty);
-            Assert.All(sameType.Rows.Cast<DataRow>(), row => Assert.Equal(type, row["type"]));
+            DataTable panel = catalog.GetSymbols("Panel", -1, null, string.Empty);
+            Assert.Equal(new[] { "RELAY_PANEL" }, panel.Rows.Cast<DataRow>().Select(row => row["blkName"]));
+            DataTable schematic = catalog.GetSymbols("Schematic", -1, null, string.Empty);
+            Assert.Equal(symbols.Rows.Count - 1, schematic.Rows.Count);
+            int projectId;
+            SqlServerProject project = ProjectDatabase.Open(out projectId);
+            DataTable projectSymbols = project.GetTableBySQL2("SELECT * FROM BlkInfo WHERE 1 = 0");
+            projectSymbols.Rows.Add(null, "OWN_COIL", "$OWN_COIL", "", "Schematic", null, "", null, 0, projectId);
+            projectSymbols.Rows.Add(null, "OWN_PANEL", "$OWN_PANEL", "", "Panel", null, "", null, 0, projectId);
+            project.InsertFromDataTable("BlkInfo", projectSymbols);
+            Assert.Equal(new[] { "OWN_PANEL", "RELAY_PANEL" }, catalog.GetSymbols("Panel", projectId, project, "plant").Rows.Cast<DataRow>().Select(row => row["blkName"]));
 
             DataTable macros = catalog.GetMacros();
             Assert.True(macros.Rows.Count > 1);

@@ -22,7 +22,9 @@ INSERT INTO BlkInfo (blkName, anum, blkDesc, desc_id, type, date_modify, categor
 ('NC_CONTACT', '$NC_CONTACT', 'Normally closed contact', '', 'Schematic', '2024-01-15 09:32:00', 'Symbols;Contacts;',
  '<symbol name="NC_CONTACT" type="Schematic" mark="0" prefix="NC"><text name="DeviceID1" ip="-6 4"><value default="K" hidden="0"/></text><cp name="cp1" ip="0 5"><text><value default="21" hidden="0"/></text></cp><cp name="cp2" ip="0 -5"><text><value default="22" hidden="0"/></text></cp></symbol>'),
 ('MOTOR', '$MOTOR', 'Three-phase motor', '', 'Schematic', '2024-01-16 14:00:00', 'Symbols;Motors;',
- '<symbol name="MOTOR" type="Schematic" mark="1" prefix="OUT"><text name="DeviceID1" ip="-8 6"><value default="M" hidden="0"/></text><cp name="cp1" ip="-4 8"><text><value default="U" hidden="0"/></text></cp><cp name="cp2" ip="0 8"><text><value default="V" hidden="0"/></text></cp><cp name="cp3" ip="4 8"><text><value default="W" hidden="0"/></text></cp></symbol>');
+ '<symbol name="MOTOR" type="Schematic" mark="1" prefix="OUT"><text name="DeviceID1" ip="-8 6"><value default="M" hidden="0"/></text><cp name="cp1" ip="-4 8"><text><value default="U" hidden="0"/></text></cp><cp name="cp2" ip="0 8"><text><value default="V" hidden="0"/></text></cp><cp name="cp3" ip="4 8"><text><value default="W" hidden="0"/></text></cp></symbol>'),
+('RELAY_PANEL', '$RELAY_PANEL', 'Relay footprint', '', 'Panel', '2024-01-16 14:10:00', 'Symbols;Relays;',
+ '<symbol name="RELAY_PANEL" type="Panel" mark="0" prefix="IN"><text name="DeviceID1" ip="-6 4"><value default="K" hidden="0"/></text></symbol>');
 
 INSERT INTO DevInfo (devFamily, anum, devDesc, desc_id, devSymName, date_modify, category, devFamilyXML) VALUES
 ('RELAY', '$RELAY', 'Control relay', '', 'COIL;NO_CONTACT;NC_CONTACT;', '2024-01-20 10:00:00', 'Families;',

@@ -2140,7 +2140,7 @@ namespace BRISATIX.ECAD.DAL
             string filter = string.Empty;
             if (type != null)
             {
-                filter = "blkinfo.type = '" + type + "'";
+                filter = "type = '" + type + "'";
             }
             return GetSymbolsWithFilter(filter, projectid, dbproject, projectpath);
         }
@@ -2172,7 +2172,7 @@ namespace BRISATIX.ECAD.DAL
                 if (projectid > 0)
                 {
                     bool openconn = dbproject.OpenConnection(projectid);
-                    ret = dbproject.GetTableBySQL2("SELECT blkName, anum, '" + (projectpath.IndexOf("'") > -1 ? projectpath.Replace("'", "''") : projectpath) + "' AS path, type,date_modify,blkDesc,'' AS desc_id, 'Project' AS cata,'' AS category, '' as CategoryFull, '' as FileSerialNo FROM BlkInfo where project_id=" + projectid + " and blkname not in('CONNECTIONPOINT','Diagonal','BOX','DefaultGraphicalPlanSymbol') ORDER BY anum");
+                    ret = dbproject.GetTableBySQL2("SELECT blkName, anum, '" + (projectpath.IndexOf("'") > -1 ? projectpath.Replace("'", "''") : projectpath) + "' AS path, type,date_modify,blkDesc,'' AS desc_id, 'Project' AS cata,'' AS category, '' as CategoryFull, '' as FileSerialNo FROM BlkInfo where project_id=" + projectid + " and blkname not in('CONNECTIONPOINT','Diagonal','BOX','DefaultGraphicalPlanSymbol')" + (filter != null && filter != string.Empty ? " and " + filter : string.Empty) + " ORDER BY anum");
                     if (openconn)
                     {
                         dbproject.CloseConnection();
