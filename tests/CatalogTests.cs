@@ -60,6 +60,15 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         [Fact]
+        public void CatalogFoldersAndWorkingFilesComeFromTheApplicationsApiBesideTheLibrary()
+        {
+            string catalogs = System.IO.Path.Combine(BaseUtility.ApplicationConfiguration.GetCommonDataPath(), "Catalogs");
+            Assert.Equal(new[] { "ANSI-IEEE", "IEC" }, BrisatixEcadApiDelegator.GetPWCatalogFolders(catalogs).Select(System.IO.Path.GetFileName).OrderBy(name => name));
+            Assert.Equal(catalogs, BrisatixEcadApiDelegator.GetPWFile(catalogs));
+            Assert.False(BrisatixEcadApiDelegator.IsCCEnabledDAL());
+        }
+
+        [Fact]
         public void SymbolTheCatalogsLackHasNoXmlAndNoPath()
         {
             DBDevice catalog = OpenCatalog();
