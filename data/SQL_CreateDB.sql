@@ -1973,6 +1973,48 @@ SELECT Page.id, Page.name, Page.project_id
 FROM Page
 GO
 
+-- Connection points of terminal and plug symbols with their terminal strip (parent device).
+CREATE VIEW V_TerminalCP AS
+SELECT ParentDevice.id AS parentdeviceid, ParentDevice.name AS tag, ParentDevice.anum, Device.id AS deviceid,
+    Symbol.id AS symbolid, Symbol.type, Symbol.terminalno, Symbol.tmlno_anum, Symbol.page_id, Symbol.line_no,
+    SymbolCP.id AS cpid, SymbolCP.name AS cpname, Symbol.project_id
+FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    INNER JOIN SymbolCP ON SymbolCP.symbol_id = Symbol.id
+WHERE Symbol.type IN ('terminal', 'plug')
+GO
+
+-- Terminal and plug symbols with their terminal strip, location and page.
+CREATE VIEW V_TerminalSymbol AS
+SELECT Symbol.id, Symbol.type, Symbol.drawingmode, Installation.name AS installation, Location.name AS location,
+    ParentDevice.id AS parentdeviceid, ParentDevice.name AS tag, ParentDevice.anum, Device.id AS deviceid,
+    Symbol.terminalno, Symbol.tmlno_anum, Symbol.page_id, Page.name AS page, Symbol.line_no, Symbol.project_id
+FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    INNER JOIN Page ON Page.id = Symbol.page_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+WHERE Symbol.type IN ('terminal', 'plug')
+GO
+
+-- Each branch seen from both of its connection points: cp_id is one end, target_cp_id the other.
+CREATE VIEW V_BranchEnd AS
+SELECT id AS branch_id, cp1_id AS cp_id, cp2_id AS target_cp_id, potential_id, wirenotext_id, project_id FROM Branch
+UNION ALL
+SELECT id, cp2_id, cp1_id, potential_id, wirenotext_id, project_id FROM Branch
+GO
+
+-- Each branch with its wire number and the devices at its two ends (GetFromToCPInfo).
+CREATE VIEW V_BranchFromTo AS
+SELECT Branch.id AS branch_id, WireNoText.name AS WireNo, Source.Installation AS FromInstallation,
+    Source.Location AS FromLocation, Source.DeviceID AS FromDeviceID, Source.CP AS FromCP,
+    Target.Installation AS ToInstallation, Target.Location AS ToLocation, Target.DeviceID AS ToDeviceID,
+    Target.CP AS ToCP, Branch.wireproperty_id, Branch.project_id
+FROM Branch LEFT OUTER JOIN GetFromToCPInfo Source ON Source.cpid = Branch.cp1_id
+    LEFT OUTER JOIN GetFromToCPInfo Target ON Target.cpid = Branch.cp2_id
+    LEFT OUTER JOIN WireNoText ON WireNoText.id = Branch.wirenotext_id
+GO
+
 /* ======================================================================================
    4. Extended properties on table Project (read with ::fn_listextendedproperty)
    ====================================================================================== */
@@ -2099,6 +2141,25 @@ BEGIN
         SET @result = 1
     ELSE IF EXISTS (SELECT id FROM WireNoText WHERE page_id = @pageid AND project_id = -@projectid)
         SET @result = 1
+    RETURN @result
+END
+GO
+
+-- The connection point names of a symbol, in id order, joined with ';' ('1;2').
+CREATE FUNCTION dbo.fn_SymbolCPNames (@symbolid int)
+RETURNS nvarchar(max)
+AS
+BEGIN
+    DECLARE @result nvarchar(max)
+    DECLARE @id int
+    DECLARE @name nvarchar(255)
+    SELECT @id = MIN(id) FROM SymbolCP WHERE symbol_id = @symbolid
+    WHILE @id IS NOT NULL
+    BEGIN
+        SELECT @name = name FROM SymbolCP WHERE id = @id
+        SET @result = CASE WHEN @result IS NULL THEN N'' ELSE @result + N';' END + COALESCE(@name, N'')
+        SELECT @id = MIN(id) FROM SymbolCP WHERE symbol_id = @symbolid AND id > @id
+    END
     RETURN @result
 END
 GO
@@ -4425,5 +4486,627 @@ BEGIN
 
     DROP TABLE #idmap
     SELECT @dst AS newprojectid
+END
+GO
+
+/* ---- Terminals, jumpers and PLC texts -------------------------------------------------- */
+
+-- Terminal jumpers in the DataTable shape of CreateTerminalJumper.
+CREATE PROCEDURE GetTerminalJumper
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, cp1_id AS cp1id, cp2_id AS cp2id, isauto, project_id AS projectid
+    FROM TerminalJumper
+    WHERE project_id = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetTerminalJumper_P_id
+    @tjid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, cp1_id AS cp1id, cp2_id AS cp2id, isauto, project_id AS projectid
+    FROM TerminalJumper
+    WHERE id = @tjid
+END
+GO
+
+-- AddTerminalJumper(name, cp1, cp2) sends neither @isauto (an automatic jumper, the column's
+-- default) nor @newid.
+CREATE PROCEDURE AddTerminalJumper
+    @name nvarchar(255),
+    @cp1id int,
+    @cp2id int,
+    @isauto int = 1,
+    @projectid int,
+    @newid int = NULL OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO TerminalJumper (name, cp1_id, cp2_id, isauto, project_id)
+    VALUES (@name, @cp1id, @cp2id, COALESCE(@isauto, 1), @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateTerminalJumper
+    @name nvarchar(255),
+    @cp1id int,
+    @cp2id int,
+    @isauto int,
+    @projectid int,
+    @tjid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE TerminalJumper SET name = @name, cp1_id = @cp1id, cp2_id = @cp2id, isauto = @isauto, project_id = @projectid
+    WHERE id = @tjid
+END
+GO
+
+CREATE PROCEDURE DeleteTerminalJumper
+    @tjid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM TerminalJumper WHERE id = @tjid
+END
+GO
+
+-- The jumpers at the connection points of a symbol: @isdelete = 1 deletes them temporarily
+-- (project_id negated, kept for undo), @isdelete = 0 brings them back.
+CREATE PROCEDURE TempDeleteJumper
+    @isdelete int,
+    @symbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF @isdelete = 1
+        UPDATE TerminalJumper SET project_id = -@projectid
+        WHERE project_id = @projectid
+          AND (cp1_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
+               OR cp2_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid))
+    ELSE
+        UPDATE TerminalJumper SET project_id = @projectid
+        WHERE project_id = -@projectid
+          AND (cp1_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
+               OR cp2_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid))
+END
+GO
+
+-- The terminals of a terminal strip in terminal-number order.
+CREATE PROCEDURE GetTerminalParentDevice2
+    @ParentDeviceId int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Symbol.id AS symbolid, Device.devicefamily AS Family, Device.serialno,
+        Symbol.terminalno AS TerminalNo, Symbol.subtype AS role, Symbol.page_id AS pageid, Symbol.line_no
+    FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE Device.parent_device_id = @ParentDeviceId AND Symbol.type IN ('terminal', 'plug') AND Symbol.project_id > 0
+    ORDER BY Symbol.tmlno_anum, Symbol.id
+END
+GO
+
+-- The terminals of a terminal strip with their role in the device family, connection point names
+-- and potential. @type '1' leaves out the terminals already wired (a connection point on a branch).
+CREATE PROCEDURE GetTerminalParentDevice
+    @ParentDeviceId int,
+    @type nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Symbol.id AS symbolid, Device.devicefamily AS Family, Device.serialno,
+        Symbol.terminalno AS TerminalNo, dbo.fn_SymbolCPNames(Symbol.id) AS ConnectionPoint, Symbol.subtype AS role,
+        (SELECT MIN(Branch.potential_id) FROM Branch INNER JOIN SymbolCP ON SymbolCP.id IN (Branch.cp1_id, Branch.cp2_id)
+         WHERE SymbolCP.symbol_id = Symbol.id) AS Potential
+    FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE Device.parent_device_id = @ParentDeviceId AND Symbol.type IN ('terminal', 'plug') AND Symbol.project_id > 0
+      AND (COALESCE(@type, N'') <> N'1'
+           OR NOT EXISTS (SELECT cp_id FROM V_BranchEnd INNER JOIN SymbolCP ON SymbolCP.id = V_BranchEnd.cp_id
+                          WHERE SymbolCP.symbol_id = Symbol.id))
+    ORDER BY Symbol.tmlno_anum, Symbol.id
+END
+GO
+
+-- Where the connection points of a terminal strip lead: the other end of each branch.
+CREATE PROCEDURE GetTerminalTargetInfo
+    @ParentDeviceId int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_TerminalCP.symbolid, V_TerminalCP.terminalno, V_TerminalCP.cpid, V_TerminalCP.cpname,
+        V_BranchEnd.target_cp_id AS targetcpid, GetFromToCPInfo.Installation, GetFromToCPInfo.Location,
+        GetFromToCPInfo.DeviceID, GetFromToCPInfo.CP
+    FROM V_TerminalCP INNER JOIN V_BranchEnd ON V_BranchEnd.cp_id = V_TerminalCP.cpid
+        INNER JOIN GetFromToCPInfo ON GetFromToCPInfo.cpid = V_BranchEnd.target_cp_id
+    WHERE V_TerminalCP.parentdeviceid = @ParentDeviceId AND V_TerminalCP.project_id > 0
+    ORDER BY V_TerminalCP.tmlno_anum, V_TerminalCP.cpid
+END
+GO
+
+-- The wire numbers of the branches at the connection points of a terminal strip.
+CREATE PROCEDURE GetTerminalWireNoByBranch
+    @ParentDeviceId int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DISTINCT V_TerminalCP.symbolid, V_TerminalCP.cpid, WireNoText.name AS wireno
+    FROM V_TerminalCP INNER JOIN V_BranchEnd ON V_BranchEnd.cp_id = V_TerminalCP.cpid
+        INNER JOIN WireNoText ON WireNoText.id = V_BranchEnd.wirenotext_id
+    WHERE V_TerminalCP.parentdeviceid = @ParentDeviceId AND V_TerminalCP.project_id > 0
+END
+GO
+
+-- The wire numbers of the potentials at the connection points of a terminal strip.
+CREATE PROCEDURE GetTerminalWireNoByPotential
+    @ParentDeviceId int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DISTINCT V_TerminalCP.symbolid, V_TerminalCP.cpid, V_BranchEnd.potential_id AS potential, WireNoText.name AS wireno
+    FROM V_TerminalCP INNER JOIN V_BranchEnd ON V_BranchEnd.cp_id = V_TerminalCP.cpid
+        INNER JOIN LogicalLine ON LogicalLine.potential_id = V_BranchEnd.potential_id
+        INNER JOIN WireNoText ON WireNoText.logicalline_id = LogicalLine.id
+    WHERE V_TerminalCP.parentdeviceid = @ParentDeviceId AND V_TerminalCP.project_id > 0 AND WireNoText.project_id > 0
+END
+GO
+
+-- The parent devices that have terminal or plug symbols.
+CREATE PROCEDURE GetTerminalPinPlugParentDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.installation_id AS installationid,
+        ParentDevice.location_id AS locationid
+    FROM ParentDevice
+    WHERE ParentDevice.project_id = @projectid
+      AND EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                  WHERE Device.parent_device_id = ParentDevice.id AND Symbol.type IN ('terminal', 'plug') AND Symbol.project_id > 0)
+    ORDER BY ParentDevice.anum
+END
+GO
+
+-- The terminal numbers of a terminal strip, naturally sorted.
+CREATE PROCEDURE GetSortedTerminalno
+    @devid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Symbol.terminalno
+    FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE Device.parent_device_id = @devid AND Symbol.type = 'terminal' AND Symbol.project_id > 0
+    ORDER BY Symbol.tmlno_anum, Symbol.id
+END
+GO
+
+-- The terminal at an end of the logical line's branch.
+CREATE PROCEDURE GetTerminalFromLine
+    @lineid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT V_TerminalCP.symbolid, V_TerminalCP.terminalno, V_TerminalCP.cpid, V_TerminalCP.parentdeviceid, V_TerminalCP.tag AS name
+    FROM LogicalLine INNER JOIN Branch ON Branch.id = LogicalLine.branch_id
+        INNER JOIN V_TerminalCP ON V_TerminalCP.cpid IN (Branch.cp1_id, Branch.cp2_id)
+    WHERE LogicalLine.id = @lineid AND V_TerminalCP.type = 'terminal'
+END
+GO
+
+-- The device a connection point is wired to, other than the parent device @pdevid, with its
+-- reference text built from the installation, location and device prefixes ('=P+C-K1:A1').
+CREATE PROCEDURE GetTargetInforByCP
+    @cpid int,
+    @pdevid int,
+    @preIns nvarchar(50),
+    @preLoc nvarchar(50),
+    @preDev nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT GetFromToCPInfo.cpid, GetFromToCPInfo.Installation, GetFromToCPInfo.Location, GetFromToCPInfo.DeviceID,
+        GetFromToCPInfo.CP,
+        COALESCE(@preIns, N'') + COALESCE(GetFromToCPInfo.Installation, N'') + COALESCE(@preLoc, N'')
+        + COALESCE(GetFromToCPInfo.Location, N'') + COALESCE(@preDev, N'') + COALESCE(GetFromToCPInfo.DeviceID, N'')
+        + N':' + COALESCE(GetFromToCPInfo.CP, N'') AS target
+    FROM V_BranchEnd INNER JOIN GetFromToCPInfo ON GetFromToCPInfo.cpid = V_BranchEnd.target_cp_id
+        INNER JOIN SymbolCP ON SymbolCP.id = V_BranchEnd.target_cp_id
+        INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+        INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE V_BranchEnd.cp_id = @cpid AND Device.parent_device_id <> @pdevid AND V_BranchEnd.project_id > 0
+    ORDER BY V_BranchEnd.branch_id
+END
+GO
+
+-- Terminals placed in schematic drawings, and in the other (panel) drawings.
+CREATE PROCEDURE GetSchematicTerminal
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, terminalno, page_id AS pageid, deviceid, parentdeviceid, tag
+    FROM V_TerminalSymbol
+    WHERE project_id = @projectid AND type = 'terminal' AND drawingmode = 'Schematic Mode'
+    ORDER BY anum, tmlno_anum
+END
+GO
+
+CREATE PROCEDURE GetPanelTerminal
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, terminalno, page_id AS pageid, deviceid, parentdeviceid, tag
+    FROM V_TerminalSymbol
+    WHERE project_id = @projectid AND type = 'terminal' AND COALESCE(drawingmode, N'') <> 'Schematic Mode'
+    ORDER BY anum, tmlno_anum
+END
+GO
+
+-- The function text of a PLC address: a PLC symbol of the device keeps the address in attribute
+-- AddressText_NNN and its text in PLCFunctionText_NNN.
+CREATE PROCEDURE GetPLCFunctionText
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @pdev nvarchar(255),
+    @addvalue nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT FuncText.value AS functiontext
+    FROM ParentDevice INNER JOIN Device ON Device.parent_device_id = ParentDevice.id
+        INNER JOIN Symbol ON Symbol.device_id = Device.id
+        INNER JOIN SymbolAttribute Address ON Address.symbol_id = Symbol.id
+        INNER JOIN SymbolAttribute FuncText ON FuncText.symbol_id = Symbol.id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid AND ParentDevice.name = @pdev
+      AND COALESCE(Installation.name, N'') = COALESCE(@ins, N'') AND COALESCE(Location.name, N'') = COALESCE(@loc, N'')
+      AND Symbol.project_id > 0 AND Address.type = 'AddressText' AND Address.value = @addvalue
+      AND FuncText.name = 'PLCFunctionText' + SUBSTRING(Address.name, 12, 10)
+END
+GO
+
+/* ---- Reports --------------------------------------------------------------------------- */
+
+-- The part numbers of the devices, with the catalog data kept in the project.
+CREATE PROCEDURE rep_BillofMaterials
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT GetRepDevPartNo.installation, GetRepDevPartNo.location, GetRepDevPartNo.tag, GetRepDevPartNo.subid,
+        GetRepDevPartNo.partnumber, GetRepDevPartNo.quantity, GetRepDevPartNo.balloon, PartNumber.Manufacturer,
+        PartNumber.Catalog_Number, PartNumber.Detailed_Description1
+    FROM GetRepDevPartNo LEFT OUTER JOIN PartNumber ON PartNumber.part_number = GetRepDevPartNo.partnumber
+        AND PartNumber.project_id = GetRepDevPartNo.project_id
+    WHERE GetRepDevPartNo.project_id = @projectid
+    ORDER BY GetRepDevPartNo.installation, GetRepDevPartNo.location, GetRepDevPartNo.tag, GetRepDevPartNo.subid
+END
+GO
+
+-- The quantity of each part number over all devices; IncludeACK adds the parts of the accessory kits.
+CREATE PROCEDURE rep_QtyOfBOM
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT GetPartNoQty.partnumber, GetPartNoQty.quantity, PartNumber.Manufacturer, PartNumber.Catalog_Number,
+        PartNumber.Detailed_Description1
+    FROM GetPartNoQty LEFT OUTER JOIN PartNumber ON PartNumber.part_number = GetPartNoQty.partnumber
+        AND PartNumber.project_id = GetPartNoQty.project_id
+    WHERE GetPartNoQty.project_id = @projectid
+    ORDER BY GetPartNoQty.partnumber
+END
+GO
+
+CREATE PROCEDURE rep_QtyOfBOMIncludeACK
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DevPartNumberIncludeACK.partnumber, SUM(DevPartNumberIncludeACK.quantity) AS quantity,
+        MAX(PartNumber.Manufacturer) AS Manufacturer, MAX(PartNumber.Catalog_Number) AS Catalog_Number,
+        MAX(PartNumber.Detailed_Description1) AS Detailed_Description1
+    FROM DevPartNumberIncludeACK LEFT OUTER JOIN PartNumber ON PartNumber.part_number = DevPartNumberIncludeACK.partnumber
+        AND PartNumber.project_id = DevPartNumberIncludeACK.project_id
+    WHERE DevPartNumberIncludeACK.project_id = @projectid
+    GROUP BY DevPartNumberIncludeACK.partnumber
+    ORDER BY DevPartNumberIncludeACK.partnumber
+END
+GO
+
+-- One row per branch: its wire number and wire properties and the devices at both ends.
+CREATE PROCEDURE rep_WireList
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT WireNo, FromInstallation, FromLocation, FromDeviceID, FromCP, ToInstallation, ToLocation, ToDeviceID, ToCP, WireProperty.gauge, WireProperty.color
+    FROM V_BranchFromTo LEFT OUTER JOIN WireProperty ON WireProperty.id = V_BranchFromTo.wireproperty_id
+    WHERE V_BranchFromTo.project_id = @projectid
+    ORDER BY WireNo, branch_id
+END
+GO
+
+-- The branches whose two ends lie in different locations (wires run in the field), with the
+-- cable that carries them.
+CREATE PROCEDURE rep_FieldWireList
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT WireNo, FromInstallation, FromLocation, FromDeviceID, FromCP, ToInstallation, ToLocation, ToDeviceID, ToCP,
+        (SELECT MIN(ParentDevice.name) FROM LogicalLine INNER JOIN Symbol ON Symbol.id = LogicalLine.cable_id
+            INNER JOIN Device ON Device.id = Symbol.device_id INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+         WHERE LogicalLine.branch_id = V_BranchFromTo.branch_id) AS CableID
+    FROM V_BranchFromTo
+    WHERE project_id = @projectid AND FromDeviceID IS NOT NULL AND ToDeviceID IS NOT NULL
+      AND (COALESCE(FromInstallation, N'') <> COALESCE(ToInstallation, N'') OR COALESCE(FromLocation, N'') <> COALESCE(ToLocation, N''))
+    ORDER BY WireNo, branch_id
+END
+GO
+
+-- One row per cable device: its main part number and quantity, its Length description and the
+-- number of its symbols.
+CREATE PROCEDURE rep_CableList
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Installation.name AS Installation, Location.name AS Location, ParentDevice.name AS DeviceID,
+        Device.devicefamily AS Family, Device_PartNumber.partnumber AS PartNumber, Device_PartNumber.quantity AS Quantity,
+        (SELECT MAX(description) FROM Description WHERE type = 'Device' AND name = 'Length' AND ownerId = Device.id) AS Length,
+        (SELECT COUNT(id) FROM Symbol WHERE device_id = Device.id AND project_id > 0) AS Used
+    FROM Device INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+        LEFT OUTER JOIN Device_PartNumber ON Device_PartNumber.device_id = Device.id AND Device_PartNumber.mainpartnoflag = 1
+    WHERE Device.project_id = @projectid AND Device.type = 'cable'
+    ORDER BY ParentDevice.anum, Device.id
+END
+GO
+
+-- One row per cable and branch it carries: the core and the devices at both ends.
+CREATE PROCEDURE rep_CableConnectionInfo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT DISTINCT ParentDevice.name AS CableID, Symbol.corename AS Core, V_BranchFromTo.WireNo,
+        FromInstallation, FromLocation, FromDeviceID, FromCP, ToInstallation, ToLocation, ToDeviceID, ToCP
+    FROM LogicalLine INNER JOIN Symbol ON Symbol.id = LogicalLine.cable_id
+        INNER JOIN Device ON Device.id = Symbol.device_id
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+        INNER JOIN V_BranchFromTo ON V_BranchFromTo.branch_id = LogicalLine.branch_id
+    WHERE LogicalLine.project_id = @projectid
+    ORDER BY CableID, Core
+END
+GO
+
+-- One row per connection point of a terminal: where it is drawn, its jumper and the device it is
+-- wired to.
+CREATE PROCEDURE rep_TerminalStrips
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Installation.name AS Installation, Location.name AS Location, V_TerminalCP.tag AS TerminalStrip,
+        V_TerminalCP.terminalno, (SELECT MIN(name) FROM TerminalJumper WHERE project_id > 0
+            AND V_TerminalCP.cpid IN (cp1_id, cp2_id)) AS Jumper,
+        DrawingSet.name AS DrawingSet, Page.name AS Page, V_TerminalCP.line_no, V_TerminalCP.cpname AS CP,
+        Target.Installation AS TargetInstallation, Target.Location AS TargetLocation, Target.DeviceID AS TargetDeviceID,
+        Target.CP AS TargetCP
+    FROM V_TerminalCP INNER JOIN ParentDevice ON ParentDevice.id = V_TerminalCP.parentdeviceid
+        INNER JOIN Page ON Page.id = V_TerminalCP.page_id
+        INNER JOIN DrawingSet ON DrawingSet.id = Page.document_id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+        LEFT OUTER JOIN V_BranchEnd ON V_BranchEnd.cp_id = V_TerminalCP.cpid
+        LEFT OUTER JOIN GetFromToCPInfo Target ON Target.cpid = V_BranchEnd.target_cp_id
+    WHERE V_TerminalCP.project_id = @projectid AND V_TerminalCP.type = 'terminal'
+    ORDER BY V_TerminalCP.anum, V_TerminalCP.tmlno_anum, V_TerminalCP.cpid
+END
+GO
+
+-- The dimensions of the devices' part numbers.
+CREATE PROCEDURE rep_DimensionList
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Installation.name AS installation, Location.name AS location, ParentDevice.name AS tag,
+        GetDimension.partnumber, GetDimension.X, GetDimension.Y, GetDimension.Z
+    FROM GetDimension INNER JOIN Device ON Device.id = GetDimension.device_id
+        INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE GetDimension.project_id = @projectid
+    ORDER BY ParentDevice.anum, GetDimension.partnumber
+END
+GO
+
+-- The installation, location, device tag and name of a connection point.
+CREATE PROCEDURE rep_GetFromToByCPID
+    @cpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Installation, Location, DeviceID, CP
+    FROM GetFromToCPInfo
+    WHERE cpid = @cpid
+END
+GO
+
+-- A symbol with its device, located by the page it is drawn on rather than by a parent device.
+CREATE PROCEDURE rep_DeviceWithoutParent
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Installation.name AS Installation, Location.name AS Location, Page.name AS Page,
+        Symbol.line_no, Symbol.name AS symbolname, Device.name AS subid, Device.devicefamily AS Family
+    FROM Symbol INNER JOIN Page ON Page.id = Symbol.page_id
+        LEFT OUTER JOIN Device ON Device.id = Symbol.device_id
+        LEFT OUTER JOIN Installation ON Installation.id = Page.installation_id
+        LEFT OUTER JOIN Location ON Location.id = Page.location_id
+    WHERE Symbol.id = @symbolid
+END
+GO
+
+/* ---- Edit grids (the bulk-edit tables; the client adds SeqNo) --------------------------- */
+
+-- The texts of the symbols; the client puts the prompt of the symbol's block into ATTRIBUTE.
+CREATE PROCEDURE GetEditSymbolText
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT SymbolAttribute.id, Symbol.id AS symbolid, Symbol.name AS symbolname, SymbolAttribute.name,
+        CAST(NULL AS nvarchar(255)) AS ATTRIBUTE, SymbolAttribute.value, Page.name AS page
+    FROM SymbolAttribute INNER JOIN Symbol ON Symbol.id = SymbolAttribute.symbol_id
+        INNER JOIN Page ON Page.id = Symbol.page_id
+    WHERE SymbolAttribute.project_id = @projectid
+    ORDER BY Page.name, Symbol.id, SymbolAttribute.id
+END
+GO
+
+CREATE PROCEDURE GetEditDeviceID
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, Installation.name AS installation, Location.name AS location, ParentDevice.name,
+        ParentDevice.ismanual
+    FROM ParentDevice LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid
+    ORDER BY Installation.anum, Location.anum, ParentDevice.anum
+END
+GO
+
+CREATE PROCEDURE GetEditField
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Field.id, Field.name, Installation.name AS installation, Location.name AS location, Page.name AS page
+    FROM Field INNER JOIN Page ON Page.id = Field.page_id
+        LEFT OUTER JOIN Installation ON Installation.id = Field.installation_id
+        LEFT OUTER JOIN Location ON Location.id = Field.location_id
+    WHERE Field.project_id = @projectid
+    ORDER BY Page.name, Field.id
+END
+GO
+
+-- Terminal (GetEditTerminal) and plug (GetEditPlugs) symbols with their strip and page.
+CREATE PROCEDURE GetEditTerminal
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, installation, location, tag AS deviceid, terminalno, page, line_no
+    FROM V_TerminalSymbol
+    WHERE project_id = @projectid AND type = 'terminal'
+    ORDER BY anum, tmlno_anum, id
+END
+GO
+
+CREATE PROCEDURE GetEditPlugs
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, installation, location, tag AS deviceid, terminalno, page, line_no
+    FROM V_TerminalSymbol
+    WHERE project_id = @projectid AND type = 'plug'
+    ORDER BY anum, tmlno_anum, id
+END
+GO
+
+-- The signals: the wire links (page links) with their group name and device.
+CREATE PROCEDURE GetEditSignal
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PageLink.symbolcp_id AS id, PageLink.group_name AS signal, ParentDevice.name AS deviceid,
+        SymbolCP.name AS cp, Page.name AS page
+    FROM PageLink INNER JOIN SymbolCP ON SymbolCP.id = PageLink.symbolcp_id
+        INNER JOIN ParentDevice ON ParentDevice.id = PageLink.parent_device_id
+        LEFT OUTER JOIN Page ON Page.id = PageLink.page_id
+    WHERE PageLink.project_id = @projectid
+    ORDER BY PageLink.group_name, Page.name
+END
+GO
+
+-- The cable devices; the client fills the description columns and the page, line and handle of
+-- a cable symbol.
+CREATE PROCEDURE GetEditCable
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Installation.name AS installation, Location.name AS location, ParentDevice.name AS deviceid,
+        Device.devicefamily, CAST(NULL AS nvarchar(255)) AS Description_001, CAST(NULL AS nvarchar(255)) AS Description_002,
+        CAST(NULL AS nvarchar(255)) AS Description_003, CAST(NULL AS nvarchar(255)) AS Gauge,
+        CAST(NULL AS nvarchar(255)) AS CableType, CAST(NULL AS nvarchar(255)) AS Length,
+        CAST(NULL AS nvarchar(255)) AS page_installation, CAST(NULL AS nvarchar(255)) AS page,
+        CAST(NULL AS nvarchar(50)) AS line_no, CAST(NULL AS nvarchar(50)) AS pageid, CAST(NULL AS nvarchar(50)) AS handle
+    FROM Device INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+        LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+        LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND Device.type = 'cable'
+    ORDER BY ParentDevice.anum, Device.id
+END
+GO
+
+CREATE PROCEDURE GetEditWireNumber
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT WireNoText.id, WireNoText.name, Installation.name AS installation, Location.name AS location,
+        Page.name AS page, WireNoText.lineuse, WireNoText.gauge, WireNoText.color
+    FROM WireNoText LEFT OUTER JOIN Page ON Page.id = WireNoText.page_id
+        LEFT OUTER JOIN Installation ON Installation.id = WireNoText.installation_id
+        LEFT OUTER JOIN Location ON Location.id = WireNoText.location_id
+    WHERE WireNoText.project_id = @projectid
+    ORDER BY WireNoText.anum, WireNoText.id
+END
+GO
+
+CREATE PROCEDURE GetEditPartNo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, installation, location, tag AS deviceid, subid, partnumber, quantity, balloon
+    FROM GetRepDevPartNo
+    WHERE project_id = @projectid
+    ORDER BY installation, location, tag, subid
+END
+GO
+
+-- The logical lines with their wire number and wire properties.
+CREATE PROCEDURE GetEditLine
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT LogicalLine.id, Page.name AS page, WireNoText.name AS wireno, WireProperty.lineuse, WireProperty.gauge,
+        WireProperty.color, WireProperty.type
+    FROM LogicalLine INNER JOIN Page ON Page.id = LogicalLine.page_id
+        LEFT OUTER JOIN WireNoText ON WireNoText.logicalline_id = LogicalLine.id
+        LEFT OUTER JOIN WireProperty ON WireProperty.id = LogicalLine.wireproperty_id
+    WHERE LogicalLine.project_id = @projectid
+    ORDER BY Page.name, LogicalLine.id
 END
 GO

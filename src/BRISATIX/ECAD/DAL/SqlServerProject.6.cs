@@ -931,9 +931,9 @@ namespace BRISATIX.ECAD.DAL
                         DataRow newrow = table.NewRow();
                         newrow["deviceid"] = table.Rows[i]["deviceid"];
                         // A negative symbolid cannot match a real symbol record, whose ids are
-                        // never zero. It also keeps placeholders apart from each other: source row
-                        // 0 gives -1 and row 4 gives -5.
-                        newrow["symbolid"] = -i - 1;//保证symbolid的唯一性--不存在compselection表中symbolid为0
+                        // never zero. It also keeps placeholders apart from each other: the row
+                        // count grows with each placeholder added.
+                        newrow["symbolid"] = -table.Rows.Count - 1;//保证symbolid的唯一性--不存在compselection表中symbolid为0
 
                         newrow["Family"] = table.Rows[i]["Family"];
                         newrow["serialno"] = table.Rows[i]["serialno"];
@@ -945,7 +945,6 @@ namespace BRISATIX.ECAD.DAL
                         newrow["SnInFamily"] = Sn;
                         table.Rows.Add(newrow);
                         Sn++;
-                        i++;
                     }
                 }
             }

@@ -78,9 +78,9 @@ namespace BRISATIX.ECAD.DAL
             // string and 0. This gives each row slots that the loop below overwrites once a cable
             // symbol is found.
             DataTable dt_terminals = GetTableBySQL2("SELECT ParentDevice.name + ':'+Symbol.terminalno AS Terminal, ParentDevice.id AS ParentDeviceId,Installation.name AS Installation, Location.name AS Location,'' AS cab_deviceid,0 AS cab_parentdevid,0 AS cab_symbolid,symbol.id FROM Device INNER JOIN ParentDevice ON Device.parent_device_id = ParentDevice.id INNER JOIN Symbol ON Device.id = Symbol.device_id INNER JOIN Installation ON ParentDevice.installation_id = Installation.id INNER JOIN Location ON ParentDevice.location_id = Location.id where (symbol.type='terminal' or Symbol.type='plug') and Symbol.project_id=" + m_projectId +" ORDER BY ParentDevice.anum, Symbol.tmlno_anum");
-            int CabSymbolId = -1;
             foreach (DataRow r in dt_terminals.Rows)
             {
+                int CabSymbolId = -1;
                 string strCPs = string.Empty;
                 //1.get symbolcpid by id
                 dt = GetTableBySQL2("select id from SymbolCP where symbol_id=" + r["id"].ToString());
