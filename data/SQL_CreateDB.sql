@@ -1973,6 +1973,19 @@ SELECT Page.id, Page.name, Page.project_id
 FROM Page
 GO
 
+-- Revision rows in the shape SaveRevProject and SaveRevPage send back.
+CREATE VIEW V_RevProject AS
+SELECT id, revno, username, checkedby, checked_date AS checkeddate, date_created AS datecreated,
+    date_completed AS datecompleted, shortdesc, longdesc, removeflag, revfile, iscurrent, project_id AS projectid
+FROM RevProject
+GO
+
+CREATE VIEW V_RevPage AS
+SELECT id, revno, username, date_created AS datecreated, date_modified AS datemodified, shortdesc, longdesc,
+    modifytype, prjrevno, page_id AS pageid, oldpage_id AS oldpageid, removeflag, project_id AS projectid
+FROM RevPage
+GO
+
 /* ======================================================================================
    4. Extended properties on table Project (read with ::fn_listextendedproperty)
    ====================================================================================== */
@@ -4425,5 +4438,378 @@ BEGIN
 
     DROP TABLE #idmap
     SELECT @dst AS newprojectid
+END
+GO
+
+/* ---- Data exchange: UUIDs ---------------------------------------------------------------- */
+
+CREATE PROCEDURE UpdateUUIDDevice
+    @deviceid int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET uuid = @uuid WHERE id = @deviceid
+END
+GO
+
+CREATE PROCEDURE UpdateUUIDSymbol
+    @symbolid int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Symbol SET uuid = @uuid WHERE id = @symbolid
+END
+GO
+
+CREATE PROCEDURE UpdateUUIDWireProperty
+    @wirePropID int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE WireProperty SET uuid = @uuid WHERE id = @wirePropID
+END
+GO
+
+/* ---- Pending commands -------------------------------------------------------------------- */
+
+CREATE PROCEDURE AddPendingCommand
+    @name nvarchar(255),
+    @para1 nvarchar(max),
+    @para2 nvarchar(max),
+    @frompageid int,
+    @topageid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PendingCommand (name, para1, para2, frompage_id, topage_id, project_id)
+    VALUES (@name, @para1, @para2, @frompageid, @topageid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdatePendingCommand
+    @name nvarchar(255),
+    @para1 nvarchar(max),
+    @para2 nvarchar(max),
+    @frompageid int,
+    @topageid int,
+    @projectid int,
+    @cmdid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PendingCommand SET name = @name, para1 = @para1, para2 = @para2, frompage_id = @frompageid,
+        topage_id = @topageid, project_id = @projectid
+    WHERE id = @cmdid
+END
+GO
+
+CREATE PROCEDURE DeletePendingCommand
+    @cmdid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PendingCommand WHERE id = @cmdid
+END
+GO
+
+/* ---- Multi-user command log: who did what to which object, when ------------------------ */
+
+CREATE PROCEDURE SavePageCmdLog
+    @operationcode int,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'Page', @pageid, @pageid, SUSER_SNAME(), GETDATE(),
+        (SELECT ABS(project_id) FROM Page WHERE id = @pageid))
+END
+GO
+
+CREATE PROCEDURE SaveSymbolCmdLog
+    @operationcode int,
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'Symbol', @symbolid, (SELECT page_id FROM Symbol WHERE id = @symbolid), SUSER_SNAME(), GETDATE(),
+        (SELECT ABS(project_id) FROM Symbol WHERE id = @symbolid))
+END
+GO
+
+CREATE PROCEDURE SaveCrossRefSymbolCmdLog
+    @operationcode int,
+    @crossrefsymbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'CrossRefSymbol', @crossrefsymbolid, (SELECT page_id FROM CrossRefSymbol WHERE id = @crossrefsymbolid),
+        SUSER_SNAME(), GETDATE(), (SELECT ABS(project_id) FROM CrossRefSymbol WHERE id = @crossrefsymbolid))
+END
+GO
+
+CREATE PROCEDURE SaveLogicalLineCmdLog
+    @operationcode int,
+    @LogicalLineid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'LogicalLine', @LogicalLineid, (SELECT page_id FROM LogicalLine WHERE id = @LogicalLineid),
+        SUSER_SNAME(), GETDATE(), (SELECT ABS(project_id) FROM LogicalLine WHERE id = @LogicalLineid))
+END
+GO
+
+/* ---- Temporary deletes (negative project_id, undone or purged with the page's undo info) -- */
+
+-- Returns 1 when the device can go (it is in the project and no placed symbol uses it), else 0;
+-- @checkuserflag = 1 also deletes it temporarily, with its part numbers.
+CREATE PROCEDURE TempDeleteDevice
+    @checkuserflag int,
+    @deviceid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF NOT EXISTS (SELECT id FROM Device WHERE id = @deviceid AND project_id = @projectid)
+        RETURN 0
+    IF EXISTS (SELECT id FROM Symbol WHERE device_id = @deviceid AND project_id = @projectid)
+        RETURN 0
+    IF @checkuserflag = 1
+    BEGIN
+        UPDATE Device_PartNumber SET project_id = -@projectid WHERE device_id = @deviceid AND project_id = @projectid
+        UPDATE Device SET project_id = -@projectid WHERE id = @deviceid
+    END
+    RETURN 1
+END
+GO
+
+-- @isdelete = 1 deletes the jumpers on the symbol's connection points temporarily; 0 brings them back.
+CREATE PROCEDURE TempDeleteJumper
+    @isdelete int,
+    @symbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE TerminalJumper SET project_id = CASE WHEN @isdelete = 1 THEN -@projectid ELSE @projectid END
+    WHERE project_id = CASE WHEN @isdelete = 1 THEN @projectid ELSE -@projectid END
+      AND (cp1_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
+        OR cp2_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid))
+END
+GO
+
+/* ---- Revisions of the project and of its pages ------------------------------------------- */
+
+CREATE PROCEDURE AddRevProject
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @checkedby nvarchar(255),
+    @checkeddate datetime,
+    @datecreated datetime,
+    @datecompleted datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @removeflag int,
+    @revfile nvarchar(255),
+    @iscurrent int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO RevProject (revno, username, checkedby, checked_date, date_created, date_completed, shortdesc, longdesc,
+        removeflag, revfile, iscurrent, project_id)
+    VALUES (@revno, @username, @checkedby, @checkeddate, @datecreated, @datecompleted, @shortdesc, @longdesc,
+        @removeflag, @revfile, @iscurrent, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateRevProject
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @checkedby nvarchar(255),
+    @checkeddate datetime,
+    @datecreated datetime,
+    @datecompleted datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @removeflag int,
+    @revfile nvarchar(255),
+    @iscurrent int,
+    @projectid int,
+    @revprojectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE RevProject SET revno = @revno, username = @username, checkedby = @checkedby, checked_date = @checkeddate,
+        date_created = @datecreated, date_completed = @datecompleted, shortdesc = @shortdesc, longdesc = @longdesc,
+        removeflag = @removeflag, revfile = @revfile, iscurrent = @iscurrent, project_id = @projectid
+    WHERE id = @revprojectid
+END
+GO
+
+CREATE PROCEDURE DeleteRevProject
+    @revprojectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM RevProject WHERE id = @revprojectid
+END
+GO
+
+CREATE PROCEDURE GetRevProject
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevProject
+    WHERE projectid = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevProject_P_id
+    @revprojectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevProject
+    WHERE id = @revprojectid
+END
+GO
+
+-- The revision marked current; the latest one when several are.
+CREATE PROCEDURE GetCurrentRevProject
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevProject
+    WHERE projectid = @projectid AND iscurrent = 1
+    ORDER BY id DESC
+END
+GO
+
+CREATE PROCEDURE AddRevPage
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @datecreated datetime,
+    @datemodified datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @modifytype nvarchar(255),
+    @prjrevno nvarchar(255),
+    @pageid int,
+    @oldpageid int,
+    @removeflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO RevPage (revno, username, date_created, date_modified, shortdesc, longdesc, modifytype, prjrevno,
+        page_id, oldpage_id, removeflag, project_id)
+    VALUES (@revno, @username, @datecreated, @datemodified, @shortdesc, @longdesc, @modifytype, @prjrevno,
+        @pageid, @oldpageid, @removeflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateRevPage
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @datecreated datetime,
+    @datemodified datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @modifytype nvarchar(255),
+    @prjrevno nvarchar(255),
+    @pageid int,
+    @oldpageid int,
+    @removeflag int,
+    @projectid int,
+    @revpageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE RevPage SET revno = @revno, username = @username, date_created = @datecreated, date_modified = @datemodified,
+        shortdesc = @shortdesc, longdesc = @longdesc, modifytype = @modifytype, prjrevno = @prjrevno, page_id = @pageid,
+        oldpage_id = @oldpageid, removeflag = @removeflag, project_id = @projectid
+    WHERE id = @revpageid
+END
+GO
+
+CREATE PROCEDURE DeleteRevPage
+    @revpageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM RevPage WHERE id = @revpageid
+END
+GO
+
+CREATE PROCEDURE GetRevPage
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE projectid = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_id
+    @revpageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE id = @revpageid
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE pageid = @pageid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_prjrevno
+    @prjrevno nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE prjrevno = @prjrevno AND projectid = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_type
+    @modifytype nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE modifytype = @modifytype AND projectid = @projectid
+    ORDER BY id
 END
 GO

@@ -48,6 +48,28 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         /// <summary>
+        /// Inserts a row from outside the library, as drawing data the tests need, and returns its id.
+        /// </summary>
+        public static int Insert(string table, params object[] columnsAndValues)
+        {
+            using (SqlConnection connection = new SqlConnection("Data Source=" + Server + ";Initial Catalog=" + Name + ";User ID=" + User + ";Password=" + Password))
+            using (SqlCommand command = new SqlCommand())
+            {
+                string columns = "", values = "";
+                for (int i = 0; i < columnsAndValues.Length; i += 2)
+                {
+                    columns += (i == 0 ? "" : ", ") + columnsAndValues[i];
+                    values += (i == 0 ? "" : ", ") + "@p" + i;
+                    command.Parameters.AddWithValue("@p" + i, columnsAndValues[i + 1] ?? DBNull.Value);
+                }
+                command.Connection = connection;
+                command.CommandText = "INSERT INTO " + table + " (" + columns + ") VALUES (" + values + "); SELECT SCOPE_IDENTITY()";
+                connection.Open();
+                return Convert.ToInt32(command.ExecuteScalar());
+            }
+        }
+
+        /// <summary>
         /// Sets (or with null drops) an extended property of table Project, from outside the library,
         /// as the database scripts write them.
         /// </summary>

@@ -505,6 +505,7 @@ namespace BRISATIX.ECAD.DAL
                             cmd.Parameters.Add(new SqlParameter("@revfile", revRow["revfile"]));
                             cmd.Parameters.Add(new SqlParameter("@iscurrent", revRow["iscurrent"]));
                             cmd.Parameters.Add(new SqlParameter("@projectid", revRow["projectid"]));
+                            cmd.Parameters.Add(new SqlParameter("@revprojectid", revRow["id"]));
 
                             cmd.CommandType = CommandType.StoredProcedure;
                             cmd.ExecuteNonQuery();
