@@ -3324,6 +3324,1257 @@ BEGIN
 END
 GO
 
+/* ---- Parent devices, devices, attributes, device families, cores -------------------------- */
+
+CREATE PROCEDURE AddParentDevice
+    @name nvarchar(255),
+    @ismanual int,
+    @insid int,
+    @locid int,
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ParentDevice (name, anum, ismanual, installation_id, location_id, saveflag, project_id)
+    VALUES (@name, dbo.fn_GetOrderStr(@name), @ismanual, @insid, @locid, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateParentDevice
+    @name nvarchar(255),
+    @ismanual int,
+    @insid int,
+    @locid int,
+    @saveflag int,
+    @projectid int,
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ParentDevice SET name = @name, anum = dbo.fn_GetOrderStr(@name), ismanual = @ismanual,
+        installation_id = @insid, location_id = @locid, saveflag = @saveflag
+    WHERE id = @parentdeviceid
+END
+GO
+
+-- Deletes a device with its part numbers (and their accessory-kit parts), cores and spare rows.
+CREATE PROCEDURE DeleteDevice
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber
+    WHERE devicepartnumber_id IN (SELECT id FROM Device_PartNumber WHERE device_id = @deviceid)
+    DELETE FROM Device_PartNumber WHERE device_id = @deviceid
+    DELETE FROM Core WHERE device_id = @deviceid
+    DELETE FROM Spare WHERE device_id = @deviceid
+    DELETE FROM Device WHERE id = @deviceid
+END
+GO
+
+-- Deletes a parent device with its devices (as DeleteDevice) and its attributes.
+CREATE PROCEDURE DeleteParentDevice
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber
+    WHERE devicepartnumber_id IN (SELECT Device_PartNumber.id FROM Device_PartNumber
+                                  INNER JOIN Device ON Device.id = Device_PartNumber.device_id
+                                  WHERE Device.parent_device_id = @parentdeviceid)
+    DELETE FROM Device_PartNumber WHERE device_id IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid)
+    DELETE FROM Core WHERE device_id IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid)
+    DELETE FROM Spare WHERE device_id IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid)
+    DELETE FROM Device WHERE parent_device_id = @parentdeviceid
+    DELETE FROM ParentDeviceAttribute WHERE parentdevice_id = @parentdeviceid
+    DELETE FROM ParentDevice WHERE id = @parentdeviceid
+END
+GO
+
+-- Parent devices of the project (their devices all without symbols, and not entered by hand)
+-- go, as DeleteParentDevice does.
+CREATE PROCEDURE ClearSpecifiedParentDevice
+    @projectid int,
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF EXISTS (SELECT id FROM ParentDevice WHERE id = @parentdeviceid AND project_id = @projectid AND ismanual = 0)
+       AND NOT EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                       WHERE Device.parent_device_id = @parentdeviceid)
+        EXEC DeleteParentDevice @parentdeviceid
+END
+GO
+
+CREATE PROCEDURE ClearUnusedParentDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @id int
+    SELECT @id = MIN(id) FROM ParentDevice WHERE project_id = @projectid
+    WHILE @id IS NOT NULL
+    BEGIN
+        EXEC ClearSpecifiedParentDevice @projectid, @id
+        SELECT @id = MIN(id) FROM ParentDevice WHERE project_id = @projectid AND id > @id
+    END
+END
+GO
+
+-- Parent device rows: id, name (the CreateParentDevice shape), anum, the names of installation
+-- and location.
+CREATE PROCEDURE GetParentDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        Installation.name AS installation, Location.name AS location, ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid
+    ORDER BY ParentDevice.anum, ParentDevice.id
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_id
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        Installation.name AS installation, Location.name AS location, ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.id = @parentdeviceid
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_insid
+    @insid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, userflag, saveflag, project_id
+    FROM ParentDevice
+    WHERE installation_id = @insid AND project_id > 0
+    ORDER BY anum, id
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_locid_insid
+    @locid int,
+    @insid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, userflag, saveflag, project_id
+    FROM ParentDevice
+    WHERE location_id = @locid AND installation_id = @insid AND project_id > 0
+    ORDER BY anum, id
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_name
+    @devicename nvarchar(255),
+    @locationid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, userflag, saveflag, project_id
+    FROM ParentDevice
+    WHERE name = @devicename AND location_id = @locationid AND project_id > 0
+    ORDER BY id
+END
+GO
+
+-- The parent device named by installation, location and tag (an empty name matches none set).
+CREATE PROCEDURE GetParentDevice_P_3name
+    @insname nvarchar(255),
+    @locname nvarchar(255),
+    @devname nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid AND ParentDevice.name = @devname
+      AND ISNULL(Installation.name, N'') = ISNULL(@insname, N'') AND ISNULL(Location.name, N'') = ISNULL(@locname, N'')
+    ORDER BY ParentDevice.id
+END
+GO
+
+-- The same among the temporarily deleted parent devices (project_id = -@projectid).
+CREATE PROCEDURE GetParentDevice_P_3name1
+    @insname nvarchar(255),
+    @locname nvarchar(255),
+    @devname nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @deleted int
+    SET @deleted = -@projectid
+    EXEC GetParentDevice_P_3name @insname, @locname, @devname, @deleted
+END
+GO
+
+-- The parent devices of the project with this tag, in every installation and location.
+CREATE PROCEDURE GetParentDeviceInName
+    @DeviceName nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        Installation.name AS installation, Location.name AS location, ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid AND ParentDevice.name = @DeviceName
+    ORDER BY Installation.anum, Location.anum, ParentDevice.id
+END
+GO
+
+-- Parent devices with installation and location names; the caller fills FunctionText and PartNo.
+CREATE PROCEDURE GetParentDeviceInfo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, Installation.name AS installation, Location.name AS location, ParentDevice.name,
+        ParentDevice.anum, ParentDevice.ismanual, CAST(NULL AS nvarchar(255)) AS FunctionText,
+        CAST(NULL AS nvarchar(255)) AS PartNo
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid
+    ORDER BY Installation.anum, Location.anum, ParentDevice.anum, ParentDevice.id
+END
+GO
+
+-- Parent devices of the project whose tag starts with @preStr, highest first; with @issymbol = 1
+-- only those with a placed symbol.
+CREATE PROCEDURE GetSortedPDevName
+    @preStr nvarchar(255),
+    @projectid int,
+    @issymbol int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE project_id = @projectid AND name LIKE @preStr + N'%'
+      AND (@issymbol = 0 OR EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                                    WHERE Device.parent_device_id = ParentDevice.id AND Symbol.project_id > 0))
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE GetSortedPDevNameInLoc
+    @preStr nvarchar(255),
+    @locid int,
+    @issymbol int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE location_id = @locid AND project_id > 0 AND name LIKE @preStr + N'%'
+      AND (@issymbol = 0 OR EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                                    WHERE Device.parent_device_id = ParentDevice.id AND Symbol.project_id > 0))
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE GetSortedPDevNameInIns
+    @preStr nvarchar(255),
+    @insid int,
+    @issymbol int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE installation_id = @insid AND project_id > 0 AND name LIKE @preStr + N'%'
+      AND (@issymbol = 0 OR EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                                    WHERE Device.parent_device_id = ParentDevice.id AND Symbol.project_id > 0))
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE AddParentDeviceAttribute
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @value nvarchar(255),
+    @lanno nvarchar(255),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ParentDeviceAttribute (name, parentdevice_id, value, lanno, project_id)
+    VALUES (@name, @parentdeviceid, @value, @lanno, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateParentDeviceAttribute
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @value nvarchar(255),
+    @lanno nvarchar(255),
+    @projectid int,
+    @parentdeviceattrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ParentDeviceAttribute SET name = @name, parentdevice_id = @parentdeviceid, value = @value, lanno = @lanno
+    WHERE id = @parentdeviceattrid
+END
+GO
+
+CREATE PROCEDURE DeleteParentDeviceAttribute
+    @parentdeviceattrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM ParentDeviceAttribute WHERE id = @parentdeviceattrid
+END
+GO
+
+CREATE PROCEDURE GetParentDeviceAttribute_P_id
+    @parentdeviceattrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute WHERE id = @parentdeviceattrid
+END
+GO
+
+CREATE PROCEDURE GetParentDeviceAttribute_P_name
+    @parentdeviceid int,
+    @name nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute WHERE parentdevice_id = @parentdeviceid AND name = @name
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetParentDeviceAttribute_P_parentdeviceid
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute WHERE parentdevice_id = @parentdeviceid
+    ORDER BY id
+END
+GO
+
+-- The attributes of a parent device; @isdev = 1: @devid is one of its devices.
+CREATE PROCEDURE GetSyncParentDeviceAtt
+    @devid int,
+    @isdev int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute
+    WHERE parentdevice_id = CASE WHEN @isdev = 1 THEN (SELECT parent_device_id FROM Device WHERE id = @devid) ELSE @devid END
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE AddDevice
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @devicefamily nvarchar(255),
+    @type nvarchar(50),
+    @devinfoid int,
+    @saveflag int,
+    @tag nvarchar(50),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Device (name, parent_device_id, devicefamily, type, devinfo_id, tag, saveflag, project_id)
+    VALUES (@name, @parentdeviceid, @devicefamily, @type, @devinfoid, @tag, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- AddDevice, and the symbol @symbolid becomes the device's, with its terminal number and role.
+CREATE PROCEDURE AddDevice_P_SymbolID
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @devicefamily nvarchar(255),
+    @type nvarchar(50),
+    @devinfoid int,
+    @saveflag int,
+    @tag nvarchar(50),
+    @projectid int,
+    @symbolid int,
+    @terminalno nvarchar(255),
+    @subtype nvarchar(50),
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC AddDevice @name, @parentdeviceid, @devicefamily, @type, @devinfoid, @saveflag, @tag, @projectid, @newid OUTPUT
+    UPDATE Symbol SET device_id = @newid, terminalno = @terminalno, subtype = @subtype WHERE id = @symbolid
+END
+GO
+
+CREATE PROCEDURE UpdateDevice
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @devicefamily nvarchar(255),
+    @type nvarchar(50),
+    @devinfoid int,
+    @saveflag int,
+    @tag nvarchar(50),
+    @deviceid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET name = @name, parent_device_id = @parentdeviceid, devicefamily = @devicefamily, type = @type,
+        devinfo_id = @devinfoid, saveflag = @saveflag, tag = @tag
+    WHERE id = @deviceid
+END
+GO
+
+CREATE PROCEDURE UpdateUUIDDevice
+    @deviceid int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET uuid = @uuid WHERE id = @deviceid
+END
+GO
+
+-- @checkuserflag 0 only checks, 1 deletes the device temporarily (project_id = -@projectid).
+-- Returns 1 when the device has no placed symbol left (it can go), else 0.
+CREATE PROCEDURE TempDeleteDevice
+    @checkuserflag int,
+    @deviceid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF NOT EXISTS (SELECT id FROM Device WHERE id = @deviceid AND project_id = @projectid)
+       OR EXISTS (SELECT id FROM Symbol WHERE device_id = @deviceid AND project_id = @projectid)
+        RETURN 0
+    IF @checkuserflag = 1
+    BEGIN
+        UPDATE Device_PartNumber SET project_id = -@projectid WHERE device_id = @deviceid AND project_id = @projectid
+        UPDATE Device SET project_id = -@projectid WHERE id = @deviceid
+    END
+    RETURN 1
+END
+GO
+
+-- Device rows: the CreateDevice shape, with projectid (in-memory lookups filter on it).
+CREATE PROCEDURE GetDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE project_id = @projectid
+    ORDER BY parent_device_id, id
+END
+GO
+
+CREATE PROCEDURE GetDevice_P_id
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE id = @deviceid
+END
+GO
+
+CREATE PROCEDURE GetDevice_P_parentdevice
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE parent_device_id = @parentdeviceid AND project_id > 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetDeviceByName
+    @parentdeviceid int,
+    @name nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE parent_device_id = @parentdeviceid AND name = @name AND project_id > 0
+    ORDER BY id
+END
+GO
+
+-- The device named by installation, location, tag and sub-id.
+CREATE PROCEDURE GetDeviceByName1
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @devid nvarchar(255),
+    @subid nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Device.name, Device.parent_device_id AS parentdeviceid, Device.devicefamily, Device.type,
+        Device.devinfo_id AS devinfoid, Device.serialno, Device.tag, Device.uuid, Device.saveflag, Device.project_id AS projectid
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND ParentDevice.name = @devid AND ISNULL(Device.name, N'') = ISNULL(@subid, N'')
+      AND ISNULL(Installation.name, N'') = ISNULL(@ins, N'') AND ISNULL(Location.name, N'') = ISNULL(@loc, N'')
+    ORDER BY Device.id
+END
+GO
+
+CREATE PROCEDURE GetDeviceByType
+    @type nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE type = @type AND project_id = @projectid
+    ORDER BY id
+END
+GO
+
+-- The devices of a parent device named by installation, location and tag, with the drawing
+-- modes and the multiple flag for the caller to fill; @isterminal = 1: terminal devices only.
+CREATE PROCEDURE GetDeviceInfo
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @devid nvarchar(255),
+    @drawingmode nvarchar(255),
+    @isterminal int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type, Device.tag,
+        Device.parent_device_id AS parentdeviceid, CAST(NULL AS nvarchar(255)) AS drawingmode, CAST(NULL AS nvarchar(10)) AS multiple
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND ParentDevice.name = @devid
+      AND ISNULL(Installation.name, N'') = ISNULL(@ins, N'') AND ISNULL(Location.name, N'') = ISNULL(@loc, N'')
+      AND (@isterminal = 0 OR Device.type = 'terminal')
+    ORDER BY Device.id
+END
+GO
+
+-- Devices with their parent device and placed symbols; @groupBySubID = 1: the first symbol of
+-- each device only. GetDeviceWithoutSymbol gives the devices without symbols in the same columns.
+CREATE PROCEDURE GetDeviceSymbol
+    @projectid int,
+    @groupBySubID int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id AS parentdeviceid, Installation.name AS installation, Location.name AS location,
+        ParentDevice.name AS devicename, Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type,
+        Symbol.id AS symbolid, Symbol.drawingmode, Symbol.subtype, Symbol.corename, Symbol.terminalno, Symbol.page_id AS pageid
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    INNER JOIN Symbol ON Symbol.device_id = Device.id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND Symbol.project_id = @projectid
+      AND (@groupBySubID = 0 OR Symbol.id = (SELECT MIN(S.id) FROM Symbol S WHERE S.device_id = Device.id AND S.project_id = @projectid))
+    ORDER BY ParentDevice.anum, Device.id, Symbol.id
+END
+GO
+
+CREATE PROCEDURE GetDeviceSymbol2
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetDeviceSymbol @projectid, 0
+END
+GO
+
+CREATE PROCEDURE GetDeviceWithoutSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id AS parentdeviceid, Installation.name AS installation, Location.name AS location,
+        ParentDevice.name AS devicename, Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type,
+        CAST(NULL AS int) AS symbolid, CAST(NULL AS nvarchar(50)) AS drawingmode, CAST(NULL AS nvarchar(50)) AS subtype,
+        CAST(NULL AS nvarchar(50)) AS corename, CAST(NULL AS nvarchar(255)) AS terminalno, CAST(NULL AS int) AS pageid
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid
+      AND NOT EXISTS (SELECT id FROM Symbol WHERE Symbol.device_id = Device.id AND Symbol.project_id = @projectid)
+    ORDER BY ParentDevice.anum, Device.id
+END
+GO
+
+-- Devices of the project without placed symbols, with their parent device.
+CREATE PROCEDURE GetDeviceInfoWithoutSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetDeviceWithoutSymbol @projectid
+END
+GO
+
+CREATE PROCEDURE GetDevice_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Device.name, Device.parent_device_id AS parentdeviceid, Device.devicefamily, Device.type,
+        Device.devinfo_id AS devinfoid, Device.serialno, Device.tag, Device.uuid, Device.saveflag, Device.project_id AS projectid
+    FROM Device INNER JOIN Symbol ON Symbol.device_id = Device.id
+    WHERE Symbol.id = @symbolid
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    INNER JOIN Device ON Device.parent_device_id = ParentDevice.id
+    INNER JOIN Symbol ON Symbol.device_id = Device.id
+    WHERE Symbol.id = @symbolid
+END
+GO
+
+-- The device of a connection point, with its parent device.
+CREATE PROCEDURE GetDeviceIDByCP
+    @cpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Device.name AS subid, ParentDevice.id AS parentdeviceid, ParentDevice.name,
+        Symbol.id AS symbolid
+    FROM SymbolCP
+    INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE SymbolCP.id = @cpid
+END
+GO
+
+-- Where a device is placed: its symbols with their pages.
+CREATE PROCEDURE GetDeviceUsage
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Symbol.name, Symbol.type, Symbol.subtype, Symbol.drawingmode, Symbol.terminalno,
+        Symbol.page_id AS pageid, Page.name AS pagename
+    FROM Symbol INNER JOIN Page ON Page.id = Symbol.page_id
+    WHERE Symbol.device_id = @deviceid AND Symbol.project_id > 0
+    ORDER BY Page.id, Symbol.id
+END
+GO
+
+-- The device of the parent device named @subid that has a symbol in drawing mode @mode; a device
+-- with a family needs the symbol's role and core name to match as well.
+CREATE PROCEDURE GetDevice_P_symbol
+    @parentdeviceid int,
+    @role nvarchar(50),
+    @corename nvarchar(50),
+    @mode nvarchar(50),
+    @subid nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Device.name, Device.parent_device_id AS parentdeviceid, Device.devicefamily, Device.type,
+        Device.devinfo_id AS devinfoid, Device.serialno, Device.tag, Device.uuid, Device.saveflag, Device.project_id AS projectid
+    FROM Device
+    WHERE Device.parent_device_id = @parentdeviceid AND Device.name = @subid
+      AND EXISTS (SELECT id FROM Symbol WHERE Symbol.device_id = Device.id AND Symbol.project_id > 0 AND Symbol.drawingmode = @mode
+                  AND (ISNULL(Device.devicefamily, N'') = N'' OR (Symbol.subtype = @role AND Symbol.corename = @corename)))
+    ORDER BY Device.id
+END
+GO
+
+CREATE PROCEDURE AddDevInfo
+    @devfamily nvarchar(255),
+    @devdesc nvarchar(255),
+    @devfamilyxml xml,
+    @devsymname nvarchar(max),
+    @datemodify nvarchar(50),
+    @fileid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO DevInfo (devFamily, devDesc, devFamilyXML, devSymName, anum, date_modify, file_id, project_id)
+    VALUES (@devfamily, @devdesc, @devfamilyxml, @devsymname, dbo.fn_GetOrderStr(@devfamily), @datemodify, @fileid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- A family is named once per project, so the update is keyed by name and project.
+CREATE PROCEDURE UpdateDevInfo
+    @devfamily nvarchar(255),
+    @devdesc nvarchar(255),
+    @devfamilyxml xml,
+    @devsymname nvarchar(max),
+    @datemodify nvarchar(50),
+    @fileid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE DevInfo SET devDesc = @devdesc, devFamilyXML = @devfamilyxml, devSymName = @devsymname,
+        date_modify = @datemodify, file_id = @fileid
+    WHERE devFamily = @devfamily AND project_id = @projectid
+END
+GO
+
+CREATE PROCEDURE DeleteDevInfo
+    @devinfoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET devinfo_id = NULL WHERE devinfo_id = @devinfoid
+    DELETE FROM DevInfo WHERE id = @devinfoid
+END
+GO
+
+-- Device family rows: the CreateDevInfo shape.
+CREATE PROCEDURE GetDevInfo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, devFamily AS devfamily, devDesc AS devdesc, devFamilyXML AS devfamilyxml, devSymName AS devsymname,
+        date_modify AS datemodify, file_id AS fileid, anum, potentialgroup, project_id
+    FROM DevInfo WHERE project_id = @projectid
+    ORDER BY anum, id
+END
+GO
+
+CREATE PROCEDURE GetDevInfoByName
+    @devname nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, devFamily AS devfamily, devDesc AS devdesc, devFamilyXML AS devfamilyxml, devSymName AS devsymname,
+        date_modify AS datemodify, file_id AS fileid, anum, potentialgroup, project_id
+    FROM DevInfo WHERE devFamily = @devname AND project_id = @projectid
+END
+GO
+
+-- Sets the tag of a core of a (cable) device; a core without a row gets one.
+CREATE PROCEDURE SetCoreTag
+    @DeviceId int,
+    @CoreName nvarchar(50),
+    @CoreTag nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF EXISTS (SELECT device_id FROM Core WHERE device_id = @DeviceId AND corename = @CoreName)
+        UPDATE Core SET coretag = @CoreTag WHERE device_id = @DeviceId AND corename = @CoreName
+    ELSE
+        INSERT INTO Core (device_id, corename, coretag, project_id)
+        SELECT id, @CoreName, @CoreTag, project_id FROM Device WHERE id = @DeviceId
+END
+GO
+
+/* ---- Part numbers, device part numbers, spares, accessory kits ---------------------------- */
+
+-- The project's copy of a part of the parts database; one row per part number and project.
+CREATE PROCEDURE AddPartNo
+    @part_number nvarchar(255), @Equipment_Number nvarchar(255), @IsEquipment int,
+    @Quantity_Per_Unit nvarchar(255), @Category nvarchar(255), @Manufacturer nvarchar(255),
+    @URL nvarchar(255), @Catalog_Number nvarchar(255), @Supplier nvarchar(255), @Part_Type nvarchar(255),
+    @Use_Unit nvarchar(50), @Order_Unit nvarchar(50), @Detailed_Description1 nvarchar(255),
+    @Detailed_Description2 nvarchar(255), @Detailed_Description3 nvarchar(255),
+    @Detailed_Description4 nvarchar(255), @Detailed_Description5 nvarchar(255), @X float, @Y float, @Z float,
+    @Weight float, @Power_Consumption float, @Diameter float, @Location nvarchar(255), @Selling_Price float,
+    @Buying_Price float, @Discount float, @Assembly_Time float, @Wiring_Time float, @Hour_Cost float,
+    @Additional_Part nvarchar(255), @Date_Created datetime, @Date_Modified datetime,
+    @Device_Family nvarchar(255), @Attribute_Text nvarchar(255), @Single_Wire_Connection nvarchar(255),
+    @Schematic_Symbol nvarchar(255), @Layout_Symbol nvarchar(255), @Hydraulic_Symbol nvarchar(255),
+    @Pneumatic_Symbol nvarchar(255), @Wire_Diagram_Symbol nvarchar(255), @Single_Line_Symbol nvarchar(255),
+    @Graphical_Plan_Symbol nvarchar(128), @Percent_Spare float, @Macro_List nvarchar(255),
+    @Symbol_3D_Layout nvarchar(255), @Discipline nvarchar(255), @Label_Prefix nvarchar(255),
+    @Balloon_No nvarchar(255), @user1 nvarchar(255), @user2 nvarchar(255), @user3 nvarchar(255),
+    @user4 nvarchar(255), @user5 nvarchar(255), @user6 nvarchar(255), @user7 nvarchar(255),
+    @user8 nvarchar(255), @user9 nvarchar(255), @user10 nvarchar(255), @user11 nvarchar(255),
+    @user12 nvarchar(255), @user13 nvarchar(255), @user14 nvarchar(255), @user15 nvarchar(255),
+    @user16 nvarchar(255), @user17 nvarchar(255), @user18 nvarchar(255), @user19 nvarchar(255),
+    @user20 nvarchar(255), @user21 nvarchar(255), @user22 nvarchar(255), @user23 nvarchar(255),
+    @user24 nvarchar(255), @user25 nvarchar(255), @user26 nvarchar(255), @user27 nvarchar(255),
+    @user28 nvarchar(255), @user29 nvarchar(255), @user30 nvarchar(255), @user31 nvarchar(255),
+    @user32 nvarchar(255), @user33 nvarchar(255), @user34 nvarchar(255), @user35 nvarchar(255),
+    @user36 nvarchar(255), @user37 nvarchar(255), @user38 nvarchar(255), @user39 nvarchar(255),
+    @user40 nvarchar(255), @user41 nvarchar(255), @user42 nvarchar(255), @user43 nvarchar(255),
+    @user44 nvarchar(255), @user45 nvarchar(255), @memo1 nvarchar(max), @memo2 nvarchar(max),
+    @memo3 nvarchar(max), @memo4 nvarchar(max), @memo5 nvarchar(max), @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PartNumber (
+        part_number, Equipment_Number, IsEquipment, Quantity_Per_Unit, Category, Manufacturer, URL,
+        Catalog_Number, Supplier, Part_Type, Use_Unit, Order_Unit, Detailed_Description1,
+        Detailed_Description2, Detailed_Description3, Detailed_Description4, Detailed_Description5, X, Y, Z,
+        Weight, Power_Consumption, Diameter, Location, Selling_Price, Buying_Price, Discount, Assembly_Time,
+        Wiring_Time, Hour_Cost, Additional_Part, Date_Created, Date_Modified, Device_Family, Attribute_Text,
+        Single_Wire_Connection, Schematic_Symbol, Layout_Symbol, Hydraulic_Symbol, Pneumatic_Symbol,
+        Wire_Diagram_Symbol, Single_Line_Symbol, Graphical_Plan_Symbol, Percent_Spare, Macro_List,
+        Symbol_3D_Layout, Discipline, Label_Prefix, Balloon_No, user1, user2, user3, user4, user5, user6,
+        user7, user8, user9, user10, user11, user12, user13, user14, user15, user16, user17, user18, user19,
+        user20, user21, user22, user23, user24, user25, user26, user27, user28, user29, user30, user31,
+        user32, user33, user34, user35, user36, user37, user38, user39, user40, user41, user42, user43,
+        user44, user45, memo1, memo2, memo3, memo4, memo5,
+        project_id)
+    VALUES (
+        @part_number, @Equipment_Number, @IsEquipment, @Quantity_Per_Unit, @Category, @Manufacturer, @URL,
+        @Catalog_Number, @Supplier, @Part_Type, @Use_Unit, @Order_Unit, @Detailed_Description1,
+        @Detailed_Description2, @Detailed_Description3, @Detailed_Description4, @Detailed_Description5, @X,
+        @Y, @Z, @Weight, @Power_Consumption, @Diameter, @Location, @Selling_Price, @Buying_Price, @Discount,
+        @Assembly_Time, @Wiring_Time, @Hour_Cost, @Additional_Part, @Date_Created, @Date_Modified,
+        @Device_Family, @Attribute_Text, @Single_Wire_Connection, @Schematic_Symbol, @Layout_Symbol,
+        @Hydraulic_Symbol, @Pneumatic_Symbol, @Wire_Diagram_Symbol, @Single_Line_Symbol,
+        @Graphical_Plan_Symbol, @Percent_Spare, @Macro_List, @Symbol_3D_Layout, @Discipline, @Label_Prefix,
+        @Balloon_No, @user1, @user2, @user3, @user4, @user5, @user6, @user7, @user8, @user9, @user10,
+        @user11, @user12, @user13, @user14, @user15, @user16, @user17, @user18, @user19, @user20, @user21,
+        @user22, @user23, @user24, @user25, @user26, @user27, @user28, @user29, @user30, @user31, @user32,
+        @user33, @user34, @user35, @user36, @user37, @user38, @user39, @user40, @user41, @user42, @user43,
+        @user44, @user45, @memo1, @memo2, @memo3, @memo4, @memo5,
+        @projectid)
+END
+GO
+
+CREATE PROCEDURE UpdatePartNo
+    @Part_Number nvarchar(255), @Equipment_Number nvarchar(255), @IsEquipment int,
+    @Quantity_Per_Unit nvarchar(255), @Category nvarchar(255), @Manufacturer nvarchar(255),
+    @URL nvarchar(255), @Catalog_Number nvarchar(255), @Supplier nvarchar(255), @Part_Type nvarchar(255),
+    @Use_Unit nvarchar(50), @Order_Unit nvarchar(50), @Detailed_Description1 nvarchar(255),
+    @Detailed_Description2 nvarchar(255), @Detailed_Description3 nvarchar(255),
+    @Detailed_Description4 nvarchar(255), @Detailed_Description5 nvarchar(255), @X float, @Y float, @Z float,
+    @Weight float, @Power_Consumption float, @Diameter float, @Location nvarchar(255), @Selling_Price float,
+    @Buying_Price float, @Discount float, @Assembly_Time float, @Wiring_Time float, @Hour_Cost float,
+    @Additional_Part nvarchar(255), @Date_Created datetime, @Date_Modified datetime,
+    @Device_Family nvarchar(255), @Attribute_Text nvarchar(255), @Single_Wire_Connection nvarchar(255),
+    @Schematic_Symbol nvarchar(255), @Layout_Symbol nvarchar(255), @Hydraulic_Symbol nvarchar(255),
+    @Pneumatic_Symbol nvarchar(255), @Wire_Diagram_Symbol nvarchar(255), @Single_Line_Symbol nvarchar(255),
+    @Graphical_Plan_Symbol nvarchar(128), @Percent_Spare float, @Macro_List nvarchar(255),
+    @Symbol_3D_Layout nvarchar(255), @Discipline nvarchar(255), @Label_Prefix nvarchar(255),
+    @Balloon_No nvarchar(255), @user1 nvarchar(255), @user2 nvarchar(255), @user3 nvarchar(255),
+    @user4 nvarchar(255), @user5 nvarchar(255), @user6 nvarchar(255), @user7 nvarchar(255),
+    @user8 nvarchar(255), @user9 nvarchar(255), @user10 nvarchar(255), @user11 nvarchar(255),
+    @user12 nvarchar(255), @user13 nvarchar(255), @user14 nvarchar(255), @user15 nvarchar(255),
+    @user16 nvarchar(255), @user17 nvarchar(255), @user18 nvarchar(255), @user19 nvarchar(255),
+    @user20 nvarchar(255), @user21 nvarchar(255), @user22 nvarchar(255), @user23 nvarchar(255),
+    @user24 nvarchar(255), @user25 nvarchar(255), @user26 nvarchar(255), @user27 nvarchar(255),
+    @user28 nvarchar(255), @user29 nvarchar(255), @user30 nvarchar(255), @user31 nvarchar(255),
+    @user32 nvarchar(255), @user33 nvarchar(255), @user34 nvarchar(255), @user35 nvarchar(255),
+    @user36 nvarchar(255), @user37 nvarchar(255), @user38 nvarchar(255), @user39 nvarchar(255),
+    @user40 nvarchar(255), @user41 nvarchar(255), @user42 nvarchar(255), @user43 nvarchar(255),
+    @user44 nvarchar(255), @user45 nvarchar(255), @memo1 nvarchar(max), @memo2 nvarchar(max),
+    @memo3 nvarchar(max), @memo4 nvarchar(max), @memo5 nvarchar(max), @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PartNumber SET
+        Equipment_Number = @Equipment_Number, IsEquipment = @IsEquipment,
+        Quantity_Per_Unit = @Quantity_Per_Unit, Category = @Category, Manufacturer = @Manufacturer,
+        URL = @URL, Catalog_Number = @Catalog_Number, Supplier = @Supplier, Part_Type = @Part_Type,
+        Use_Unit = @Use_Unit, Order_Unit = @Order_Unit, Detailed_Description1 = @Detailed_Description1,
+        Detailed_Description2 = @Detailed_Description2, Detailed_Description3 = @Detailed_Description3,
+        Detailed_Description4 = @Detailed_Description4, Detailed_Description5 = @Detailed_Description5,
+        X = @X, Y = @Y, Z = @Z, Weight = @Weight, Power_Consumption = @Power_Consumption,
+        Diameter = @Diameter, Location = @Location, Selling_Price = @Selling_Price,
+        Buying_Price = @Buying_Price, Discount = @Discount, Assembly_Time = @Assembly_Time,
+        Wiring_Time = @Wiring_Time, Hour_Cost = @Hour_Cost, Additional_Part = @Additional_Part,
+        Date_Created = @Date_Created, Date_Modified = @Date_Modified, Device_Family = @Device_Family,
+        Attribute_Text = @Attribute_Text, Single_Wire_Connection = @Single_Wire_Connection,
+        Schematic_Symbol = @Schematic_Symbol, Layout_Symbol = @Layout_Symbol,
+        Hydraulic_Symbol = @Hydraulic_Symbol, Pneumatic_Symbol = @Pneumatic_Symbol,
+        Wire_Diagram_Symbol = @Wire_Diagram_Symbol, Single_Line_Symbol = @Single_Line_Symbol,
+        Graphical_Plan_Symbol = @Graphical_Plan_Symbol, Percent_Spare = @Percent_Spare,
+        Macro_List = @Macro_List, Symbol_3D_Layout = @Symbol_3D_Layout, Discipline = @Discipline,
+        Label_Prefix = @Label_Prefix, Balloon_No = @Balloon_No, user1 = @user1, user2 = @user2,
+        user3 = @user3, user4 = @user4, user5 = @user5, user6 = @user6, user7 = @user7, user8 = @user8,
+        user9 = @user9, user10 = @user10, user11 = @user11, user12 = @user12, user13 = @user13,
+        user14 = @user14, user15 = @user15, user16 = @user16, user17 = @user17, user18 = @user18,
+        user19 = @user19, user20 = @user20, user21 = @user21, user22 = @user22, user23 = @user23,
+        user24 = @user24, user25 = @user25, user26 = @user26, user27 = @user27, user28 = @user28,
+        user29 = @user29, user30 = @user30, user31 = @user31, user32 = @user32, user33 = @user33,
+        user34 = @user34, user35 = @user35, user36 = @user36, user37 = @user37, user38 = @user38,
+        user39 = @user39, user40 = @user40, user41 = @user41, user42 = @user42, user43 = @user43,
+        user44 = @user44, user45 = @user45, memo1 = @memo1, memo2 = @memo2, memo3 = @memo3, memo4 = @memo4,
+        memo5 = @memo5
+    WHERE part_number = @Part_Number AND project_id = @projectid
+END
+GO
+
+CREATE PROCEDURE DeletePartNo
+    @partNo nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PartNumber WHERE part_number = @partNo AND project_id = @projectid
+END
+GO
+
+-- Part rows (the CreatePartNo shape), with projectid (in-memory lookups filter on it).
+CREATE PROCEDURE GetPartNo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PartNumber.*, project_id AS projectid FROM PartNumber WHERE project_id = @projectid ORDER BY part_number
+END
+GO
+
+CREATE PROCEDURE GetPartNo_P_partno
+    @partno nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM PartNumber WHERE part_number = @partno AND project_id = @projectid
+END
+GO
+
+-- Spare settings of a part in one installation and location.
+CREATE PROCEDURE AddPartNumberData
+    @partNo nvarchar(200),
+    @Percent_Spare nvarchar(255),
+    @Added_Spare nvarchar(255),
+    @balloon nvarchar(50),
+    @installationid int,
+    @locationid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PartNumberData (PartNumber, Percent_Spare, Added_Spare, balloon, installation_id, location_id, project_id)
+    VALUES (@partNo, @Percent_Spare, @Added_Spare, @balloon, @installationid, @locationid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdatePartNumberData
+    @partNo nvarchar(200),
+    @Percent_Spare nvarchar(255),
+    @Added_Spare nvarchar(255),
+    @balloon nvarchar(50),
+    @installationid int,
+    @locationid int,
+    @projectid int,
+    @partnodataid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PartNumberData SET PartNumber = @partNo, Percent_Spare = @Percent_Spare, Added_Spare = @Added_Spare,
+        balloon = @balloon, installation_id = @installationid, location_id = @locationid
+    WHERE id = @partnodataid
+END
+GO
+
+CREATE PROCEDURE DeletePartNumberData
+    @partnodataid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PartNumberData WHERE id = @partnodataid
+END
+GO
+
+-- Part spare settings of the project with the installation and location names.
+CREATE PROCEDURE GetPartNumberData
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PartNumberData.id, PartNumberData.PartNumber, PartNumberData.Percent_Spare, PartNumberData.Added_Spare,
+        PartNumberData.balloon, PartNumberData.installation_id, PartNumberData.location_id,
+        Installation.name AS installation, Location.name AS location, PartNumberData.project_id
+    FROM PartNumberData
+    LEFT OUTER JOIN Installation ON Installation.id = PartNumberData.installation_id
+    LEFT OUTER JOIN Location ON Location.id = PartNumberData.location_id
+    WHERE PartNumberData.project_id = @projectid
+    ORDER BY PartNumberData.PartNumber, PartNumberData.id
+END
+GO
+
+-- The parts that get spares: a spare percentage or added spares in an installation and location,
+-- with the number of that part the devices there use.
+CREATE PROCEDURE GetSparePartNumber
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PartNumberData.id, PartNumberData.PartNumber, PartNumberData.Percent_Spare, PartNumberData.Added_Spare,
+        PartNumberData.balloon, PartNumberData.installation_id, PartNumberData.location_id,
+        (SELECT SUM(Device_PartNumber.quantity) FROM Device_PartNumber
+         INNER JOIN Device ON Device.id = Device_PartNumber.device_id
+         INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+         WHERE Device_PartNumber.partnumber = PartNumberData.PartNumber AND Device_PartNumber.project_id = @projectid
+           AND ParentDevice.installation_id = PartNumberData.installation_id
+           AND ParentDevice.location_id = PartNumberData.location_id) AS quantity
+    FROM PartNumberData
+    WHERE PartNumberData.project_id = @projectid
+      AND (PartNumberData.Percent_Spare <> '0' OR ISNULL(PartNumberData.Added_Spare, '') NOT IN ('', '0'))
+    ORDER BY PartNumberData.PartNumber, PartNumberData.id
+END
+GO
+
+CREATE PROCEDURE AddDevicePartNumber
+    @deviceid int,
+    @partNo nvarchar(255),
+    @quantity float,
+    @mainpartnoflag int,
+    @saveflag int,
+    @balloon nvarchar(50),
+    @bomflag nvarchar(50) = NULL,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Device_PartNumber (device_id, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id)
+    VALUES (@deviceid, @partNo, @quantity, @mainpartnoflag, @balloon, @bomflag, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- Without @bomflag (the table saver sends none) the row keeps its flag.
+CREATE PROCEDURE UpdateDevicePartNumber
+    @deviceid int,
+    @partno nvarchar(255),
+    @quantity float,
+    @mainpartnoflag int,
+    @saveflag int,
+    @balloon nvarchar(50),
+    @bomflag nvarchar(50) = NULL,
+    @projectid int,
+    @devicepartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device_PartNumber SET device_id = @deviceid, partnumber = @partno, quantity = @quantity,
+        mainpartnoflag = @mainpartnoflag, saveflag = @saveflag, balloon = @balloon, bomflag = ISNULL(@bomflag, bomflag)
+    WHERE id = @devicepartnoid
+END
+GO
+
+CREATE PROCEDURE DeleteDevicePartNumber
+    @devicepartnumberid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber WHERE devicepartnumber_id = @devicepartnumberid
+    DELETE FROM Device_PartNumber WHERE id = @devicepartnumberid
+END
+GO
+
+CREATE PROCEDURE DeleteDevicePartNoByBomFlag
+    @bomflag nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber WHERE devicepartnumber_id IN
+        (SELECT id FROM Device_PartNumber WHERE bomflag = @bomflag AND project_id = @projectid)
+    DELETE FROM Device_PartNumber WHERE bomflag = @bomflag AND project_id = @projectid
+END
+GO
+
+-- @bomflags: several flags separated by commas.
+CREATE PROCEDURE DeleteDevicePartNoByBomFlags
+    @bomflags nvarchar(max),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber WHERE devicepartnumber_id IN
+        (SELECT id FROM Device_PartNumber WHERE project_id = @projectid AND N',' + @bomflags + N',' LIKE N'%,' + bomflag + N',%')
+    DELETE FROM Device_PartNumber WHERE project_id = @projectid AND N',' + @bomflags + N',' LIKE N'%,' + bomflag + N',%'
+END
+GO
+
+-- Device part number rows: the CreateDevicePartNo shape.
+CREATE PROCEDURE GetDevicePartNo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber WHERE project_id = @projectid
+    ORDER BY device_id, id
+END
+GO
+
+CREATE PROCEDURE GetDevicePartNo_P_id
+    @devicePartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber WHERE id = @devicePartnoid
+END
+GO
+
+CREATE PROCEDURE GetDevicePartNo_P_deviceid
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber WHERE device_id = @deviceid AND project_id > 0
+    ORDER BY mainpartnoflag DESC, id
+END
+GO
+
+-- The part numbers of the device of a symbol.
+CREATE PROCEDURE GetDevicePartNo_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device_PartNumber.id, Device_PartNumber.device_id AS deviceid, Device_PartNumber.partnumber, Device_PartNumber.quantity,
+        Device_PartNumber.mainpartnoflag, Device_PartNumber.balloon, Device_PartNumber.bomflag, Device_PartNumber.saveflag,
+        Device_PartNumber.project_id
+    FROM Device_PartNumber INNER JOIN Symbol ON Symbol.device_id = Device_PartNumber.device_id
+    WHERE Symbol.id = @symbolid AND Device_PartNumber.project_id > 0
+    ORDER BY Device_PartNumber.mainpartnoflag DESC, Device_PartNumber.id
+END
+GO
+
+-- The part numbers of the devices placed on a page.
+CREATE PROCEDURE GetDevicePartNo_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber
+    WHERE project_id > 0 AND device_id IN (SELECT device_id FROM Symbol WHERE page_id = @pageid AND project_id > 0)
+    ORDER BY device_id, id
+END
+GO
+
+-- A part of an accessory kit of the catalogue.
+CREATE PROCEDURE AddAccessoryKit
+    @Part_Number nvarchar(255),
+    @ACK_name nvarchar(255),
+    @Quantity float,
+    @Fixed_Variable nvarchar(255),
+    @Grouped_by nvarchar(255),
+    @Report nvarchar(255),
+    @Report_chapter nvarchar(255),
+    @Category nvarchar(255),
+    @Detailed_Description1 nvarchar(255),
+    @Detailed_Description2 nvarchar(255),
+    @Detailed_Description3 nvarchar(255),
+    @Detailed_Description4 nvarchar(255),
+    @Detailed_Description5 nvarchar(255),
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SL_AccessoryKit (ACK_name, Part_Number, Quantity, Fixed_Variable, Grouped_by, Report, Report_chapter, Category,
+        Detailed_Description1, Detailed_Description2, Detailed_Description3, Detailed_Description4, Detailed_Description5)
+    VALUES (@ACK_name, @Part_Number, @Quantity, @Fixed_Variable, @Grouped_by, @Report, @Report_chapter, @Category,
+        @Detailed_Description1, @Detailed_Description2, @Detailed_Description3, @Detailed_Description4, @Detailed_Description5)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE AddSymbolPartNo
+    @symbolid int,
+    @partnumber nvarchar(255),
+    @quantity float,
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SymbolPartNo (symbol_id, partnumber, quantity, saveflag, project_id)
+    VALUES (@symbolid, @partnumber, @quantity, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateSymbolPartNo
+    @symbolid int,
+    @partnumber nvarchar(255),
+    @quantity float,
+    @saveflag int,
+    @projectid int,
+    @symbolpartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolPartNo SET symbol_id = @symbolid, partnumber = @partnumber, quantity = @quantity, saveflag = @saveflag
+    WHERE id = @symbolpartnoid
+END
+GO
+
+CREATE PROCEDURE DeleteSymbolPartNo
+    @symbolpartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SymbolPartNo WHERE id = @symbolpartnoid
+END
+GO
+
 /* ---- Project ------------------------------------------------------------------------- */
 
 CREATE PROCEDURE AddProject

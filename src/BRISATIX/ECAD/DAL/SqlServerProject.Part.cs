@@ -289,12 +289,13 @@ namespace BRISATIX.ECAD.DAL
 
                         #region Delete
 
-                        // Delete passes only the part number. The parameter name has no @ prefix,
-                        // unlike the other parameters in this file.
+                        // Delete passes the part number and the project. The part number's name has
+                        // no @ prefix, unlike the other parameters in this file.
                         case -1:
                             cmd.CommandText = "DeletePartNo";
                             cmd.Parameters.Clear();
                             cmd.Parameters.Add(new SqlParameter("partNo", partnoRow["part_number"]));
+                            cmd.Parameters.Add(new SqlParameter("@projectid", m_projectId));
                             cmd.CommandType = CommandType.StoredProcedure;
                             cmd.ExecuteNonQuery();
 

@@ -901,14 +901,13 @@ namespace Bentley.Electrical.Data.Db
         {
             DbCache c = DbCache.GetInstance();
 
-            // GetSymbolById returns null for an unknown symbolId, and symbol.device_id is then
-            // read from it.
+            // GetSymbolById returns null for an unknown symbolId; no device matches it then.
             Symbol symbol = this.GetSymbolById(symbolId);
 
             DataTable table = c.Query(TableNames.Device, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId), 
                 DeviceTable => 
                     (from myRow in DeviceTable.AsEnumerable()
-                     where myRow.Field<int>("id") == symbol.device_id
+                     where myRow.Field<int>("id") == symbol?.device_id
                      select myRow));
 
             if (table != null && 0 < table.Rows.Count)
@@ -996,14 +995,13 @@ namespace Bentley.Electrical.Data.Db
         public List<Device> GetDeviceByPages(List<int> pageIds)
         {
             DbCache c = DbCache.GetInstance();
-            var symbols = GetSymbolByPages(pageIds);
-            var devIDs = (from s in symbols select s.device_id.HasValue ? s.device_id.Value : 0).Distinct().ToList();
-
             // An empty page list returns null, not an empty list.
             if (pageIds.Count == 0)
             {
                 return null;
             }
+            var symbols = GetSymbolByPages(pageIds);
+            var devIDs = (from s in symbols select s.device_id.HasValue ? s.device_id.Value : 0).Distinct().ToList();
 
             DataTable table = c.QueryEx1(TableNames.Device, string.Format("Select Device.* from Device inner join " +
 "(Select distinct Symbol.device_id from Symbol where Symbol.page_id in ({0})) S on Device.id = S.device_id " +
