@@ -4128,6 +4128,197 @@ BEGIN
 END
 GO
 
+-- The symbols in drawing mode @drawingmode of the device of symbol @symbolid.
+CREATE PROCEDURE GetDeviceSymbol_P_symbolid
+    @symbolid int,
+    @drawingmode nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Symbol.name, Symbol.type, Symbol.subtype, Symbol.corename, Symbol.terminalno,
+        Symbol.drawingmode, Symbol.page_id AS pageid, Symbol.handle, Symbol.device_id AS deviceid
+    FROM Symbol
+    WHERE Symbol.device_id = (SELECT device_id FROM Symbol WHERE id = @symbolid)
+      AND Symbol.drawingmode = @drawingmode AND Symbol.project_id = @projectid
+    ORDER BY Symbol.id
+END
+GO
+
+-- The symbols of every parent device, by parent device and drawing mode (the caller looks for
+-- parent devices with two symbols in one mode).
+CREATE PROCEDURE GetParentDeviceSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.parent_device_id AS parentdeviceid, ParentDevice.name AS devicename, Symbol.drawingmode,
+        Symbol.id AS symbolid, Symbol.name, Symbol.subtype, Symbol.page_id AS pageid, Device.id AS deviceid
+    FROM Symbol
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE Symbol.project_id = @projectid
+    ORDER BY Device.parent_device_id, Symbol.drawingmode, Symbol.id
+END
+GO
+
+-- Parent devices of a location with a symbol of that name.
+CREATE PROCEDURE GetParentDeviceBySymbloc
+    @symbolname nvarchar(255),
+    @locid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE location_id = @locid AND project_id > 0
+      AND EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                  WHERE Device.parent_device_id = ParentDevice.id AND Symbol.name = @symbolname AND Symbol.project_id > 0)
+    ORDER BY anum, id
+END
+GO
+
+-- Parent devices with a symbol on the page (in the line @lineno), tag starting with @preStr, highest first.
+CREATE PROCEDURE GetSortedPDevNameInLine
+    @preStr nvarchar(255),
+    @pageid int,
+    @lineno nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE name LIKE @preStr + N'%' AND project_id > 0
+      AND EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                  WHERE Device.parent_device_id = ParentDevice.id AND Symbol.page_id = @pageid
+                    AND (@lineno IS NULL OR Symbol.line_no = @lineno) AND Symbol.project_id > 0)
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE GetSortedPDevNameInPage
+    @preStr nvarchar(255),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetSortedPDevNameInLine @preStr, @pageid, NULL
+END
+GO
+
+-- The devices of a parent device with their symbols, from which the caller builds the next sub-id.
+CREATE PROCEDURE GetSymDevForBuildNextSubID
+    @pdevid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type, Symbol.id AS symbolid,
+        Symbol.drawingmode, Symbol.subtype, Symbol.corename
+    FROM Device LEFT OUTER JOIN Symbol ON Symbol.device_id = Device.id AND Symbol.project_id > 0
+    WHERE Device.parent_device_id = @pdevid AND Device.project_id > 0
+    ORDER BY Device.id, Symbol.id
+END
+GO
+
+-- The attributes of the symbols of a device (@isdev = 1) or of every device of its parent device.
+CREATE PROCEDURE GetSyncSymAtt
+    @devid int,
+    @isdev int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT SymbolAttribute.id, SymbolAttribute.name, SymbolAttribute.value, SymbolAttribute.lanno, SymbolAttribute.symbol_id AS symbolid,
+        Symbol.handle, Symbol.page_id AS pageid, Symbol.terminalno, Symbol.device_id AS deviceid
+    FROM SymbolAttribute
+    INNER JOIN Symbol ON Symbol.id = SymbolAttribute.symbol_id
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE SymbolAttribute.project_id > 0
+      AND (Device.id = @devid OR (@isdev = 0 AND Device.parent_device_id = (SELECT parent_device_id FROM Device WHERE id = @devid)))
+    ORDER BY Symbol.id, SymbolAttribute.id
+END
+GO
+
+-- Gives the attribute @attname (language @lanno) the value @attval on the symbols GetSyncSymAtt
+-- covers (with @terminalno, only those with that terminal number) and returns the symbols changed.
+CREATE PROCEDURE SyncUpdateSymAtt
+    @devid int,
+    @attname nvarchar(255),
+    @attval nvarchar(max),
+    @lanno nvarchar(50),
+    @isdev int,
+    @terminalno nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolAttribute SET value = @attval
+    WHERE name = @attname AND ISNULL(lanno, N'') = ISNULL(@lanno, N'') AND project_id > 0
+      AND symbol_id IN (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                        WHERE (@terminalno IS NULL OR Symbol.terminalno = @terminalno)
+                          AND (Device.id = @devid OR (@isdev = 0 AND Device.parent_device_id = (SELECT parent_device_id FROM Device WHERE id = @devid))))
+    SELECT DISTINCT Symbol.id, Symbol.handle, Symbol.page_id AS pageid
+    FROM Symbol INNER JOIN SymbolAttribute ON SymbolAttribute.symbol_id = Symbol.id
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE SymbolAttribute.name = @attname AND ISNULL(SymbolAttribute.lanno, N'') = ISNULL(@lanno, N'') AND SymbolAttribute.project_id > 0
+      AND (@terminalno IS NULL OR Symbol.terminalno = @terminalno)
+      AND (Device.id = @devid OR (@isdev = 0 AND Device.parent_device_id = (SELECT parent_device_id FROM Device WHERE id = @devid)))
+END
+GO
+
+-- Symbol @symbolid moves from device @olddevid to @newdevid; the new device takes the old one's
+-- family where it has none.
+CREATE PROCEDURE TransferDevInfoForSymbol
+    @olddevid int,
+    @newdevid int,
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET devicefamily = (SELECT devicefamily FROM Device WHERE id = @olddevid),
+        devinfo_id = (SELECT devinfo_id FROM Device WHERE id = @olddevid)
+    WHERE id = @newdevid AND ISNULL(devicefamily, N'') = N''
+    UPDATE Symbol SET device_id = @newdevid WHERE id = @symbolid AND device_id = @olddevid
+END
+GO
+
+-- Gives symbol @symbolid the device @subid of the parent device (of family @family), adding the
+-- device when there is none, and returns the device and the symbol for drawing.
+CREATE PROCEDURE CreateDeviceByPara
+    @parentdeviceid int,
+    @mode nvarchar(50),
+    @subid nvarchar(255),
+    @type nvarchar(50),
+    @role nvarchar(50),
+    @corename nvarchar(50),
+    @family nvarchar(255),
+    @projectid int,
+    @symbolid int,
+    @terminalno nvarchar(255),
+    @subtype nvarchar(50),
+    @saveflag int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @deviceid int
+    SELECT @deviceid = MIN(id) FROM Device
+    WHERE parent_device_id = @parentdeviceid AND name = @subid AND project_id = @projectid
+      AND ISNULL(devicefamily, N'') = ISNULL(@family, N'')
+    IF @deviceid IS NULL
+    BEGIN
+        INSERT INTO Device (name, parent_device_id, devicefamily, type, devinfo_id, saveflag, project_id)
+        VALUES (@subid, @parentdeviceid, @family, @type,
+            (SELECT MIN(id) FROM DevInfo WHERE devFamily = @family AND project_id = @projectid), @saveflag, @projectid)
+        SET @deviceid = SCOPE_IDENTITY()
+    END
+    UPDATE Symbol SET device_id = @deviceid, drawingmode = ISNULL(@mode, drawingmode), corename = @corename,
+        terminalno = @terminalno, subtype = ISNULL(@subtype, @role)
+    WHERE id = @symbolid
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, tag, project_id AS projectid
+    FROM Device WHERE id = @deviceid
+    SELECT id, name, type, subtype, corename, terminalno, drawingmode, page_id AS pageid, device_id AS deviceid, handle
+    FROM Symbol WHERE id = @symbolid
+END
+GO
+
 /* ---- Part numbers, device part numbers, spares, accessory kits ---------------------------- */
 
 -- The project's copy of a part of the parts database; one row per part number and project.

@@ -19,9 +19,14 @@ namespace BRISATIX.ECAD.DAL.Tests
         /// </summary>
         internal static int AddSymbol(SqlServerProject db, int pageId, int deviceId, string name, string mode, int projectId)
         {
-            db.ExecuteSQL(string.Format("INSERT INTO Symbol (name, type, subtype, corename, page_id, device_id, drawingmode, handle, project_id) "
-                + "VALUES (N'{0}', 'device', 'coil', '', {1}, {2}, N'{3}', '1A', {4})", name, pageId, deviceId, mode, projectId));
+            db.ExecuteSQL(string.Format("INSERT INTO Symbol (name, type, subtype, corename, page_id, device_id, drawingmode, handle, line_no, project_id) "
+                + "VALUES (N'{0}', 'device', 'coil', '', {1}, {2}, N'{3}', '1A', '3', {4})", name, pageId, deviceId, mode, projectId));
             return Convert.ToInt32(db.GetObjectBySQL("SELECT MAX(id) FROM Symbol WHERE project_id = " + projectId));
+        }
+
+        internal static int AddParentDevice(SqlServerProject db, string name, object installationId, object locationId, int manual = 0)
+        {
+            return db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", name, "ismanual", manual, "installationid", installationId, "locationid", locationId), Add);
         }
 
         [Fact]
@@ -31,8 +36,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             SqlServerProject db = ProjectDatabase.Open(out projectId);
             int plant = db.SaveInstallation(NewRow(db, ECTTYPE_ENUM.Installation, "name", "PLANT"), Add);
             int cabinet = db.SaveLocation(NewRow(db, ECTTYPE_ENUM.Location, "name", "CAB1", "installationid", plant), Add);
-            int k1 = db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", "K1", "ismanual", 0, "installationid", plant, "locationid", cabinet), Add);
-            int w2 = db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", "W2", "ismanual", 0, "installationid", plant, "locationid", cabinet), Add);
+            int k1 = AddParentDevice(db, "K1", plant, cabinet);
+            int w2 = AddParentDevice(db, "W2", plant, cabinet);
             int family = db.SaveDevInfo(NewRow(db, ECTTYPE_ENUM.DevInfo, "devfamily", "Contactor", "devdesc", "Power contactor",
                 "devfamilyxml", "<deviceFamily><descs><desc>Contactor</desc></descs></deviceFamily>", "devsymname", "COIL|NO|COIL", "datemodify", "2026-12-01", "fileid", 1), Add);
             int coil = db.SaveDevice(NewRow(db, ECTTYPE_ENUM.Device, "name", "1", "parentdeviceid", k1, "devicefamily", "Contactor", "type", "device", "devinfoid", family, "tag", "A"), Add);
@@ -132,7 +137,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             db = ProjectDatabase.Open(out projectId);
             int plant = db.SaveInstallation(NewRow(db, ECTTYPE_ENUM.Installation, "name", "PLANT"), Add);
             int cabinet = db.SaveLocation(NewRow(db, ECTTYPE_ENUM.Location, "name", "CAB1", "installationid", plant), Add);
-            int k1 = db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", "K1", "ismanual", 0, "installationid", plant, "locationid", cabinet), Add);
+            int k1 = AddParentDevice(db, "K1", plant, cabinet);
             int motor = db.SaveDevice(NewRow(db, ECTTYPE_ENUM.Device, "name", "1", "parentdeviceid", k1, "type", "device"), Add);
             int page = AddPage(db, "1", plant, cabinet, db.SaveDrawingSet(NewRow(db, ECTTYPE_ENUM.DrawingSet, "name", "Schematics", "serialno", 1), Add));
             int symbol = AddSymbol(db, page, motor, "COIL", "Schematic", projectId);
@@ -211,8 +216,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             int plant = db.SaveInstallation(NewRow(db, ECTTYPE_ENUM.Installation, "name", "PLANT"), Add);
             int cabinet = db.SaveLocation(NewRow(db, ECTTYPE_ENUM.Location, "name", "CAB1", "installationid", plant), Add);
             int set = db.SaveDrawingSet(NewRow(db, ECTTYPE_ENUM.DrawingSet, "name", "Schematics", "serialno", 1), Add);
-            int k1 = db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", "K1", "ismanual", 0, "installationid", plant, "locationid", cabinet), Add);
-            int h2 = db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", "H2", "ismanual", 1, "installationid", plant, "locationid", cabinet), Add);
+            int k1 = AddParentDevice(db, "K1", plant, cabinet);
+            int h2 = AddParentDevice(db, "H2", plant, cabinet, 1);
             int coil = db.SaveDevice(NewRow(db, ECTTYPE_ENUM.Device, "name", "1", "parentdeviceid", k1, "type", "device"), Add);
             int lamp = db.SaveDevice(NewRow(db, ECTTYPE_ENUM.Device, "name", "1", "parentdeviceid", h2, "type", "device", "tag", "L"), Add);
             int first = AddPage(db, "1", plant, null, set), second = AddPage(db, "2", plant, null, set);
@@ -249,7 +254,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             int projectId;
             SqlServerProject db = ProjectDatabase.Open(out projectId);
             string tag = "Q" + projectId;
-            int q = db.SaveParentDevice(NewRow(db, ECTTYPE_ENUM.ParentDevice, "name", tag, "ismanual", 1), Add);
+            int q = AddParentDevice(db, tag, null, null, 1);
             int device = db.SaveDevice(NewRow(db, ECTTYPE_ENUM.Device, "name", "1", "parentdeviceid", q), Add);
 
             // a tag already used, a sub-id already used under the parent device
@@ -270,6 +275,62 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Null(db.GetDevicePartNoById(int.MaxValue));
             Assert.False(db.TempDeleteDevice(1, int.MaxValue));
             Assert.Empty(db.GetDeviceFromParentDevice(int.MaxValue).Rows);
+        }
+
+        [Fact]
+        public void DevicesAreFoundSyncedAndCreatedThroughTheirSymbols()
+        {
+            int projectId;
+            SqlServerProject db = ProjectDatabase.Open(out projectId);
+            int plant = db.SaveInstallation(NewRow(db, ECTTYPE_ENUM.Installation, "name", "PLANT"), Add);
+            int cabinet = db.SaveLocation(NewRow(db, ECTTYPE_ENUM.Location, "name", "CAB1", "installationid", plant), Add);
+            int page = AddPage(db, "1", plant, cabinet, db.SaveDrawingSet(NewRow(db, ECTTYPE_ENUM.DrawingSet, "name", "Schematics", "serialno", 1), Add));
+            int k1 = AddParentDevice(db, "K1", plant, cabinet);
+            db.SaveDevInfo(NewRow(db, ECTTYPE_ENUM.DevInfo, "devfamily", "Contactor", "devsymname", "COIL", "datemodify", "2026-12-01", "fileid", 1,
+                "devfamilyxml", "<deviceFamily><symbolRef name=\"COIL\"><choice name=\"main\"><xcp name=\"A1\" potgrp=\"1\" /></choice></symbolRef></deviceFamily>"), Add);
+            int coil = db.SaveDevice(NewRow(db, ECTTYPE_ENUM.Device, "name", "1", "parentdeviceid", k1, "devicefamily", "Contactor", "type", "device"), Add);
+            int first = AddSymbol(db, page, coil, "COIL", "Schematic", projectId), second = AddSymbol(db, page, coil, "COIL", "Schematic", projectId);
+            db.ExecuteSQL("INSERT INTO SymbolCP (name, symbol_id, project_id) VALUES (N'A1', " + first + ", " + projectId + ")");
+            int cp = Convert.ToInt32(db.GetObjectBySQL("SELECT MAX(id) FROM SymbolCP WHERE symbol_id = " + first));
+            foreach (int symbol in new[] { first, second })
+            {
+                db.ExecuteSQL("INSERT INTO SymbolAttribute (name, symbol_id, value, lanno, project_id) VALUES (N'Rating', " + symbol + ", N'10 A', N'', " + projectId + ")");
+            }
+
+            Assert.Equal(2, db.GetDeviceSymbolBySymbolId(first, "Schematic").Rows.Count);
+            Assert.Equal(new[] { first, second }, db.GetParentDeviceSymbol().Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["symbolid"])));
+            Assert.Single(db.GetParentDeviceBySymbloc("COIL", cabinet).Rows);
+            Assert.Single(db.GetSortedPDevNameInPage("K", page).Rows);
+            Assert.Single(db.GetSortedPDevNameInLine("K", page, "3").Rows);
+            Assert.Equal(2, db.GetSymDevForBuildNextSubID(k1).Rows.Count);
+            Assert.Equal(k1, Convert.ToInt32(db.GetParentDeviceByCPID(cp)["parentdeviceid"]));
+            Assert.Equal("1", db.GetFamilyCpPotGroupXml().Rows.Cast<DataRow>().Single()["cp"].ToString().Split('"')[1]);
+
+            Assert.Equal(2, db.SyncUpdateSymAtt(coil, "Rating", "16 A", "", true, null).Rows.Count);
+            Assert.Equal(new[] { "16 A", "16 A" }, db.GetSyncSymAtt(coil, false).Rows.Cast<DataRow>().Select(r => r["value"]));
+
+            // a symbol gets a device of its own, made by parameters or from a row
+            int spare = db.CreateDeviceWithSymbolID(NewRow(db, ECTTYPE_ENUM.Device, "name", "2", "parentdeviceid", k1, "type", "device"), second, "13", "NO");
+            Assert.Equal(spare, Convert.ToInt32(db.GetDeviceBySymbol(second)["id"]));
+            db.TransferInfoForSymbol(spare, coil, second);
+            Assert.Equal(coil, Convert.ToInt32(db.GetDeviceBySymbol(second)["id"]));
+            List<DataTable> drawn = new List<DataTable>();
+            db.CreateDeviceByPara(k1, "Schematic", "3", "device", "NO", "", "Contactor", second, "23", "NO", drawn, 0);
+            int made = Convert.ToInt32(drawn[0].Rows[0]["id"]);
+            Assert.Equal(new object[] { "3", made }, new[] { db.GetDeviceById(made)["name"], Convert.ToInt32(drawn[1].Rows[0]["deviceid"]) });
+            Assert.Equal("23", db.GetRowBySQL("SELECT terminalno FROM Symbol WHERE id = " + second)["terminalno"]);
+
+            // the table savers write every row
+            DataTable attributes = db.CreateDataTable(ECTTYPE_ENUM.ParentDeviceAttribute);
+            attributes.Rows.Add(null, "Rating", k1, "10 A", "");
+            attributes.Rows.Add(null, "Voltage", k1, "24 V", "");
+            db.SaveParentDeviceAttributeTable(attributes, Add);
+            DataTable parts = db.CreateDataTable(ECTTYPE_ENUM.SymbolPartNo);
+            parts.Rows.Add(null, first, "3RT2015", 1);
+            parts.Rows.Add(null, second, "3RH2911", 2);
+            db.SaveSymbolPartNoTable(parts, Add);
+            Assert.Equal(2, db.GetParentDeviceAttribute(k1).Rows.Count);
+            Assert.Equal(2, Convert.ToInt32(db.GetObjectBySQL("SELECT COUNT(*) FROM SymbolPartNo WHERE project_id = " + projectId)));
         }
     }
 }
