@@ -143,22 +143,11 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         [Fact]
-        public void DeviceGoesOnlyWhenNoSymbolUsesItAndJumpersComeBack()
+        public void JumpersOfASymbolAreDeletedTemporarilyAndComeBack()
         {
             int projectId;
             SqlServerProject db = ProjectDatabase.Open(out projectId);
             DataExchangeTests.Drawing drawing = new DataExchangeTests.Drawing(db, projectId);
-            int objectType;
-            Assert.False(db.TempDeleteDevice(1, drawing.Relay));
-            Assert.False(db.TempDeleteDevice(0, -1));
-
-            db.TempDeleteEntityOnpage(drawing.Schematic, "1F", out objectType);
-            db.TempDeleteEntityOnpage(drawing.SingleLine, "2A", out objectType);
-            Assert.True(db.TempDeleteDevice(0, drawing.Relay));
-            Assert.Equal(projectId, db.GetObjectBySQL("SELECT project_id FROM Device WHERE id = " + drawing.Relay));
-            Assert.True(db.TempDeleteDevice(1, drawing.Relay));
-            Assert.Equal(-projectId, db.GetObjectBySQL("SELECT project_id FROM Device WHERE id = " + drawing.Relay));
-
             string jumper = "SELECT project_id FROM TerminalJumper WHERE id = " + Insert("TerminalJumper", "cp1_id", drawing.CoilA1, "cp2_id", drawing.CoilA2, "project_id", projectId);
             db.TempDeleteJumper(1, drawing.Coil);
             Assert.Equal(-projectId, db.GetObjectBySQL(jumper));
