@@ -1973,6 +1973,19 @@ SELECT Page.id, Page.name, Page.project_id
 FROM Page
 GO
 
+-- Revision rows in the shape SaveRevProject and SaveRevPage send back.
+CREATE VIEW V_RevProject AS
+SELECT id, revno, username, checkedby, checked_date AS checkeddate, date_created AS datecreated,
+    date_completed AS datecompleted, shortdesc, longdesc, removeflag, revfile, iscurrent, project_id AS projectid
+FROM RevProject
+GO
+
+CREATE VIEW V_RevPage AS
+SELECT id, revno, username, date_created AS datecreated, date_modified AS datemodified, shortdesc, longdesc,
+    modifytype, prjrevno, page_id AS pageid, oldpage_id AS oldpageid, removeflag, project_id AS projectid
+FROM RevPage
+GO
+
 -- Connection points of terminal and plug symbols with their terminal strip (parent device).
 CREATE VIEW V_TerminalCP AS
 SELECT ParentDevice.id AS parentdeviceid, ParentDevice.name AS tag, ParentDevice.anum, Device.id AS deviceid,
@@ -3385,6 +3398,1448 @@ BEGIN
 END
 GO
 
+/* ---- Parent devices, devices, attributes, device families, cores -------------------------- */
+
+CREATE PROCEDURE AddParentDevice
+    @name nvarchar(255),
+    @ismanual int,
+    @insid int,
+    @locid int,
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ParentDevice (name, anum, ismanual, installation_id, location_id, saveflag, project_id)
+    VALUES (@name, dbo.fn_GetOrderStr(@name), @ismanual, @insid, @locid, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateParentDevice
+    @name nvarchar(255),
+    @ismanual int,
+    @insid int,
+    @locid int,
+    @saveflag int,
+    @projectid int,
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ParentDevice SET name = @name, anum = dbo.fn_GetOrderStr(@name), ismanual = @ismanual,
+        installation_id = @insid, location_id = @locid, saveflag = @saveflag
+    WHERE id = @parentdeviceid
+END
+GO
+
+-- Deletes a device with its part numbers (and their accessory-kit parts), cores and spare rows.
+CREATE PROCEDURE DeleteDevice
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber
+    WHERE devicepartnumber_id IN (SELECT id FROM Device_PartNumber WHERE device_id = @deviceid)
+    DELETE FROM Device_PartNumber WHERE device_id = @deviceid
+    DELETE FROM Core WHERE device_id = @deviceid
+    DELETE FROM Spare WHERE device_id = @deviceid
+    DELETE FROM Device WHERE id = @deviceid
+END
+GO
+
+-- Deletes a parent device with its devices (as DeleteDevice) and its attributes.
+CREATE PROCEDURE DeleteParentDevice
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber
+    WHERE devicepartnumber_id IN (SELECT Device_PartNumber.id FROM Device_PartNumber
+                                  INNER JOIN Device ON Device.id = Device_PartNumber.device_id
+                                  WHERE Device.parent_device_id = @parentdeviceid)
+    DELETE FROM Device_PartNumber WHERE device_id IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid)
+    DELETE FROM Core WHERE device_id IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid)
+    DELETE FROM Spare WHERE device_id IN (SELECT id FROM Device WHERE parent_device_id = @parentdeviceid)
+    DELETE FROM Device WHERE parent_device_id = @parentdeviceid
+    DELETE FROM ParentDeviceAttribute WHERE parentdevice_id = @parentdeviceid
+    DELETE FROM ParentDevice WHERE id = @parentdeviceid
+END
+GO
+
+-- Parent devices of the project (their devices all without symbols, and not entered by hand)
+-- go, as DeleteParentDevice does.
+CREATE PROCEDURE ClearSpecifiedParentDevice
+    @projectid int,
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF EXISTS (SELECT id FROM ParentDevice WHERE id = @parentdeviceid AND project_id = @projectid AND ismanual = 0)
+       AND NOT EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                       WHERE Device.parent_device_id = @parentdeviceid)
+        EXEC DeleteParentDevice @parentdeviceid
+END
+GO
+
+CREATE PROCEDURE ClearUnusedParentDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @id int
+    SELECT @id = MIN(id) FROM ParentDevice WHERE project_id = @projectid
+    WHILE @id IS NOT NULL
+    BEGIN
+        EXEC ClearSpecifiedParentDevice @projectid, @id
+        SELECT @id = MIN(id) FROM ParentDevice WHERE project_id = @projectid AND id > @id
+    END
+END
+GO
+
+-- Parent device rows: id, name (the CreateParentDevice shape), anum, the names of installation
+-- and location.
+CREATE PROCEDURE GetParentDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        Installation.name AS installation, Location.name AS location, ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid
+    ORDER BY ParentDevice.anum, ParentDevice.id
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_id
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        Installation.name AS installation, Location.name AS location, ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.id = @parentdeviceid
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_insid
+    @insid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, userflag, saveflag, project_id
+    FROM ParentDevice
+    WHERE installation_id = @insid AND project_id > 0
+    ORDER BY anum, id
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_locid_insid
+    @locid int,
+    @insid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, userflag, saveflag, project_id
+    FROM ParentDevice
+    WHERE location_id = @locid AND installation_id = @insid AND project_id > 0
+    ORDER BY anum, id
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_name
+    @devicename nvarchar(255),
+    @locationid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, userflag, saveflag, project_id
+    FROM ParentDevice
+    WHERE name = @devicename AND location_id = @locationid AND project_id > 0
+    ORDER BY id
+END
+GO
+
+-- The parent device named by installation, location and tag (an empty name matches none set).
+CREATE PROCEDURE GetParentDevice_P_3name
+    @insname nvarchar(255),
+    @locname nvarchar(255),
+    @devname nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid AND ParentDevice.name = @devname
+      AND ISNULL(Installation.name, N'') = ISNULL(@insname, N'') AND ISNULL(Location.name, N'') = ISNULL(@locname, N'')
+    ORDER BY ParentDevice.id
+END
+GO
+
+-- The same among the temporarily deleted parent devices (project_id = -@projectid).
+CREATE PROCEDURE GetParentDevice_P_3name1
+    @insname nvarchar(255),
+    @locname nvarchar(255),
+    @devname nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @deleted int
+    SET @deleted = -@projectid
+    EXEC GetParentDevice_P_3name @insname, @locname, @devname, @deleted
+END
+GO
+
+-- The parent devices of the project with this tag, in every installation and location.
+CREATE PROCEDURE GetParentDeviceInName
+    @DeviceName nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        Installation.name AS installation, Location.name AS location, ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid AND ParentDevice.name = @DeviceName
+    ORDER BY Installation.anum, Location.anum, ParentDevice.id
+END
+GO
+
+-- Parent devices with installation and location names; the caller fills FunctionText and PartNo.
+CREATE PROCEDURE GetParentDeviceInfo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, Installation.name AS installation, Location.name AS location, ParentDevice.name,
+        ParentDevice.anum, ParentDevice.ismanual, CAST(NULL AS nvarchar(255)) AS FunctionText,
+        CAST(NULL AS nvarchar(255)) AS PartNo
+    FROM ParentDevice
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE ParentDevice.project_id = @projectid
+    ORDER BY Installation.anum, Location.anum, ParentDevice.anum, ParentDevice.id
+END
+GO
+
+-- Parent devices of the project whose tag starts with @preStr, highest first; with @issymbol = 1
+-- only those with a placed symbol.
+CREATE PROCEDURE GetSortedPDevName
+    @preStr nvarchar(255),
+    @projectid int,
+    @issymbol int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE project_id = @projectid AND name LIKE @preStr + N'%'
+      AND (@issymbol = 0 OR EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                                    WHERE Device.parent_device_id = ParentDevice.id AND Symbol.project_id > 0))
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE GetSortedPDevNameInLoc
+    @preStr nvarchar(255),
+    @locid int,
+    @issymbol int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE location_id = @locid AND project_id > 0 AND name LIKE @preStr + N'%'
+      AND (@issymbol = 0 OR EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                                    WHERE Device.parent_device_id = ParentDevice.id AND Symbol.project_id > 0))
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE GetSortedPDevNameInIns
+    @preStr nvarchar(255),
+    @insid int,
+    @issymbol int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE installation_id = @insid AND project_id > 0 AND name LIKE @preStr + N'%'
+      AND (@issymbol = 0 OR EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                                    WHERE Device.parent_device_id = ParentDevice.id AND Symbol.project_id > 0))
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE AddParentDeviceAttribute
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @value nvarchar(255),
+    @lanno nvarchar(255),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ParentDeviceAttribute (name, parentdevice_id, value, lanno, project_id)
+    VALUES (@name, @parentdeviceid, @value, @lanno, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateParentDeviceAttribute
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @value nvarchar(255),
+    @lanno nvarchar(255),
+    @projectid int,
+    @parentdeviceattrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ParentDeviceAttribute SET name = @name, parentdevice_id = @parentdeviceid, value = @value, lanno = @lanno
+    WHERE id = @parentdeviceattrid
+END
+GO
+
+CREATE PROCEDURE DeleteParentDeviceAttribute
+    @parentdeviceattrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM ParentDeviceAttribute WHERE id = @parentdeviceattrid
+END
+GO
+
+CREATE PROCEDURE GetParentDeviceAttribute_P_id
+    @parentdeviceattrid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute WHERE id = @parentdeviceattrid
+END
+GO
+
+CREATE PROCEDURE GetParentDeviceAttribute_P_name
+    @parentdeviceid int,
+    @name nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute WHERE parentdevice_id = @parentdeviceid AND name = @name
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetParentDeviceAttribute_P_parentdeviceid
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute WHERE parentdevice_id = @parentdeviceid
+    ORDER BY id
+END
+GO
+
+-- The attributes of a parent device; @isdev = 1: @devid is one of its devices.
+CREATE PROCEDURE GetSyncParentDeviceAtt
+    @devid int,
+    @isdev int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parentdevice_id AS parentdeviceid, value, lanno, project_id
+    FROM ParentDeviceAttribute
+    WHERE parentdevice_id = CASE WHEN @isdev = 1 THEN (SELECT parent_device_id FROM Device WHERE id = @devid) ELSE @devid END
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE AddDevice
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @devicefamily nvarchar(255),
+    @type nvarchar(50),
+    @devinfoid int,
+    @saveflag int,
+    @tag nvarchar(50),
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Device (name, parent_device_id, devicefamily, type, devinfo_id, tag, saveflag, project_id)
+    VALUES (@name, @parentdeviceid, @devicefamily, @type, @devinfoid, @tag, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- AddDevice, and the symbol @symbolid becomes the device's, with its terminal number and role.
+CREATE PROCEDURE AddDevice_P_SymbolID
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @devicefamily nvarchar(255),
+    @type nvarchar(50),
+    @devinfoid int,
+    @saveflag int,
+    @tag nvarchar(50),
+    @projectid int,
+    @symbolid int,
+    @terminalno nvarchar(255),
+    @subtype nvarchar(50),
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC AddDevice @name, @parentdeviceid, @devicefamily, @type, @devinfoid, @saveflag, @tag, @projectid, @newid OUTPUT
+    UPDATE Symbol SET device_id = @newid, terminalno = @terminalno, subtype = @subtype WHERE id = @symbolid
+END
+GO
+
+CREATE PROCEDURE UpdateDevice
+    @name nvarchar(255),
+    @parentdeviceid int,
+    @devicefamily nvarchar(255),
+    @type nvarchar(50),
+    @devinfoid int,
+    @saveflag int,
+    @tag nvarchar(50),
+    @deviceid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET name = @name, parent_device_id = @parentdeviceid, devicefamily = @devicefamily, type = @type,
+        devinfo_id = @devinfoid, saveflag = @saveflag, tag = @tag
+    WHERE id = @deviceid
+END
+GO
+
+CREATE PROCEDURE UpdateUUIDDevice
+    @deviceid int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET uuid = @uuid WHERE id = @deviceid
+END
+GO
+
+-- @checkuserflag 0 only checks, 1 deletes the device temporarily (project_id = -@projectid).
+-- Returns 1 when the device has no placed symbol left (it can go), else 0.
+CREATE PROCEDURE TempDeleteDevice
+    @checkuserflag int,
+    @deviceid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF NOT EXISTS (SELECT id FROM Device WHERE id = @deviceid AND project_id = @projectid)
+       OR EXISTS (SELECT id FROM Symbol WHERE device_id = @deviceid AND project_id = @projectid)
+        RETURN 0
+    IF @checkuserflag = 1
+    BEGIN
+        UPDATE Device_PartNumber SET project_id = -@projectid WHERE device_id = @deviceid AND project_id = @projectid
+        UPDATE Device SET project_id = -@projectid WHERE id = @deviceid
+    END
+    RETURN 1
+END
+GO
+
+-- Device rows: the CreateDevice shape, with projectid (in-memory lookups filter on it).
+CREATE PROCEDURE GetDevice
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE project_id = @projectid
+    ORDER BY parent_device_id, id
+END
+GO
+
+CREATE PROCEDURE GetDevice_P_id
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE id = @deviceid
+END
+GO
+
+CREATE PROCEDURE GetDevice_P_parentdevice
+    @parentdeviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE parent_device_id = @parentdeviceid AND project_id > 0
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetDeviceByName
+    @parentdeviceid int,
+    @name nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE parent_device_id = @parentdeviceid AND name = @name AND project_id > 0
+    ORDER BY id
+END
+GO
+
+-- The device named by installation, location, tag and sub-id.
+CREATE PROCEDURE GetDeviceByName1
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @devid nvarchar(255),
+    @subid nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Device.name, Device.parent_device_id AS parentdeviceid, Device.devicefamily, Device.type,
+        Device.devinfo_id AS devinfoid, Device.serialno, Device.tag, Device.uuid, Device.saveflag, Device.project_id AS projectid
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND ParentDevice.name = @devid AND ISNULL(Device.name, N'') = ISNULL(@subid, N'')
+      AND ISNULL(Installation.name, N'') = ISNULL(@ins, N'') AND ISNULL(Location.name, N'') = ISNULL(@loc, N'')
+    ORDER BY Device.id
+END
+GO
+
+CREATE PROCEDURE GetDeviceByType
+    @type nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, serialno, tag,
+        uuid, saveflag, project_id AS projectid
+    FROM Device WHERE type = @type AND project_id = @projectid
+    ORDER BY id
+END
+GO
+
+-- The devices of a parent device named by installation, location and tag, with the drawing
+-- modes and the multiple flag for the caller to fill; @isterminal = 1: terminal devices only.
+CREATE PROCEDURE GetDeviceInfo
+    @ins nvarchar(255),
+    @loc nvarchar(255),
+    @devid nvarchar(255),
+    @drawingmode nvarchar(255),
+    @isterminal int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type, Device.tag,
+        Device.parent_device_id AS parentdeviceid, CAST(NULL AS nvarchar(255)) AS drawingmode, CAST(NULL AS nvarchar(10)) AS multiple
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND ParentDevice.name = @devid
+      AND ISNULL(Installation.name, N'') = ISNULL(@ins, N'') AND ISNULL(Location.name, N'') = ISNULL(@loc, N'')
+      AND (@isterminal = 0 OR Device.type = 'terminal')
+    ORDER BY Device.id
+END
+GO
+
+-- Devices with their parent device and placed symbols; @groupBySubID = 1: the first symbol of
+-- each device only. GetDeviceWithoutSymbol gives the devices without symbols in the same columns.
+CREATE PROCEDURE GetDeviceSymbol
+    @projectid int,
+    @groupBySubID int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id AS parentdeviceid, Installation.name AS installation, Location.name AS location,
+        ParentDevice.name AS devicename, Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type,
+        Symbol.id AS symbolid, Symbol.drawingmode, Symbol.subtype, Symbol.corename, Symbol.terminalno, Symbol.page_id AS pageid
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    INNER JOIN Symbol ON Symbol.device_id = Device.id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid AND Symbol.project_id = @projectid
+      AND (@groupBySubID = 0 OR Symbol.id = (SELECT MIN(S.id) FROM Symbol S WHERE S.device_id = Device.id AND S.project_id = @projectid))
+    ORDER BY ParentDevice.anum, Device.id, Symbol.id
+END
+GO
+
+CREATE PROCEDURE GetDeviceSymbol2
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetDeviceSymbol @projectid, 0
+END
+GO
+
+CREATE PROCEDURE GetDeviceWithoutSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id AS parentdeviceid, Installation.name AS installation, Location.name AS location,
+        ParentDevice.name AS devicename, Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type,
+        CAST(NULL AS int) AS symbolid, CAST(NULL AS nvarchar(50)) AS drawingmode, CAST(NULL AS nvarchar(50)) AS subtype,
+        CAST(NULL AS nvarchar(50)) AS corename, CAST(NULL AS nvarchar(255)) AS terminalno, CAST(NULL AS int) AS pageid
+    FROM Device
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    LEFT OUTER JOIN Installation ON Installation.id = ParentDevice.installation_id
+    LEFT OUTER JOIN Location ON Location.id = ParentDevice.location_id
+    WHERE Device.project_id = @projectid
+      AND NOT EXISTS (SELECT id FROM Symbol WHERE Symbol.device_id = Device.id AND Symbol.project_id = @projectid)
+    ORDER BY ParentDevice.anum, Device.id
+END
+GO
+
+-- Devices of the project without placed symbols, with their parent device.
+CREATE PROCEDURE GetDeviceInfoWithoutSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetDeviceWithoutSymbol @projectid
+END
+GO
+
+CREATE PROCEDURE GetDevice_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Device.name, Device.parent_device_id AS parentdeviceid, Device.devicefamily, Device.type,
+        Device.devinfo_id AS devinfoid, Device.serialno, Device.tag, Device.uuid, Device.saveflag, Device.project_id AS projectid
+    FROM Device INNER JOIN Symbol ON Symbol.device_id = Device.id
+    WHERE Symbol.id = @symbolid
+END
+GO
+
+CREATE PROCEDURE GetParentDevice_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT ParentDevice.id, ParentDevice.name, ParentDevice.anum, ParentDevice.ismanual,
+        ParentDevice.installation_id AS installationid, ParentDevice.location_id AS locationid, ParentDevice.userflag,
+        ParentDevice.saveflag, ParentDevice.project_id
+    FROM ParentDevice
+    INNER JOIN Device ON Device.parent_device_id = ParentDevice.id
+    INNER JOIN Symbol ON Symbol.device_id = Device.id
+    WHERE Symbol.id = @symbolid
+END
+GO
+
+-- The device of a connection point, with its parent device.
+CREATE PROCEDURE GetDeviceIDByCP
+    @cpid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Device.name AS subid, ParentDevice.id AS parentdeviceid, ParentDevice.name,
+        Symbol.id AS symbolid
+    FROM SymbolCP
+    INNER JOIN Symbol ON Symbol.id = SymbolCP.symbol_id
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE SymbolCP.id = @cpid
+END
+GO
+
+-- Where a device is placed: its symbols with their pages.
+CREATE PROCEDURE GetDeviceUsage
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Symbol.name, Symbol.type, Symbol.subtype, Symbol.drawingmode, Symbol.terminalno,
+        Symbol.page_id AS pageid, Page.name AS pagename
+    FROM Symbol INNER JOIN Page ON Page.id = Symbol.page_id
+    WHERE Symbol.device_id = @deviceid AND Symbol.project_id > 0
+    ORDER BY Page.id, Symbol.id
+END
+GO
+
+-- The device of the parent device named @subid that has a symbol in drawing mode @mode; a device
+-- with a family needs the symbol's role and core name to match as well.
+CREATE PROCEDURE GetDevice_P_symbol
+    @parentdeviceid int,
+    @role nvarchar(50),
+    @corename nvarchar(50),
+    @mode nvarchar(50),
+    @subid nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id, Device.name, Device.parent_device_id AS parentdeviceid, Device.devicefamily, Device.type,
+        Device.devinfo_id AS devinfoid, Device.serialno, Device.tag, Device.uuid, Device.saveflag, Device.project_id AS projectid
+    FROM Device
+    WHERE Device.parent_device_id = @parentdeviceid AND Device.name = @subid
+      AND EXISTS (SELECT id FROM Symbol WHERE Symbol.device_id = Device.id AND Symbol.project_id > 0 AND Symbol.drawingmode = @mode
+                  AND (ISNULL(Device.devicefamily, N'') = N'' OR (Symbol.subtype = @role AND Symbol.corename = @corename)))
+    ORDER BY Device.id
+END
+GO
+
+CREATE PROCEDURE AddDevInfo
+    @devfamily nvarchar(255),
+    @devdesc nvarchar(255),
+    @devfamilyxml xml,
+    @devsymname nvarchar(max),
+    @datemodify nvarchar(50),
+    @fileid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO DevInfo (devFamily, devDesc, devFamilyXML, devSymName, anum, date_modify, file_id, project_id)
+    VALUES (@devfamily, @devdesc, @devfamilyxml, @devsymname, dbo.fn_GetOrderStr(@devfamily), @datemodify, @fileid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- A family is named once per project, so the update is keyed by name and project.
+CREATE PROCEDURE UpdateDevInfo
+    @devfamily nvarchar(255),
+    @devdesc nvarchar(255),
+    @devfamilyxml xml,
+    @devsymname nvarchar(max),
+    @datemodify nvarchar(50),
+    @fileid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE DevInfo SET devDesc = @devdesc, devFamilyXML = @devfamilyxml, devSymName = @devsymname,
+        date_modify = @datemodify, file_id = @fileid
+    WHERE devFamily = @devfamily AND project_id = @projectid
+END
+GO
+
+CREATE PROCEDURE DeleteDevInfo
+    @devinfoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET devinfo_id = NULL WHERE devinfo_id = @devinfoid
+    DELETE FROM DevInfo WHERE id = @devinfoid
+END
+GO
+
+-- Device family rows: the CreateDevInfo shape.
+CREATE PROCEDURE GetDevInfo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, devFamily AS devfamily, devDesc AS devdesc, devFamilyXML AS devfamilyxml, devSymName AS devsymname,
+        date_modify AS datemodify, file_id AS fileid, anum, potentialgroup, project_id
+    FROM DevInfo WHERE project_id = @projectid
+    ORDER BY anum, id
+END
+GO
+
+CREATE PROCEDURE GetDevInfoByName
+    @devname nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, devFamily AS devfamily, devDesc AS devdesc, devFamilyXML AS devfamilyxml, devSymName AS devsymname,
+        date_modify AS datemodify, file_id AS fileid, anum, potentialgroup, project_id
+    FROM DevInfo WHERE devFamily = @devname AND project_id = @projectid
+END
+GO
+
+-- Sets the tag of a core of a (cable) device; a core without a row gets one.
+CREATE PROCEDURE SetCoreTag
+    @DeviceId int,
+    @CoreName nvarchar(50),
+    @CoreTag nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    IF EXISTS (SELECT device_id FROM Core WHERE device_id = @DeviceId AND corename = @CoreName)
+        UPDATE Core SET coretag = @CoreTag WHERE device_id = @DeviceId AND corename = @CoreName
+    ELSE
+        INSERT INTO Core (device_id, corename, coretag, project_id)
+        SELECT id, @CoreName, @CoreTag, project_id FROM Device WHERE id = @DeviceId
+END
+GO
+
+-- The symbols in drawing mode @drawingmode of the device of symbol @symbolid.
+CREATE PROCEDURE GetDeviceSymbol_P_symbolid
+    @symbolid int,
+    @drawingmode nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Symbol.id AS symbolid, Symbol.name, Symbol.type, Symbol.subtype, Symbol.corename, Symbol.terminalno,
+        Symbol.drawingmode, Symbol.page_id AS pageid, Symbol.handle, Symbol.device_id AS deviceid
+    FROM Symbol
+    WHERE Symbol.device_id = (SELECT device_id FROM Symbol WHERE id = @symbolid)
+      AND Symbol.drawingmode = @drawingmode AND Symbol.project_id = @projectid
+    ORDER BY Symbol.id
+END
+GO
+
+-- The symbols of every parent device, by parent device and drawing mode (the caller looks for
+-- parent devices with two symbols in one mode).
+CREATE PROCEDURE GetParentDeviceSymbol
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.parent_device_id AS parentdeviceid, ParentDevice.name AS devicename, Symbol.drawingmode,
+        Symbol.id AS symbolid, Symbol.name, Symbol.subtype, Symbol.page_id AS pageid, Device.id AS deviceid
+    FROM Symbol
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+    WHERE Symbol.project_id = @projectid
+    ORDER BY Device.parent_device_id, Symbol.drawingmode, Symbol.id
+END
+GO
+
+-- Parent devices of a location with a symbol of that name.
+CREATE PROCEDURE GetParentDeviceBySymbloc
+    @symbolname nvarchar(255),
+    @locid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE location_id = @locid AND project_id > 0
+      AND EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                  WHERE Device.parent_device_id = ParentDevice.id AND Symbol.name = @symbolname AND Symbol.project_id > 0)
+    ORDER BY anum, id
+END
+GO
+
+-- Parent devices with a symbol on the page (in the line @lineno), tag starting with @preStr, highest first.
+CREATE PROCEDURE GetSortedPDevNameInLine
+    @preStr nvarchar(255),
+    @pageid int,
+    @lineno nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, name, anum, ismanual, installation_id AS installationid, location_id AS locationid, project_id
+    FROM ParentDevice
+    WHERE name LIKE @preStr + N'%' AND project_id > 0
+      AND EXISTS (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                  WHERE Device.parent_device_id = ParentDevice.id AND Symbol.page_id = @pageid
+                    AND (@lineno IS NULL OR Symbol.line_no = @lineno) AND Symbol.project_id > 0)
+    ORDER BY anum DESC
+END
+GO
+
+CREATE PROCEDURE GetSortedPDevNameInPage
+    @preStr nvarchar(255),
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    EXEC GetSortedPDevNameInLine @preStr, @pageid, NULL
+END
+GO
+
+-- The devices of a parent device with their symbols, from which the caller builds the next sub-id.
+CREATE PROCEDURE GetSymDevForBuildNextSubID
+    @pdevid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device.id AS deviceid, Device.name AS subid, Device.devicefamily, Device.type, Symbol.id AS symbolid,
+        Symbol.drawingmode, Symbol.subtype, Symbol.corename
+    FROM Device LEFT OUTER JOIN Symbol ON Symbol.device_id = Device.id AND Symbol.project_id > 0
+    WHERE Device.parent_device_id = @pdevid AND Device.project_id > 0
+    ORDER BY Device.id, Symbol.id
+END
+GO
+
+-- The attributes of the symbols of a device (@isdev = 1) or of every device of its parent device.
+CREATE PROCEDURE GetSyncSymAtt
+    @devid int,
+    @isdev int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT SymbolAttribute.id, SymbolAttribute.name, SymbolAttribute.value, SymbolAttribute.lanno, SymbolAttribute.symbol_id AS symbolid,
+        Symbol.handle, Symbol.page_id AS pageid, Symbol.terminalno, Symbol.device_id AS deviceid
+    FROM SymbolAttribute
+    INNER JOIN Symbol ON Symbol.id = SymbolAttribute.symbol_id
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE SymbolAttribute.project_id > 0
+      AND (Device.id = @devid OR (@isdev = 0 AND Device.parent_device_id = (SELECT parent_device_id FROM Device WHERE id = @devid)))
+    ORDER BY Symbol.id, SymbolAttribute.id
+END
+GO
+
+-- Gives the attribute @attname (language @lanno) the value @attval on the symbols GetSyncSymAtt
+-- covers (with @terminalno, only those with that terminal number) and returns the symbols changed.
+CREATE PROCEDURE SyncUpdateSymAtt
+    @devid int,
+    @attname nvarchar(255),
+    @attval nvarchar(max),
+    @lanno nvarchar(50),
+    @isdev int,
+    @terminalno nvarchar(255)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolAttribute SET value = @attval
+    WHERE name = @attname AND ISNULL(lanno, N'') = ISNULL(@lanno, N'') AND project_id > 0
+      AND symbol_id IN (SELECT Symbol.id FROM Symbol INNER JOIN Device ON Device.id = Symbol.device_id
+                        WHERE (@terminalno IS NULL OR Symbol.terminalno = @terminalno)
+                          AND (Device.id = @devid OR (@isdev = 0 AND Device.parent_device_id = (SELECT parent_device_id FROM Device WHERE id = @devid))))
+    SELECT DISTINCT Symbol.id, Symbol.handle, Symbol.page_id AS pageid
+    FROM Symbol INNER JOIN SymbolAttribute ON SymbolAttribute.symbol_id = Symbol.id
+    INNER JOIN Device ON Device.id = Symbol.device_id
+    WHERE SymbolAttribute.name = @attname AND ISNULL(SymbolAttribute.lanno, N'') = ISNULL(@lanno, N'') AND SymbolAttribute.project_id > 0
+      AND (@terminalno IS NULL OR Symbol.terminalno = @terminalno)
+      AND (Device.id = @devid OR (@isdev = 0 AND Device.parent_device_id = (SELECT parent_device_id FROM Device WHERE id = @devid)))
+END
+GO
+
+-- Symbol @symbolid moves from device @olddevid to @newdevid; the new device takes the old one's
+-- family where it has none.
+CREATE PROCEDURE TransferDevInfoForSymbol
+    @olddevid int,
+    @newdevid int,
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device SET devicefamily = (SELECT devicefamily FROM Device WHERE id = @olddevid),
+        devinfo_id = (SELECT devinfo_id FROM Device WHERE id = @olddevid)
+    WHERE id = @newdevid AND ISNULL(devicefamily, N'') = N''
+    UPDATE Symbol SET device_id = @newdevid WHERE id = @symbolid AND device_id = @olddevid
+END
+GO
+
+-- Gives symbol @symbolid the device @subid of the parent device (of family @family), adding the
+-- device when there is none, and returns the device and the symbol for drawing.
+CREATE PROCEDURE CreateDeviceByPara
+    @parentdeviceid int,
+    @mode nvarchar(50),
+    @subid nvarchar(255),
+    @type nvarchar(50),
+    @role nvarchar(50),
+    @corename nvarchar(50),
+    @family nvarchar(255),
+    @projectid int,
+    @symbolid int,
+    @terminalno nvarchar(255),
+    @subtype nvarchar(50),
+    @saveflag int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DECLARE @deviceid int
+    SELECT @deviceid = MIN(id) FROM Device
+    WHERE parent_device_id = @parentdeviceid AND name = @subid AND project_id = @projectid
+      AND ISNULL(devicefamily, N'') = ISNULL(@family, N'')
+    IF @deviceid IS NULL
+    BEGIN
+        INSERT INTO Device (name, parent_device_id, devicefamily, type, devinfo_id, saveflag, project_id)
+        VALUES (@subid, @parentdeviceid, @family, @type,
+            (SELECT MIN(id) FROM DevInfo WHERE devFamily = @family AND project_id = @projectid), @saveflag, @projectid)
+        SET @deviceid = SCOPE_IDENTITY()
+    END
+    UPDATE Symbol SET device_id = @deviceid, drawingmode = ISNULL(@mode, drawingmode), corename = @corename,
+        terminalno = @terminalno, subtype = ISNULL(@subtype, @role)
+    WHERE id = @symbolid
+    SELECT id, name, parent_device_id AS parentdeviceid, devicefamily, type, devinfo_id AS devinfoid, tag, project_id AS projectid
+    FROM Device WHERE id = @deviceid
+    SELECT id, name, type, subtype, corename, terminalno, drawingmode, page_id AS pageid, device_id AS deviceid, handle
+    FROM Symbol WHERE id = @symbolid
+END
+GO
+
+/* ---- Part numbers, device part numbers, spares, accessory kits ---------------------------- */
+
+-- The project's copy of a part of the parts database; one row per part number and project.
+CREATE PROCEDURE AddPartNo
+    @part_number nvarchar(255), @Equipment_Number nvarchar(255), @IsEquipment int,
+    @Quantity_Per_Unit nvarchar(255), @Category nvarchar(255), @Manufacturer nvarchar(255),
+    @URL nvarchar(255), @Catalog_Number nvarchar(255), @Supplier nvarchar(255), @Part_Type nvarchar(255),
+    @Use_Unit nvarchar(50), @Order_Unit nvarchar(50), @Detailed_Description1 nvarchar(255),
+    @Detailed_Description2 nvarchar(255), @Detailed_Description3 nvarchar(255),
+    @Detailed_Description4 nvarchar(255), @Detailed_Description5 nvarchar(255), @X float, @Y float, @Z float,
+    @Weight float, @Power_Consumption float, @Diameter float, @Location nvarchar(255), @Selling_Price float,
+    @Buying_Price float, @Discount float, @Assembly_Time float, @Wiring_Time float, @Hour_Cost float,
+    @Additional_Part nvarchar(255), @Date_Created datetime, @Date_Modified datetime,
+    @Device_Family nvarchar(255), @Attribute_Text nvarchar(255), @Single_Wire_Connection nvarchar(255),
+    @Schematic_Symbol nvarchar(255), @Layout_Symbol nvarchar(255), @Hydraulic_Symbol nvarchar(255),
+    @Pneumatic_Symbol nvarchar(255), @Wire_Diagram_Symbol nvarchar(255), @Single_Line_Symbol nvarchar(255),
+    @Graphical_Plan_Symbol nvarchar(128), @Percent_Spare float, @Macro_List nvarchar(255),
+    @Symbol_3D_Layout nvarchar(255), @Discipline nvarchar(255), @Label_Prefix nvarchar(255),
+    @Balloon_No nvarchar(255), @user1 nvarchar(255), @user2 nvarchar(255), @user3 nvarchar(255),
+    @user4 nvarchar(255), @user5 nvarchar(255), @user6 nvarchar(255), @user7 nvarchar(255),
+    @user8 nvarchar(255), @user9 nvarchar(255), @user10 nvarchar(255), @user11 nvarchar(255),
+    @user12 nvarchar(255), @user13 nvarchar(255), @user14 nvarchar(255), @user15 nvarchar(255),
+    @user16 nvarchar(255), @user17 nvarchar(255), @user18 nvarchar(255), @user19 nvarchar(255),
+    @user20 nvarchar(255), @user21 nvarchar(255), @user22 nvarchar(255), @user23 nvarchar(255),
+    @user24 nvarchar(255), @user25 nvarchar(255), @user26 nvarchar(255), @user27 nvarchar(255),
+    @user28 nvarchar(255), @user29 nvarchar(255), @user30 nvarchar(255), @user31 nvarchar(255),
+    @user32 nvarchar(255), @user33 nvarchar(255), @user34 nvarchar(255), @user35 nvarchar(255),
+    @user36 nvarchar(255), @user37 nvarchar(255), @user38 nvarchar(255), @user39 nvarchar(255),
+    @user40 nvarchar(255), @user41 nvarchar(255), @user42 nvarchar(255), @user43 nvarchar(255),
+    @user44 nvarchar(255), @user45 nvarchar(255), @memo1 nvarchar(max), @memo2 nvarchar(max),
+    @memo3 nvarchar(max), @memo4 nvarchar(max), @memo5 nvarchar(max), @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PartNumber (
+        part_number, Equipment_Number, IsEquipment, Quantity_Per_Unit, Category, Manufacturer, URL,
+        Catalog_Number, Supplier, Part_Type, Use_Unit, Order_Unit, Detailed_Description1,
+        Detailed_Description2, Detailed_Description3, Detailed_Description4, Detailed_Description5, X, Y, Z,
+        Weight, Power_Consumption, Diameter, Location, Selling_Price, Buying_Price, Discount, Assembly_Time,
+        Wiring_Time, Hour_Cost, Additional_Part, Date_Created, Date_Modified, Device_Family, Attribute_Text,
+        Single_Wire_Connection, Schematic_Symbol, Layout_Symbol, Hydraulic_Symbol, Pneumatic_Symbol,
+        Wire_Diagram_Symbol, Single_Line_Symbol, Graphical_Plan_Symbol, Percent_Spare, Macro_List,
+        Symbol_3D_Layout, Discipline, Label_Prefix, Balloon_No, user1, user2, user3, user4, user5, user6,
+        user7, user8, user9, user10, user11, user12, user13, user14, user15, user16, user17, user18, user19,
+        user20, user21, user22, user23, user24, user25, user26, user27, user28, user29, user30, user31,
+        user32, user33, user34, user35, user36, user37, user38, user39, user40, user41, user42, user43,
+        user44, user45, memo1, memo2, memo3, memo4, memo5,
+        project_id)
+    VALUES (
+        @part_number, @Equipment_Number, @IsEquipment, @Quantity_Per_Unit, @Category, @Manufacturer, @URL,
+        @Catalog_Number, @Supplier, @Part_Type, @Use_Unit, @Order_Unit, @Detailed_Description1,
+        @Detailed_Description2, @Detailed_Description3, @Detailed_Description4, @Detailed_Description5, @X,
+        @Y, @Z, @Weight, @Power_Consumption, @Diameter, @Location, @Selling_Price, @Buying_Price, @Discount,
+        @Assembly_Time, @Wiring_Time, @Hour_Cost, @Additional_Part, @Date_Created, @Date_Modified,
+        @Device_Family, @Attribute_Text, @Single_Wire_Connection, @Schematic_Symbol, @Layout_Symbol,
+        @Hydraulic_Symbol, @Pneumatic_Symbol, @Wire_Diagram_Symbol, @Single_Line_Symbol,
+        @Graphical_Plan_Symbol, @Percent_Spare, @Macro_List, @Symbol_3D_Layout, @Discipline, @Label_Prefix,
+        @Balloon_No, @user1, @user2, @user3, @user4, @user5, @user6, @user7, @user8, @user9, @user10,
+        @user11, @user12, @user13, @user14, @user15, @user16, @user17, @user18, @user19, @user20, @user21,
+        @user22, @user23, @user24, @user25, @user26, @user27, @user28, @user29, @user30, @user31, @user32,
+        @user33, @user34, @user35, @user36, @user37, @user38, @user39, @user40, @user41, @user42, @user43,
+        @user44, @user45, @memo1, @memo2, @memo3, @memo4, @memo5,
+        @projectid)
+END
+GO
+
+CREATE PROCEDURE UpdatePartNo
+    @Part_Number nvarchar(255), @Equipment_Number nvarchar(255), @IsEquipment int,
+    @Quantity_Per_Unit nvarchar(255), @Category nvarchar(255), @Manufacturer nvarchar(255),
+    @URL nvarchar(255), @Catalog_Number nvarchar(255), @Supplier nvarchar(255), @Part_Type nvarchar(255),
+    @Use_Unit nvarchar(50), @Order_Unit nvarchar(50), @Detailed_Description1 nvarchar(255),
+    @Detailed_Description2 nvarchar(255), @Detailed_Description3 nvarchar(255),
+    @Detailed_Description4 nvarchar(255), @Detailed_Description5 nvarchar(255), @X float, @Y float, @Z float,
+    @Weight float, @Power_Consumption float, @Diameter float, @Location nvarchar(255), @Selling_Price float,
+    @Buying_Price float, @Discount float, @Assembly_Time float, @Wiring_Time float, @Hour_Cost float,
+    @Additional_Part nvarchar(255), @Date_Created datetime, @Date_Modified datetime,
+    @Device_Family nvarchar(255), @Attribute_Text nvarchar(255), @Single_Wire_Connection nvarchar(255),
+    @Schematic_Symbol nvarchar(255), @Layout_Symbol nvarchar(255), @Hydraulic_Symbol nvarchar(255),
+    @Pneumatic_Symbol nvarchar(255), @Wire_Diagram_Symbol nvarchar(255), @Single_Line_Symbol nvarchar(255),
+    @Graphical_Plan_Symbol nvarchar(128), @Percent_Spare float, @Macro_List nvarchar(255),
+    @Symbol_3D_Layout nvarchar(255), @Discipline nvarchar(255), @Label_Prefix nvarchar(255),
+    @Balloon_No nvarchar(255), @user1 nvarchar(255), @user2 nvarchar(255), @user3 nvarchar(255),
+    @user4 nvarchar(255), @user5 nvarchar(255), @user6 nvarchar(255), @user7 nvarchar(255),
+    @user8 nvarchar(255), @user9 nvarchar(255), @user10 nvarchar(255), @user11 nvarchar(255),
+    @user12 nvarchar(255), @user13 nvarchar(255), @user14 nvarchar(255), @user15 nvarchar(255),
+    @user16 nvarchar(255), @user17 nvarchar(255), @user18 nvarchar(255), @user19 nvarchar(255),
+    @user20 nvarchar(255), @user21 nvarchar(255), @user22 nvarchar(255), @user23 nvarchar(255),
+    @user24 nvarchar(255), @user25 nvarchar(255), @user26 nvarchar(255), @user27 nvarchar(255),
+    @user28 nvarchar(255), @user29 nvarchar(255), @user30 nvarchar(255), @user31 nvarchar(255),
+    @user32 nvarchar(255), @user33 nvarchar(255), @user34 nvarchar(255), @user35 nvarchar(255),
+    @user36 nvarchar(255), @user37 nvarchar(255), @user38 nvarchar(255), @user39 nvarchar(255),
+    @user40 nvarchar(255), @user41 nvarchar(255), @user42 nvarchar(255), @user43 nvarchar(255),
+    @user44 nvarchar(255), @user45 nvarchar(255), @memo1 nvarchar(max), @memo2 nvarchar(max),
+    @memo3 nvarchar(max), @memo4 nvarchar(max), @memo5 nvarchar(max), @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PartNumber SET
+        Equipment_Number = @Equipment_Number, IsEquipment = @IsEquipment,
+        Quantity_Per_Unit = @Quantity_Per_Unit, Category = @Category, Manufacturer = @Manufacturer,
+        URL = @URL, Catalog_Number = @Catalog_Number, Supplier = @Supplier, Part_Type = @Part_Type,
+        Use_Unit = @Use_Unit, Order_Unit = @Order_Unit, Detailed_Description1 = @Detailed_Description1,
+        Detailed_Description2 = @Detailed_Description2, Detailed_Description3 = @Detailed_Description3,
+        Detailed_Description4 = @Detailed_Description4, Detailed_Description5 = @Detailed_Description5,
+        X = @X, Y = @Y, Z = @Z, Weight = @Weight, Power_Consumption = @Power_Consumption,
+        Diameter = @Diameter, Location = @Location, Selling_Price = @Selling_Price,
+        Buying_Price = @Buying_Price, Discount = @Discount, Assembly_Time = @Assembly_Time,
+        Wiring_Time = @Wiring_Time, Hour_Cost = @Hour_Cost, Additional_Part = @Additional_Part,
+        Date_Created = @Date_Created, Date_Modified = @Date_Modified, Device_Family = @Device_Family,
+        Attribute_Text = @Attribute_Text, Single_Wire_Connection = @Single_Wire_Connection,
+        Schematic_Symbol = @Schematic_Symbol, Layout_Symbol = @Layout_Symbol,
+        Hydraulic_Symbol = @Hydraulic_Symbol, Pneumatic_Symbol = @Pneumatic_Symbol,
+        Wire_Diagram_Symbol = @Wire_Diagram_Symbol, Single_Line_Symbol = @Single_Line_Symbol,
+        Graphical_Plan_Symbol = @Graphical_Plan_Symbol, Percent_Spare = @Percent_Spare,
+        Macro_List = @Macro_List, Symbol_3D_Layout = @Symbol_3D_Layout, Discipline = @Discipline,
+        Label_Prefix = @Label_Prefix, Balloon_No = @Balloon_No, user1 = @user1, user2 = @user2,
+        user3 = @user3, user4 = @user4, user5 = @user5, user6 = @user6, user7 = @user7, user8 = @user8,
+        user9 = @user9, user10 = @user10, user11 = @user11, user12 = @user12, user13 = @user13,
+        user14 = @user14, user15 = @user15, user16 = @user16, user17 = @user17, user18 = @user18,
+        user19 = @user19, user20 = @user20, user21 = @user21, user22 = @user22, user23 = @user23,
+        user24 = @user24, user25 = @user25, user26 = @user26, user27 = @user27, user28 = @user28,
+        user29 = @user29, user30 = @user30, user31 = @user31, user32 = @user32, user33 = @user33,
+        user34 = @user34, user35 = @user35, user36 = @user36, user37 = @user37, user38 = @user38,
+        user39 = @user39, user40 = @user40, user41 = @user41, user42 = @user42, user43 = @user43,
+        user44 = @user44, user45 = @user45, memo1 = @memo1, memo2 = @memo2, memo3 = @memo3, memo4 = @memo4,
+        memo5 = @memo5
+    WHERE part_number = @Part_Number AND project_id = @projectid
+END
+GO
+
+CREATE PROCEDURE DeletePartNo
+    @partNo nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PartNumber WHERE part_number = @partNo AND project_id = @projectid
+END
+GO
+
+-- Part rows (the CreatePartNo shape), with projectid (in-memory lookups filter on it).
+CREATE PROCEDURE GetPartNo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PartNumber.*, project_id AS projectid FROM PartNumber WHERE project_id = @projectid ORDER BY part_number
+END
+GO
+
+CREATE PROCEDURE GetPartNo_P_partno
+    @partno nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM PartNumber WHERE part_number = @partno AND project_id = @projectid
+END
+GO
+
+-- Spare settings of a part in one installation and location.
+CREATE PROCEDURE AddPartNumberData
+    @partNo nvarchar(200),
+    @Percent_Spare nvarchar(255),
+    @Added_Spare nvarchar(255),
+    @balloon nvarchar(50),
+    @installationid int,
+    @locationid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PartNumberData (PartNumber, Percent_Spare, Added_Spare, balloon, installation_id, location_id, project_id)
+    VALUES (@partNo, @Percent_Spare, @Added_Spare, @balloon, @installationid, @locationid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdatePartNumberData
+    @partNo nvarchar(200),
+    @Percent_Spare nvarchar(255),
+    @Added_Spare nvarchar(255),
+    @balloon nvarchar(50),
+    @installationid int,
+    @locationid int,
+    @projectid int,
+    @partnodataid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PartNumberData SET PartNumber = @partNo, Percent_Spare = @Percent_Spare, Added_Spare = @Added_Spare,
+        balloon = @balloon, installation_id = @installationid, location_id = @locationid
+    WHERE id = @partnodataid
+END
+GO
+
+CREATE PROCEDURE DeletePartNumberData
+    @partnodataid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PartNumberData WHERE id = @partnodataid
+END
+GO
+
+-- Part spare settings of the project with the installation and location names.
+CREATE PROCEDURE GetPartNumberData
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PartNumberData.id, PartNumberData.PartNumber, PartNumberData.Percent_Spare, PartNumberData.Added_Spare,
+        PartNumberData.balloon, PartNumberData.installation_id, PartNumberData.location_id,
+        Installation.name AS installation, Location.name AS location, PartNumberData.project_id
+    FROM PartNumberData
+    LEFT OUTER JOIN Installation ON Installation.id = PartNumberData.installation_id
+    LEFT OUTER JOIN Location ON Location.id = PartNumberData.location_id
+    WHERE PartNumberData.project_id = @projectid
+    ORDER BY PartNumberData.PartNumber, PartNumberData.id
+END
+GO
+
+-- The parts that get spares: a spare percentage or added spares in an installation and location,
+-- with the number of that part the devices there use.
+CREATE PROCEDURE GetSparePartNumber
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT PartNumberData.id, PartNumberData.PartNumber, PartNumberData.Percent_Spare, PartNumberData.Added_Spare,
+        PartNumberData.balloon, PartNumberData.installation_id, PartNumberData.location_id,
+        (SELECT SUM(Device_PartNumber.quantity) FROM Device_PartNumber
+         INNER JOIN Device ON Device.id = Device_PartNumber.device_id
+         INNER JOIN ParentDevice ON ParentDevice.id = Device.parent_device_id
+         WHERE Device_PartNumber.partnumber = PartNumberData.PartNumber AND Device_PartNumber.project_id = @projectid
+           AND ParentDevice.installation_id = PartNumberData.installation_id
+           AND ParentDevice.location_id = PartNumberData.location_id) AS quantity
+    FROM PartNumberData
+    WHERE PartNumberData.project_id = @projectid
+      AND (PartNumberData.Percent_Spare <> '0' OR ISNULL(PartNumberData.Added_Spare, '') NOT IN ('', '0'))
+    ORDER BY PartNumberData.PartNumber, PartNumberData.id
+END
+GO
+
+CREATE PROCEDURE AddDevicePartNumber
+    @deviceid int,
+    @partNo nvarchar(255),
+    @quantity float,
+    @mainpartnoflag int,
+    @saveflag int,
+    @balloon nvarchar(50),
+    @bomflag nvarchar(50) = NULL,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Device_PartNumber (device_id, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id)
+    VALUES (@deviceid, @partNo, @quantity, @mainpartnoflag, @balloon, @bomflag, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+-- Without @bomflag (the table saver sends none) the row keeps its flag.
+CREATE PROCEDURE UpdateDevicePartNumber
+    @deviceid int,
+    @partno nvarchar(255),
+    @quantity float,
+    @mainpartnoflag int,
+    @saveflag int,
+    @balloon nvarchar(50),
+    @bomflag nvarchar(50) = NULL,
+    @projectid int,
+    @devicepartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Device_PartNumber SET device_id = @deviceid, partnumber = @partno, quantity = @quantity,
+        mainpartnoflag = @mainpartnoflag, saveflag = @saveflag, balloon = @balloon, bomflag = ISNULL(@bomflag, bomflag)
+    WHERE id = @devicepartnoid
+END
+GO
+
+CREATE PROCEDURE DeleteDevicePartNumber
+    @devicepartnumberid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber WHERE devicepartnumber_id = @devicepartnumberid
+    DELETE FROM Device_PartNumber WHERE id = @devicepartnumberid
+END
+GO
+
+CREATE PROCEDURE DeleteDevicePartNoByBomFlag
+    @bomflag nvarchar(50),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber WHERE devicepartnumber_id IN
+        (SELECT id FROM Device_PartNumber WHERE bomflag = @bomflag AND project_id = @projectid)
+    DELETE FROM Device_PartNumber WHERE bomflag = @bomflag AND project_id = @projectid
+END
+GO
+
+-- @bomflags: several flags separated by commas.
+CREATE PROCEDURE DeleteDevicePartNoByBomFlags
+    @bomflags nvarchar(max),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Device_ACKPartNumber WHERE devicepartnumber_id IN
+        (SELECT id FROM Device_PartNumber WHERE project_id = @projectid AND N',' + @bomflags + N',' LIKE N'%,' + bomflag + N',%')
+    DELETE FROM Device_PartNumber WHERE project_id = @projectid AND N',' + @bomflags + N',' LIKE N'%,' + bomflag + N',%'
+END
+GO
+
+-- Device part number rows: the CreateDevicePartNo shape.
+CREATE PROCEDURE GetDevicePartNo
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber WHERE project_id = @projectid
+    ORDER BY device_id, id
+END
+GO
+
+CREATE PROCEDURE GetDevicePartNo_P_id
+    @devicePartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber WHERE id = @devicePartnoid
+END
+GO
+
+CREATE PROCEDURE GetDevicePartNo_P_deviceid
+    @deviceid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber WHERE device_id = @deviceid AND project_id > 0
+    ORDER BY mainpartnoflag DESC, id
+END
+GO
+
+-- The part numbers of the device of a symbol.
+CREATE PROCEDURE GetDevicePartNo_P_symbolid
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT Device_PartNumber.id, Device_PartNumber.device_id AS deviceid, Device_PartNumber.partnumber, Device_PartNumber.quantity,
+        Device_PartNumber.mainpartnoflag, Device_PartNumber.balloon, Device_PartNumber.bomflag, Device_PartNumber.saveflag,
+        Device_PartNumber.project_id
+    FROM Device_PartNumber INNER JOIN Symbol ON Symbol.device_id = Device_PartNumber.device_id
+    WHERE Symbol.id = @symbolid AND Device_PartNumber.project_id > 0
+    ORDER BY Device_PartNumber.mainpartnoflag DESC, Device_PartNumber.id
+END
+GO
+
+-- The part numbers of the devices placed on a page.
+CREATE PROCEDURE GetDevicePartNo_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT id, device_id AS deviceid, partnumber, quantity, mainpartnoflag, balloon, bomflag, saveflag, project_id
+    FROM Device_PartNumber
+    WHERE project_id > 0 AND device_id IN (SELECT device_id FROM Symbol WHERE page_id = @pageid AND project_id > 0)
+    ORDER BY device_id, id
+END
+GO
+
+-- A part of an accessory kit of the catalogue.
+CREATE PROCEDURE AddAccessoryKit
+    @Part_Number nvarchar(255),
+    @ACK_name nvarchar(255),
+    @Quantity float,
+    @Fixed_Variable nvarchar(255),
+    @Grouped_by nvarchar(255),
+    @Report nvarchar(255),
+    @Report_chapter nvarchar(255),
+    @Category nvarchar(255),
+    @Detailed_Description1 nvarchar(255),
+    @Detailed_Description2 nvarchar(255),
+    @Detailed_Description3 nvarchar(255),
+    @Detailed_Description4 nvarchar(255),
+    @Detailed_Description5 nvarchar(255),
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SL_AccessoryKit (ACK_name, Part_Number, Quantity, Fixed_Variable, Grouped_by, Report, Report_chapter, Category,
+        Detailed_Description1, Detailed_Description2, Detailed_Description3, Detailed_Description4, Detailed_Description5)
+    VALUES (@ACK_name, @Part_Number, @Quantity, @Fixed_Variable, @Grouped_by, @Report, @Report_chapter, @Category,
+        @Detailed_Description1, @Detailed_Description2, @Detailed_Description3, @Detailed_Description4, @Detailed_Description5)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE AddSymbolPartNo
+    @symbolid int,
+    @partnumber nvarchar(255),
+    @quantity float,
+    @saveflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SymbolPartNo (symbol_id, partnumber, quantity, saveflag, project_id)
+    VALUES (@symbolid, @partnumber, @quantity, @saveflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateSymbolPartNo
+    @symbolid int,
+    @partnumber nvarchar(255),
+    @quantity float,
+    @saveflag int,
+    @projectid int,
+    @symbolpartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolPartNo SET symbol_id = @symbolid, partnumber = @partnumber, quantity = @quantity, saveflag = @saveflag
+    WHERE id = @symbolpartnoid
+END
+GO
+
+CREATE PROCEDURE DeleteSymbolPartNo
+    @symbolpartnoid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SymbolPartNo WHERE id = @symbolpartnoid
+END
+GO
+
 /* ---- Project ------------------------------------------------------------------------- */
 
 CREATE PROCEDURE AddProject
@@ -4489,6 +5944,698 @@ BEGIN
 END
 GO
 
+/* ---- Bulk insert, update and delete (BulkInsert.cs) ---------------------------------- */
+
+-- Insert<Table>Table adds the rows of @inputTable with new ids and returns the new ids in the
+-- order of the rows; InsertR<Table>Table keeps the ids it is given and returns them.
+-- Update<Table>Table sets, in the rows matched on id, only the columns named in @fieldNameTable.
+-- Delete<Table>Table removes the rows whose ids are in @inputTable.
+
+CREATE PROCEDURE InsertPageLinkTable
+    @inputTable PageLinkTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PageLink (symbolcp_id, symbol_id, device_id, parent_device_id, type, group_name, cable_symbol_id,
+        wirenotext_id, layer, targetcp_id, pagepotential_id, page_id, project_id)
+    SELECT symbolcp_id, symbol_id, device_id, parent_device_id, type, group_name, cable_symbol_id,
+        wirenotext_id, layer, targetcp_id, pagepotential_id, page_id, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertTerminalJumperTable
+    @inputTable TerminalJumperTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO TerminalJumper (name, cp1_id, cp2_id, isauto, project_id)
+    OUTPUT inserted.id
+    SELECT name, cp1_id, cp2_id, isauto, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRTerminalJumperTable
+    @inputTable TerminalJumperTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT TerminalJumper ON
+    INSERT INTO TerminalJumper (id, name, cp1_id, cp2_id, isauto, project_id)
+    OUTPUT inserted.id
+    SELECT id, name, cp1_id, cp2_id, isauto, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT TerminalJumper OFF
+END
+GO
+
+CREATE PROCEDURE UpdateTerminalJumperTable
+    @inputTable TerminalJumperTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE TerminalJumper SET
+        name = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'name') THEN i.name ELSE TerminalJumper.name END,
+        cp1_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp1_id') THEN i.cp1_id ELSE TerminalJumper.cp1_id END,
+        cp2_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp2_id') THEN i.cp2_id ELSE TerminalJumper.cp2_id END,
+        isauto = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'isauto') THEN i.isauto ELSE TerminalJumper.isauto END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE TerminalJumper.project_id END
+    FROM TerminalJumper INNER JOIN @inputTable i ON i.id = TerminalJumper.id
+END
+GO
+
+CREATE PROCEDURE DeleteTerminalJumperTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM TerminalJumper WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertForceConnectionTable
+    @inputTable ForceConnectionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ForceConnection (cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRForceConnectionTable
+    @inputTable ForceConnectionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT ForceConnection ON
+    INSERT INTO ForceConnection (id, cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT id, cp1_id, cp2_id, line_id, cable_id, IsRacewayResult, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT ForceConnection OFF
+END
+GO
+
+CREATE PROCEDURE UpdateForceConnectionTable
+    @inputTable ForceConnectionTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ForceConnection SET
+        cp1_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp1_id') THEN i.cp1_id ELSE ForceConnection.cp1_id END,
+        cp2_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp2_id') THEN i.cp2_id ELSE ForceConnection.cp2_id END,
+        line_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'line_id') THEN i.line_id ELSE ForceConnection.line_id END,
+        cable_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cable_id') THEN i.cable_id ELSE ForceConnection.cable_id END,
+        IsRacewayResult = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'IsRacewayResult') THEN i.IsRacewayResult ELSE ForceConnection.IsRacewayResult END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE ForceConnection.project_id END
+    FROM ForceConnection INNER JOIN @inputTable i ON i.id = ForceConnection.id
+END
+GO
+
+CREATE PROCEDURE DeleteForceConnectionTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM ForceConnection WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertForceConnection_GroupIndexTable
+    @inputTable ForceConnection_GroupIndexTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO ForceConnection_GroupIndex (cp1_id, cp2_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT cp1_id, cp2_id, IsRacewayResult, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRForceConnection_GroupIndexTable
+    @inputTable ForceConnection_GroupIndexTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT ForceConnection_GroupIndex ON
+    INSERT INTO ForceConnection_GroupIndex (id, cp1_id, cp2_id, IsRacewayResult, project_id)
+    OUTPUT inserted.id
+    SELECT id, cp1_id, cp2_id, IsRacewayResult, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT ForceConnection_GroupIndex OFF
+END
+GO
+
+CREATE PROCEDURE UpdateForceConnection_GroupIndexTable
+    @inputTable ForceConnection_GroupIndexTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE ForceConnection_GroupIndex SET
+        cp1_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp1_id') THEN i.cp1_id ELSE ForceConnection_GroupIndex.cp1_id END,
+        cp2_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'cp2_id') THEN i.cp2_id ELSE ForceConnection_GroupIndex.cp2_id END,
+        IsRacewayResult = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'IsRacewayResult') THEN i.IsRacewayResult ELSE ForceConnection_GroupIndex.IsRacewayResult END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE ForceConnection_GroupIndex.project_id END
+    FROM ForceConnection_GroupIndex INNER JOIN @inputTable i ON i.id = ForceConnection_GroupIndex.id
+END
+GO
+
+CREATE PROCEDURE DeleteForceConnection_GroupIndexTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM ForceConnection_GroupIndex WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertParent_ChildTable
+    @inputTable Parent_ChildTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Parent_Child (node1_id, node2_id, movetype, project_id)
+    SELECT node1_id, node2_id, movetype, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertSingalPointCPsTable
+    @inputTable SingalPointCPsTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SingalPointCPs (cp_id, project_id)
+    SELECT cp_id, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertDescriptionTable
+    @inputTable DescriptionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO Description (name, description, lanno, type, ownerId, serialno, project_id)
+    OUTPUT inserted.id
+    SELECT name, description, lanno, type, ownerId, serialno, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRDescriptionTable
+    @inputTable DescriptionTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT Description ON
+    INSERT INTO Description (id, name, description, lanno, type, ownerId, serialno, project_id)
+    OUTPUT inserted.id
+    SELECT id, name, description, lanno, type, ownerId, serialno, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT Description OFF
+END
+GO
+
+CREATE PROCEDURE UpdateDescriptionTable
+    @inputTable DescriptionTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Description SET
+        name = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'name') THEN i.name ELSE Description.name END,
+        description = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'description') THEN i.description ELSE Description.description END,
+        lanno = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'lanno') THEN i.lanno ELSE Description.lanno END,
+        type = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'type') THEN i.type ELSE Description.type END,
+        ownerId = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'ownerId') THEN i.ownerId ELSE Description.ownerId END,
+        serialno = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'serialno') THEN i.serialno ELSE Description.serialno END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE Description.project_id END
+    FROM Description INNER JOIN @inputTable i ON i.id = Description.id
+END
+GO
+
+CREATE PROCEDURE DeleteDescriptionTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM Description WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertPendingCommandTable
+    @inputTable PendingCommandTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PendingCommand (name, para1, para2, frompage_id, topage_id, project_id)
+    OUTPUT inserted.id
+    SELECT name, para1, para2, frompage_id, topage_id, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRPendingCommandTable
+    @inputTable PendingCommandTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT PendingCommand ON
+    INSERT INTO PendingCommand (id, name, para1, para2, frompage_id, topage_id, project_id)
+    OUTPUT inserted.id
+    SELECT id, name, para1, para2, frompage_id, topage_id, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT PendingCommand OFF
+END
+GO
+
+CREATE PROCEDURE UpdatePendingCommandTable
+    @inputTable PendingCommandTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PendingCommand SET
+        name = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'name') THEN i.name ELSE PendingCommand.name END,
+        para1 = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'para1') THEN i.para1 ELSE PendingCommand.para1 END,
+        para2 = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'para2') THEN i.para2 ELSE PendingCommand.para2 END,
+        frompage_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'frompage_id') THEN i.frompage_id ELSE PendingCommand.frompage_id END,
+        topage_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'topage_id') THEN i.topage_id ELSE PendingCommand.topage_id END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE PendingCommand.project_id END
+    FROM PendingCommand INNER JOIN @inputTable i ON i.id = PendingCommand.id
+END
+GO
+
+CREATE PROCEDURE DeletePendingCommandTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PendingCommand WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+CREATE PROCEDURE InsertSymbolBalloonGroupTable
+    @inputTable SymbolBalloonGroupTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO SymbolBalloonGroup (symbol_id, page_id, modelHandle, balloonGroup, project_id)
+    OUTPUT inserted.id
+    SELECT symbol_id, page_id, modelHandle, balloonGroup, project_id
+    FROM @inputTable
+END
+GO
+
+CREATE PROCEDURE InsertRSymbolBalloonGroupTable
+    @inputTable SymbolBalloonGroupTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    SET IDENTITY_INSERT SymbolBalloonGroup ON
+    INSERT INTO SymbolBalloonGroup (id, symbol_id, page_id, modelHandle, balloonGroup, project_id)
+    OUTPUT inserted.id
+    SELECT id, symbol_id, page_id, modelHandle, balloonGroup, project_id
+    FROM @inputTable
+    SET IDENTITY_INSERT SymbolBalloonGroup OFF
+END
+GO
+
+CREATE PROCEDURE UpdateSymbolBalloonGroupTable
+    @inputTable SymbolBalloonGroupTableType READONLY,
+    @fieldNameTable FieldNameTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE SymbolBalloonGroup SET
+        symbol_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'symbol_id') THEN i.symbol_id ELSE SymbolBalloonGroup.symbol_id END,
+        page_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'page_id') THEN i.page_id ELSE SymbolBalloonGroup.page_id END,
+        modelHandle = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'modelHandle') THEN i.modelHandle ELSE SymbolBalloonGroup.modelHandle END,
+        balloonGroup = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'balloonGroup') THEN i.balloonGroup ELSE SymbolBalloonGroup.balloonGroup END,
+        project_id = CASE WHEN EXISTS (SELECT * FROM @fieldNameTable WHERE Value = 'project_id') THEN i.project_id ELSE SymbolBalloonGroup.project_id END
+    FROM SymbolBalloonGroup INNER JOIN @inputTable i ON i.id = SymbolBalloonGroup.id
+END
+GO
+
+CREATE PROCEDURE DeleteSymbolBalloonGroupTable
+    @inputTable IDTableType READONLY
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM SymbolBalloonGroup WHERE id IN (SELECT id FROM @inputTable)
+END
+GO
+
+/* ---- Data exchange: UUIDs ---------------------------------------------------------------- */
+
+CREATE PROCEDURE UpdateUUIDSymbol
+    @symbolid int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE Symbol SET uuid = @uuid WHERE id = @symbolid
+END
+GO
+
+CREATE PROCEDURE UpdateUUIDWireProperty
+    @wirePropID int,
+    @uuid nvarchar(50)
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE WireProperty SET uuid = @uuid WHERE id = @wirePropID
+END
+GO
+
+/* ---- Pending commands -------------------------------------------------------------------- */
+
+CREATE PROCEDURE AddPendingCommand
+    @name nvarchar(255),
+    @para1 nvarchar(max),
+    @para2 nvarchar(max),
+    @frompageid int,
+    @topageid int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO PendingCommand (name, para1, para2, frompage_id, topage_id, project_id)
+    VALUES (@name, @para1, @para2, @frompageid, @topageid, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdatePendingCommand
+    @name nvarchar(255),
+    @para1 nvarchar(max),
+    @para2 nvarchar(max),
+    @frompageid int,
+    @topageid int,
+    @projectid int,
+    @cmdid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE PendingCommand SET name = @name, para1 = @para1, para2 = @para2, frompage_id = @frompageid,
+        topage_id = @topageid, project_id = @projectid
+    WHERE id = @cmdid
+END
+GO
+
+CREATE PROCEDURE DeletePendingCommand
+    @cmdid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM PendingCommand WHERE id = @cmdid
+END
+GO
+
+/* ---- Multi-user command log: who did what to which object, when ------------------------ */
+
+CREATE PROCEDURE SavePageCmdLog
+    @operationcode int,
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'Page', @pageid, @pageid, SUSER_SNAME(), GETDATE(),
+        (SELECT ABS(project_id) FROM Page WHERE id = @pageid))
+END
+GO
+
+CREATE PROCEDURE SaveSymbolCmdLog
+    @operationcode int,
+    @symbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'Symbol', @symbolid, (SELECT page_id FROM Symbol WHERE id = @symbolid), SUSER_SNAME(), GETDATE(),
+        (SELECT ABS(project_id) FROM Symbol WHERE id = @symbolid))
+END
+GO
+
+CREATE PROCEDURE SaveCrossRefSymbolCmdLog
+    @operationcode int,
+    @crossrefsymbolid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'CrossRefSymbol', @crossrefsymbolid, (SELECT page_id FROM CrossRefSymbol WHERE id = @crossrefsymbolid),
+        SUSER_SNAME(), GETDATE(), (SELECT ABS(project_id) FROM CrossRefSymbol WHERE id = @crossrefsymbolid))
+END
+GO
+
+CREATE PROCEDURE SaveLogicalLineCmdLog
+    @operationcode int,
+    @LogicalLineid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO MuiltiUserLog (operationcode, objecttype, object_id, page_id, username, logtime, project_id)
+    VALUES (@operationcode, 'LogicalLine', @LogicalLineid, (SELECT page_id FROM LogicalLine WHERE id = @LogicalLineid),
+        SUSER_SNAME(), GETDATE(), (SELECT ABS(project_id) FROM LogicalLine WHERE id = @LogicalLineid))
+END
+GO
+
+/* ---- Temporary deletes (negative project_id, undone or purged with the page's undo info) -- */
+
+-- @isdelete = 1 deletes the jumpers on the symbol's connection points temporarily; 0 brings them back.
+CREATE PROCEDURE TempDeleteJumper
+    @isdelete int,
+    @symbolid int,
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE TerminalJumper SET project_id = CASE WHEN @isdelete = 1 THEN -@projectid ELSE @projectid END
+    WHERE project_id = CASE WHEN @isdelete = 1 THEN @projectid ELSE -@projectid END
+      AND (cp1_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
+        OR cp2_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid))
+END
+GO
+
+/* ---- Revisions of the project and of its pages ------------------------------------------- */
+
+CREATE PROCEDURE AddRevProject
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @checkedby nvarchar(255),
+    @checkeddate datetime,
+    @datecreated datetime,
+    @datecompleted datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @removeflag int,
+    @revfile nvarchar(255),
+    @iscurrent int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO RevProject (revno, username, checkedby, checked_date, date_created, date_completed, shortdesc, longdesc,
+        removeflag, revfile, iscurrent, project_id)
+    VALUES (@revno, @username, @checkedby, @checkeddate, @datecreated, @datecompleted, @shortdesc, @longdesc,
+        @removeflag, @revfile, @iscurrent, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateRevProject
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @checkedby nvarchar(255),
+    @checkeddate datetime,
+    @datecreated datetime,
+    @datecompleted datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @removeflag int,
+    @revfile nvarchar(255),
+    @iscurrent int,
+    @projectid int,
+    @revprojectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE RevProject SET revno = @revno, username = @username, checkedby = @checkedby, checked_date = @checkeddate,
+        date_created = @datecreated, date_completed = @datecompleted, shortdesc = @shortdesc, longdesc = @longdesc,
+        removeflag = @removeflag, revfile = @revfile, iscurrent = @iscurrent, project_id = @projectid
+    WHERE id = @revprojectid
+END
+GO
+
+CREATE PROCEDURE DeleteRevProject
+    @revprojectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM RevProject WHERE id = @revprojectid
+END
+GO
+
+CREATE PROCEDURE GetRevProject
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevProject
+    WHERE projectid = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevProject_P_id
+    @revprojectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevProject
+    WHERE id = @revprojectid
+END
+GO
+
+-- The revision marked current; the latest one when several are.
+CREATE PROCEDURE GetCurrentRevProject
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevProject
+    WHERE projectid = @projectid AND iscurrent = 1
+    ORDER BY id DESC
+END
+GO
+
+CREATE PROCEDURE AddRevPage
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @datecreated datetime,
+    @datemodified datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @modifytype nvarchar(255),
+    @prjrevno nvarchar(255),
+    @pageid int,
+    @oldpageid int,
+    @removeflag int,
+    @projectid int,
+    @newid int OUTPUT
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO RevPage (revno, username, date_created, date_modified, shortdesc, longdesc, modifytype, prjrevno,
+        page_id, oldpage_id, removeflag, project_id)
+    VALUES (@revno, @username, @datecreated, @datemodified, @shortdesc, @longdesc, @modifytype, @prjrevno,
+        @pageid, @oldpageid, @removeflag, @projectid)
+    SET @newid = SCOPE_IDENTITY()
+END
+GO
+
+CREATE PROCEDURE UpdateRevPage
+    @revno nvarchar(255),
+    @username nvarchar(255),
+    @datecreated datetime,
+    @datemodified datetime,
+    @shortdesc nvarchar(255),
+    @longdesc nvarchar(max),
+    @modifytype nvarchar(255),
+    @prjrevno nvarchar(255),
+    @pageid int,
+    @oldpageid int,
+    @removeflag int,
+    @projectid int,
+    @revpageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    UPDATE RevPage SET revno = @revno, username = @username, date_created = @datecreated, date_modified = @datemodified,
+        shortdesc = @shortdesc, longdesc = @longdesc, modifytype = @modifytype, prjrevno = @prjrevno, page_id = @pageid,
+        oldpage_id = @oldpageid, removeflag = @removeflag, project_id = @projectid
+    WHERE id = @revpageid
+END
+GO
+
+CREATE PROCEDURE DeleteRevPage
+    @revpageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    DELETE FROM RevPage WHERE id = @revpageid
+END
+GO
+
+CREATE PROCEDURE GetRevPage
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE projectid = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_id
+    @revpageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE id = @revpageid
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_pageid
+    @pageid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE pageid = @pageid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_prjrevno
+    @prjrevno nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE prjrevno = @prjrevno AND projectid = @projectid
+    ORDER BY id
+END
+GO
+
+CREATE PROCEDURE GetRevPage_P_type
+    @modifytype nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT * FROM V_RevPage
+    WHERE modifytype = @modifytype AND projectid = @projectid
+    ORDER BY id
+END
+GO
+
 /* ---- Terminals, jumpers and PLC texts -------------------------------------------------- */
 
 -- Terminal jumpers in the DataTable shape of CreateTerminalJumper.
@@ -4554,28 +6701,6 @@ AS
 BEGIN
     SET NOCOUNT ON
     DELETE FROM TerminalJumper WHERE id = @tjid
-END
-GO
-
--- The jumpers at the connection points of a symbol: @isdelete = 1 deletes them temporarily
--- (project_id negated, kept for undo), @isdelete = 0 brings them back.
-CREATE PROCEDURE TempDeleteJumper
-    @isdelete int,
-    @symbolid int,
-    @projectid int
-AS
-BEGIN
-    SET NOCOUNT ON
-    IF @isdelete = 1
-        UPDATE TerminalJumper SET project_id = -@projectid
-        WHERE project_id = @projectid
-          AND (cp1_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
-               OR cp2_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid))
-    ELSE
-        UPDATE TerminalJumper SET project_id = @projectid
-        WHERE project_id = -@projectid
-          AND (cp1_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid)
-               OR cp2_id IN (SELECT id FROM SymbolCP WHERE symbol_id = @symbolid))
 END
 GO
 
