@@ -83,6 +83,20 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         /// <summary>
+        /// What a project holds, as its readers give it: the names of its pages, devices, symbols,
+        /// wires and terminal jumpers, and its number of branches and lines.
+        /// </summary>
+        public static string Contents(SqlServerProject db, int projectId)
+        {
+            db.SetProjectID(projectId);
+            Func<System.Data.DataTable, string, string> names = (table, column) =>
+                string.Join(",", table.Rows.Cast<System.Data.DataRow>().Select(r => r[column].ToString()).OrderBy(n => n, StringComparer.Ordinal));
+            return string.Join(" | ", names(db.GetPage(), "name"), names(db.GetParentDevice(), "name"), names(db.GetDevice(), "name"),
+                names(db.GetSymbol(), "name"), names(db.GetWireNoText(), "name"), names(db.GetTerminalJumper(), "name"),
+                db.GetBranch().Rows.Count, db.GetTableBySQL2("SELECT id FROM LogicalLine WHERE project_id = " + projectId).Rows.Count);
+        }
+
+        /// <summary>
         /// Inserts a row of this project and returns its new id.
         /// </summary>
         public int Insert(string table, params object[] columnsAndValues)
