@@ -105,6 +105,11 @@ namespace System.Data.OleDb
             bool afterDot = prev >= 0 && t[prev].Kind == JetTokenKind.Dot;
             if (afterDot)
             {
+                // Table.column as a whole select item: Jet names the result column after the column.
+                if (inSelectList && (next < 0 || t[next].Kind == JetTokenKind.Comma || t[next].Is("FROM")))
+                {
+                    tok.Text = tok.Text + " AS " + JetToken.Quote(tok.Text);
+                }
                 return i;
             }
             if (tok.Is("SELECT"))

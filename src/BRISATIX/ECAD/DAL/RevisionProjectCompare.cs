@@ -637,10 +637,9 @@ namespace BRISATIX.ECAD.DAL
                     {
                         string strOldVal, strNewVal;
                         // The first device family of the symbol's device is read in each revision.
-                        // If a handle is missing from the second revision, this depends on what
-                        // Proxy.GetObject returns for no rows.
+                        // A handle missing from the second revision gives no value (null) and no row.
                         strOldVal = GetObjectBySQL("SELECT Device.devicefamily FROM Symbol INNER JOIN Device ON Symbol.device_id = Device.id where Symbol.handle='" + SqlQuote(dr["handle"]) + "'", iConn1).ToString();
-                        strNewVal = GetObjectBySQL("SELECT Device.devicefamily FROM Symbol INNER JOIN Device ON Symbol.device_id = Device.id where Symbol.handle='" + SqlQuote(dr["handle"]) + "'", iConn2).ToString();
+                        strNewVal = Convert.ToString(GetObjectBySQL("SELECT Device.devicefamily FROM Symbol INNER JOIN Device ON Symbol.device_id = Device.id where Symbol.handle='" + SqlQuote(dr["handle"]) + "'", iConn2));
                         // A family change is reported only when both values are non-empty.
                         if ((strOldVal != strNewVal) && (strOldVal.Length > 0) && (strNewVal.Length > 0))
                         {
