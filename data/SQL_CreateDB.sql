@@ -1615,7 +1615,7 @@ GO
 
 CREATE VIEW CreatePageBranch AS
 SELECT id, PagePotential_id AS pagepotentialid, page_id AS pageid, cp1_id AS cp1id, cp2_id AS cp2id, group_index,
-    isforce, refid
+    isforce, refid, project_id AS projectid
 FROM PageBranch
 GO
 

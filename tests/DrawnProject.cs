@@ -15,7 +15,7 @@ namespace BRISATIX.ECAD.DAL.Tests
     internal sealed class DrawnProject
     {
         public SqlServerProject Db;
-        public int ProjectId, Page1, Page2, X1, K1, W1Device, Line1, Line2, PlcSymbol;
+        public int ProjectId, Page1, Page2, X1, K1, W1Device, Line1, Line2, PlcSymbol, Potential1;
         public int[] TerminalSymbols = new int[3];
         /// <summary>Connection points a and b of terminals 1, 2 and 10: T[terminal, side].</summary>
         public int[,] T = new int[3, 2];
@@ -56,15 +56,18 @@ namespace BRISATIX.ECAD.DAL.Tests
                 "x", 50.0, "y", 20.0, "line_no", "4", "handle", "C1");
             p.Insert("Description", "name", "Length", "description", "25 m", "type", "Device", "ownerId", p.W1Device);
 
-            // X1:1 b - M1:U through cable W1 (wire 101, potential 7); X1:2 a - K1:A1 (wire 102).
+            // X1:1 b - M1:U through cable W1 (wire 101, Potential1); X1:2 a - K1:A1 (wire 102). Potential ids
+            // are reserved, as they are unique in the database.
+            p.Potential1 = db.GetNextPotentialID();
+            int potential2 = db.GetNextPotentialID();
             int gauge = p.Insert("WireProperty", "gauge", "1.5", "color", "BK", "lineuse", "Power");
             int wire101 = p.Insert("WireNoText", "name", "101", "anum", "0310", "page_id", p.Page1, "installation_id", plant, "location_id", cabinet);
             int wire102 = p.Insert("WireNoText", "name", "102", "anum", "0310", "page_id", p.Page1, "installation_id", plant, "location_id", cabinet);
-            int branch1 = p.Insert("Branch", "potential_id", 7, "cp1_id", p.T[0, 1], "cp2_id", p.MU, "page_id", p.Page1, "wirenotext_id", wire101, "wireproperty_id", gauge);
-            int branch2 = p.Insert("Branch", "potential_id", 8, "cp1_id", p.T[1, 0], "cp2_id", p.KA1, "page_id", p.Page1, "wirenotext_id", wire102);
-            p.Line1 = p.Insert("LogicalLine", "x1", 0.0, "y1", 20.0, "x2", 100.0, "y2", 20.0, "page_id", p.Page1, "potential_id", 7, "branch_id", branch1,
+            int branch1 = p.Insert("Branch", "potential_id", p.Potential1, "cp1_id", p.T[0, 1], "cp2_id", p.MU, "page_id", p.Page1, "wirenotext_id", wire101, "wireproperty_id", gauge);
+            int branch2 = p.Insert("Branch", "potential_id", potential2, "cp1_id", p.T[1, 0], "cp2_id", p.KA1, "page_id", p.Page1, "wirenotext_id", wire102);
+            p.Line1 = p.Insert("LogicalLine", "x1", 0.0, "y1", 20.0, "x2", 100.0, "y2", 20.0, "page_id", p.Page1, "potential_id", p.Potential1, "branch_id", branch1,
                 "cable_id", cable, "wireproperty_id", gauge);
-            p.Line2 = p.Insert("LogicalLine", "x1", 0.0, "y1", 40.0, "x2", 100.0, "y2", 40.0, "page_id", p.Page1, "potential_id", 8, "branch_id", branch2);
+            p.Line2 = p.Insert("LogicalLine", "x1", 0.0, "y1", 40.0, "x2", 100.0, "y2", 40.0, "page_id", p.Page1, "potential_id", potential2, "branch_id", branch2);
             p.Execute("UPDATE WireNoText SET logicalline_id = @line WHERE id = @id", "line", p.Line1, "id", wire101);
 
             int plc = p.Insert("ParentDevice", "name", "PLC1", "anum", "$PLC01", "installation_id", plant, "location_id", cabinet);

@@ -25,7 +25,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal(new object[] { "1", "2", "10" }, Column(db.GetTerminalParentDeviceForOrder(p.X1), "TerminalNo"));
             DataTable strip = db.GetTerminalParentDevice(p.X1, "0");
             Assert.Equal(new object[] { "a;b", "a;b", "a;b" }, Column(strip, "ConnectionPoint"));
-            Assert.Equal(7, strip.Rows[0]["Potential"]);
+            Assert.Equal(p.Potential1, strip.Rows[0]["Potential"]);
             // The family TB has no DevInfo in the project: the terminals get no order in the family.
             Assert.All(Column(strip, "SnInFamily"), sn => Assert.Equal(DBNull.Value, sn));
 

@@ -79,7 +79,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         {
             TwoPages d = new TwoPages();
             ElectricalDb.ClearCache();
-            int potential = d.Db.GetNextPotentialID();
+            int potential = ElectricalDb.TempPotentialFactory.GetNextPotentialID();
             Assert.Equal(potential, ElectricalDb.TempPotentialFactory.GetTempPotentialByProject(d.ProjectId).Single().id);
             int line1 = d.Db.SaveLogicalLine(d.Line(d.Page1, potential, null, "1A"), Add);
             int line2 = d.Db.SaveLogicalLine(d.Line(d.Page2, potential, null, "2A"), Add);
@@ -107,11 +107,14 @@ namespace BRISATIX.ECAD.DAL.Tests
             ElectricalDb.ClearCache();
             Assert.Equal(4, ElectricalDb.BranchFactory.GetBranchByProject(d.ProjectId).Single().group_index);
 
-            int pageBranch = d.Db.SavePageBranch(NewPageBranch(d, d.Page1), Add);
-            d.Db.SavePageBranch(NewPageBranch(d, null), Add);
+            PageBranch pageBranch = new PageBranch { PagePotential_id = 7, cp1_id = d.A1, cp2_id = d.L1, project_id = d.ProjectId };
+            pageBranch.id = ElectricalDb.PageBranchFactory.AddPageBranch(pageBranch);
+            pageBranch.page_id = d.Page1;
+            ElectricalDb.PageBranchFactory.UpdatePageBranch(pageBranch);
+            d.Db.SavePageBranch(ProjectStructureTests.NewRow(d.Db, ECTTYPE_ENUM.PageBranch, "cp1id", d.A2, "cp2id", d.X2), Add);
             Assert.Equal(2, ElectricalDb.PageBranchFactory.GetPageBranchByProject(d.ProjectId).Count);
-            Assert.Equal(pageBranch, ElectricalDb.PageBranchFactory.GetPageBranchByPage(d.Page1).Single().id);
-            ElectricalDb.PageBranchFactory.DeletePageBranch(new PageBranch { id = pageBranch });
+            Assert.Equal(pageBranch.id, ElectricalDb.PageBranchFactory.GetPageBranchByPage(d.Page1).Single().id);
+            ElectricalDb.PageBranchFactory.DeletePageBranch(pageBranch);
 
             int forced = TwoPages.Insert("ForceConnection", "cp1_id, cp2_id, line_id, project_id", d.A2, d.X2, line1, d.ProjectId);
             Assert.True(ElectricalDb.ForceConnectionFactory.IsForceConnection(d.X2, d.A2));
@@ -136,12 +139,11 @@ namespace BRISATIX.ECAD.DAL.Tests
 
             d.Db.SavePageLink(d.PageLink(d.L2, d.LinkSymbol2, d.L1, d.Page2, "1"), Add);
             d.Db.SavePageLink(d.PageLink(d.L1, d.LinkSymbol1, d.L2, d.Page1, "1"), Add);
+            PageLink link = ElectricalDb.PageLinkFactory.GetPageLinkByProject(d.ProjectId).First();
             Assert.Equal(new[] { d.L1, d.L2 }, ElectricalDb.PageLinkFactory.GetPageLinkByProject(d.ProjectId).Select(l => l.symbolcp_id));
-        }
-
-        private static System.Data.DataRow NewPageBranch(TwoPages d, int? page)
-        {
-            return ProjectStructureTests.NewRow(d.Db, ECTTYPE_ENUM.PageBranch, "pagepotentialid", 7, "pageid", page, "cp1id", d.A1, "cp2id", d.L1, "group_index", 1, "isforce", 0);
+            link.group_name = "2";
+            ElectricalDb.PageLinkFactory.UpdatePageLink(link);
+            Assert.Equal("2", d.Db.GetPageLinkBySymbolCPid(d.L1)["group_name"]);
         }
     }
 }

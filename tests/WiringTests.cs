@@ -90,7 +90,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         public DataRow PageLink(int cp, int symbol, int target, int page, string group)
         {
             return NewRow(Db, ECTTYPE_ENUM.PageLink, "symbolcpid", cp, "symbolid", symbol, "deviceid", LinkDevice, "parentdeviceid", Link, "type", 1,
-                "group_name", group, "targetcpid", target, "pageid", page, "projectid", ProjectId);
+                "group_name", group, "targetcpid", target, "pagepotentialid", 9, "pageid", page, "projectid", ProjectId);
         }
 
         public DataRow Branch(int cp1, int cp2, int? potential, int page)
@@ -137,6 +137,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             db.SavePageLink(d.PageLink(d.L2, d.LinkSymbol2, d.L1, d.Page2, "1"), Add);
             Assert.Equal(2, db.GetPageLink().Rows.Count);
             Assert.Single(db.GetPageLinkBySymbolid(d.LinkSymbol1).Rows);
+            Assert.Equal(2, db.GetPageLinkByPotential(9).Rows.Count);
             Assert.Equal(2, db.GetPageLinkByParentDevice(d.Link).Rows.Count);
             Assert.Equal(d.L1, Convert.ToInt32(db.GetPageLinkBySymbolCPid(d.L2)["targetcpid"]));
             Assert.Equal(2, db.GetWireLinkUsage(d.Link).Rows.Count);
@@ -172,13 +173,14 @@ namespace BRISATIX.ECAD.DAL.Tests
             int coilToLink = db.SaveBranch(d.Branch(d.A1, d.L1, potential, d.Page1), Add);
             int linkToLamp = db.SaveBranch(d.Branch(d.L2, d.X1, potential, d.Page2), Add);
             int across = db.SaveBranch(d.Branch(d.A2, d.X2, null, d.Page1), Add);
-            int line = db.SaveLogicalLine(d.Line(d.Page1, potential, coilToLink, "1A"), Add);
+            int line = db.SaveLogicalLine(d.Line(d.Page1, potential, coilToLink, "1A", d.Cable), Add);
 
             Assert.Equal(3, db.GetBranch().Rows.Count);
             Assert.Equal(2, db.GetBranchByPotential(potential).Rows.Count);
             Assert.Equal(d.L1, Convert.ToInt32(db.GetBranchById(coilToLink)["cp2id"]));
             Assert.Equal(linkToLamp, Convert.ToInt32(db.GetBranchBycpid(d.X1).Rows.Cast<DataRow>().Single()["id"]));
             Assert.Equal(coilToLink, Convert.ToInt32(db.GetBranchByLogicalLineId(line)["id"]));
+            Assert.Equal("-W1", db.GetCableFromBranch(coilToLink)["name"]);
             Assert.Equal(across, Convert.ToInt32(db.GetRW_Branch(d.Page2, d.Page1).Rows.Cast<DataRow>().Single()["id"]));
 
             // the wire number and wire property of a branch come from its potential when it has none

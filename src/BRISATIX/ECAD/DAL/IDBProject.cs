@@ -30,5 +30,8 @@ namespace BRISATIX.ECAD.DAL
         DataTable GetSymbolCP(int symbolid);
         DataTable GetSymbolFromParentDevice(int parentdeviceid);
         int SaveLogicalLine(DataRow lineRow, int actionId);
+        int SavePageBranch(DataRow branchRow, int actionId);
+        void SavePageLink(DataRow pagelinkRow, int actionId);
+        int GetNextPotentialID();
     }
 }

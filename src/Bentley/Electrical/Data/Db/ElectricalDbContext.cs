@@ -134,16 +134,16 @@ namespace Bentley.Electrical.Data.Db
             // Unset nullable values are left as DBNull in the new row.
             if (pageBranch.PagePotential_id.HasValue)
             {
-                row["PagePotential_id"] = pageBranch.PagePotential_id.Value;
+                row["pagepotentialid"] = pageBranch.PagePotential_id.Value;
             }
 
             if (pageBranch.page_id.HasValue)
             {
-                row["page_id"] = pageBranch.page_id.Value;
+                row["pageid"] = pageBranch.page_id.Value;
             }
 
-            row["cp1_id"] = pageBranch.cp1_id;
-            row["cp2_id"] = pageBranch.cp2_id;
+            row["cp1id"] = pageBranch.cp1_id;
+            row["cp2id"] = pageBranch.cp2_id;
 
             if (pageBranch.group_index.HasValue)
             {
@@ -155,7 +155,7 @@ namespace Bentley.Electrical.Data.Db
                 row["isforce"] = pageBranch.isforce.Value;
             }
 
-            row["project_id"] = pageBranch.project_id;
+            row["projectid"] = pageBranch.project_id;
 
             if (pageBranch.refid.HasValue)
             {
@@ -167,12 +167,12 @@ namespace Bentley.Electrical.Data.Db
 
         public int AddPageBranch(PageBranch pageBranch)
         {
-            return 0;
+            return Utility.s_db.SavePageBranch(this.CreatePageBranchDataRow(pageBranch), 1);
         }
 
         public void UpdatePageBranch(PageBranch pageBranch)
         {
-            
+            Utility.s_db.SavePageBranch(this.CreatePageBranchDataRow(pageBranch), 0);
         }
 
         /// <summary>
@@ -398,7 +398,7 @@ namespace Bentley.Electrical.Data.Db
 
         public void UpdatePageLink(PageLink pageLink)
         {
-            
+            Utility.s_db.SavePageLink(this.CreatePageLinkDataRow(pageLink), 0);
         }
         #endregion PageLink
 
@@ -539,7 +539,7 @@ namespace Bentley.Electrical.Data.Db
 
         public int GetNextPotentialID()
         {
-            return 0;
+            return Utility.s_db.GetNextPotentialID();
         }
 
         public int AddTempPotential(TempPotential pot)
