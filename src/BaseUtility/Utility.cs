@@ -35,13 +35,14 @@ namespace BaseUtility
 
         /// <summary>
         /// Removes repeated names, ignoring case, from a list of symbol names separated by ';' or
-        /// '|'; the list keeps its separator and its trailing separator.
+        /// '|'; the list keeps its separator and its leading and trailing separators.
         /// </summary>
         public static string DistinctSymbolNames(string names)
         {
             char separator = names.IndexOf('|') >= 0 && names.IndexOf(';') < 0 ? '|' : ';';
             IEnumerable<string> distinct = names.Split(separator).Where(n => n.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase);
             string joined = string.Join(separator.ToString(), distinct);
+            joined = names.StartsWith(separator.ToString()) && joined.Length > 0 ? separator + joined : joined;
             return names.EndsWith(separator.ToString()) && joined.Length > 0 ? joined + separator : joined;
         }
 

@@ -13,10 +13,10 @@ BEGIN;
 
 INSERT INTO BlkInfo (blkName, anum, blkDesc, desc_id, type, date_modify, category, blkSymXML) VALUES
 ('CR_COIL', '$CR_COIL', 'Control relay coil', '', 'Schematic', '2024-01-15 09:30:00', 'Symbols;Relays;',
- '<symbol name="CR_COIL" type="Schematic" mark="0" prefix="IN"><text name="DeviceID1" ip="-6 4"><value default="CR" hidden="0"/></text><text name="CrossReference" ip="0 -12"/><cp name="cp1" ip="-5 0"><text><value default="A1" hidden="0"/></text></cp><cp name="cp2" ip="5 0"><text><value default="A2" hidden="0"/></text></cp></symbol>');
+ '<symbol name="CR_COIL" type="Schematic" date="2024-01-15 09:30:00" mark="0" prefix="IN"><text name="DeviceID1" ip="-6 4"><value default="CR" hidden="0"/></text><text name="CrossReference" ip="0 -12"/><cp name="cp1" ip="-5 0"><text><value default="A1" hidden="0"/></text></cp><cp name="cp2" ip="5 0"><text><value default="A2" hidden="0"/></text></cp></symbol>');
 
 INSERT INTO DevInfo (devFamily, anum, devDesc, desc_id, devSymName, date_modify, category, devFamilyXML) VALUES
-('CR', '$CR', 'Control relay', '', 'CR_COIL;', '2024-01-20 10:00:00', 'Families;',
+('CR', '$CR', 'Control relay', '', ';CR_COIL;', '2024-01-20 10:00:00', 'Families;',
  '<deviceFamily name="CR" version="1.0" type="std"><descs><desc order="1" name="Description" phraseid="">Control relay</desc></descs><xref name="" symbolName="" abs="false" ip=" "/><symbolRef name="Coil" desc="Coil"><choice name="Coil" symbolName="CR_COIL" number=""><xcp name="A1" potgrp=""/><xcp name="A2" potgrp=""/></choice></symbolRef></deviceFamily>');
 
 INSERT INTO MacroInfo (mcrName, anum, mcrDesc, desc_id, date_modify, category, mcrXML) VALUES

@@ -1435,7 +1435,7 @@ namespace BRISATIX.ECAD.DAL
 
         public DateTime GetNow()
         {
-            return Convert.ToDateTime(GetRowBySQL("SELECT Now()")[0]);
+            return Convert.ToDateTime(new OleDbCommand("SELECT Now()", _Conn).ExecuteScalar());
         }
 
         #region report

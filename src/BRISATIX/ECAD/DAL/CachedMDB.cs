@@ -22,7 +22,7 @@ namespace BRISATIX.ECAD.DAL
 
             // The watcher tracks only last-write changes to the one network file, so any change
             // marks the cache dirty.
-            MdbWatcher = new FileSystemWatcher(Path.GetDirectoryName(netpath), Path.GetFileName(netpath));
+            MdbWatcher = new FileSystemWatcher(Directory.GetParent(netpath).FullName, Path.GetFileName(netpath));
             MdbWatcher.NotifyFilter = NotifyFilters.LastWrite;
             MdbWatcher.Changed += new FileSystemEventHandler(MdbWatcher_Changed);
             MdbWatcher.EnableRaisingEvents = true;
