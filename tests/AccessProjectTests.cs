@@ -66,8 +66,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             AccessProject project = new AccessProject("Plant", folder);
             Assert.Null(project.CreateDataTable(ECTTYPE_ENUM.Symbol));
             Assert.False(project.exist(ECTTYPE_ENUM.Symbol, "K1"));
-            Assert.Equal(3, Dialogs.Shown.Count);
             project.DB_Remove(null, null, null, Path.Combine(folder, "Missing.mdb"));
+            Assert.Equal(3, Dialogs.Shown.Count);
         }
     }
 }

@@ -68,6 +68,28 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         [Fact]
+        public void CatalogsAreJoinedInProcessWhenTheHostAsksForIt()
+        {
+            string root = CatalogFolders.NewRoot("ecad-catalogs-");
+            string iec = CatalogFolders.Copy(root, "IEC"), ansi = CatalogFolders.Copy(root, "ANSI-IEEE");
+            DBDevice catalog = m_folders.Catalog;
+            Environment.SetEnvironmentVariable("ELEC_CREATEVIEW_PARTWOW6432", "1");
+            try
+            {
+                catalog.CreateView(new[] { ansi + DBDevice.CATALOG_MDB, iec + DBDevice.CATALOG_MDB });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ELEC_CREATEVIEW_PARTWOW6432", null);
+            }
+            Assert.Equal(new[] { ansi.TrimEnd('\\'), iec.TrimEnd('\\') }, catalog.GetCatalogPaths());
+            Assert.Equal(ansi.TrimEnd('\\'), catalog.FindSymbolPath("CR_COIL").TrimEnd('\\'));
+            Assert.Equal(iec.TrimEnd('\\'), catalog.FindFamilyPath("RELAY").TrimEnd('\\'));
+            Assert.Equal(3, catalog.GetMacros().Rows.Count);
+            Assert.Empty(Dialogs.Shown);
+        }
+
+        [Fact]
         public void CatalogTimesComeFromTheDrawingFiles()
         {
             string root = CatalogFolders.NewRoot("ecad-catalogs-");

@@ -16,7 +16,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             return call == EDAL_CALL_PWAPI.GetWorkingFile ? argument : (object)false;
         }
 
-        private static DBDevice OpenCatalog()
+        internal static DBDevice OpenCatalog()
         {
             Dialogs.Answer();
             DBDevice catalog = DBDevice.GetInstance();

@@ -25,7 +25,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Null(db.GetTableBySQL("SELECT name" + ofProject + " AND serialno = 3"));
             Assert.Null(db.GetRowBySQL("SELECT name" + ofProject + " AND serialno = 3"));
             Assert.True(db.exist(ECTTYPE_ENUM.DrawingSet, "Set A"));
-            Assert.False(db.exist(ECTTYPE_ENUM.DrawingSet, "Set C"));
+            Assert.False(db.exist(ECTTYPE_ENUM.DrawingSet, "NO_SUCH_SET"));
 
             Assert.Equal(2, db.GetTableByProcedure("GetDrawingSet", new ArrayList { "projectid;" + projectId }).Rows.Count);
             DataSet sets = db.ExecuteProcedure("GetDrawingSet", new[] { "projectid" }, new[] { projectId.ToString() });

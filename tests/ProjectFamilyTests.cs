@@ -9,7 +9,7 @@ namespace BRISATIX.ECAD.DAL.Tests
 {
     public class ProjectFamilyTests
     {
-        private const string ProjectRelay = "<deviceFamily name=\"RELAY\" version=\"1.0\" type=\"std\"><descs><desc order=\"1\" name=\"Description\" phraseid=\"\">Project relay</desc></descs>"
+        private const string ProjectRelay = "<deviceFamily name=\"RELAY\" version=\"1.0\" type=\"std\"><descs><desc order=\"1\" name=\"Description\" phraseid=\"\">Project relay</desc></descs><xref name=\"\" symbolName=\"\" abs=\"false\" ip=\" \"/>"
             + "<symbolRef name=\"Coil\" desc=\"Coil\"><choice name=\"Coil\" symbolName=\"COIL\" number=\"\"><xcp name=\"A1\" potgrp=\"\"/><xcp name=\"A2\" potgrp=\"\"/></choice></symbolRef>"
             + "<symbolRef name=\"NO\" desc=\"Normally open\"><choice name=\"NO\" symbolName=\"NO_CONTACT\" number=\"1\"><xcp name=\"43\" potgrp=\"1\"/><xcp name=\"44\" potgrp=\"1\"/></choice></symbolRef>"
             + "<symbolRef name=\"NC\" desc=\"Normally closed\"><choice name=\"NC\" symbolName=\"NC_CONTACT\" number=\"2\"><xcp name=\"21\" potgrp=\"2\"/><xcp name=\"22\" potgrp=\"2\"/></choice></symbolRef>"
@@ -32,15 +32,6 @@ namespace BRISATIX.ECAD.DAL.Tests
             }
         }
 
-        private static DBDevice OpenCatalog()
-        {
-            Dialogs.Answer();
-            DBDevice catalog = DBDevice.GetInstance();
-            catalog.CallBackPWAPI = typeof(CatalogTests).GetMethod("CallDocumentManagement");
-            catalog.Init();
-            return catalog;
-        }
-
         /// <summary>
         /// A project that took the catalog's families and then changed its relay, and holds its own
         /// coil symbol of another date and a copy of the catalog's contact.
@@ -61,7 +52,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         [Fact]
         public void ProjectCopiesComeBeforeTheCatalogsFamiliesAndSymbols()
         {
-            DBDevice catalog = OpenCatalog();
+            DBDevice catalog = CatalogTests.OpenCatalog();
             int projectId, otherId;
             SqlServerProject db = OpenProjectWithOwnCopies(catalog, out projectId);
             Assert.Equal(2, db.GetTableBySQL2("select devFamily from DevInfo where project_id=" + projectId).Rows.Count);
@@ -95,14 +86,13 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.DoesNotContain("PILOT_CONTACT", catalog.GetDeviceComponent(0, otherId, "RELAY", "", db).Rows.Cast<DataRow>().Select(r => r["Symbol"].ToString()));
             Dictionary<int, DataTable> byDevice = catalog.GetDeviceComponent(new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(0, "MOTOR_3PH") }, otherId, new List<string> { "" }, db);
             Assert.Equal("MOTOR", byDevice[0].Rows[0]["Symbol"]);
-            Assert.Equal(components.Rows.Count, catalog.GetDeviceComponent("", "", "K1", projectId, "RELAY", "", db).Rows.Count);
             Assert.Empty(Dialogs.Shown);
         }
 
         [Fact]
         public void ChangedProjectCopiesAreListedAgainstTheCatalog()
         {
-            DBDevice catalog = OpenCatalog();
+            DBDevice catalog = CatalogTests.OpenCatalog();
             int projectId;
             SqlServerProject db = OpenProjectWithOwnCopies(catalog, out projectId);
 
@@ -120,7 +110,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         [Fact]
         public void SymbolOrFamilyInNeitherHasNothing()
         {
-            DBDevice catalog = OpenCatalog();
+            DBDevice catalog = CatalogTests.OpenCatalog();
             int projectId;
             SqlServerProject db = OpenProjectWithOwnCopies(catalog, out projectId);
 

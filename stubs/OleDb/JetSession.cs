@@ -8,7 +8,7 @@
 // Jet SQL). Each one without parameters whose body is a SELECT is made a TEMP view of the same
 // name on every connection, so other statements use it like a table, as Jet does. A view whose
 // body is "SELECT * FROM t IN 'path'" is a linked table: the file is attached when the
-// connection opens.
+// connection opens. Queries another connection makes or drops are taken up at the next statement.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -28,6 +28,7 @@ namespace System.Data.OleDb
         private readonly string m_path;
         private readonly bool m_readOnly;
         private SqliteConnection m_conn;
+        private long m_dataVersion;
         private readonly Dictionary<string, string> m_attached = new Dictionary<string, string>(StringComparer.Ordinal);
 
         internal SqliteTransaction Transaction;
@@ -94,6 +95,7 @@ namespace System.Data.OleDb
             Exec("PRAGMA legacy_alter_table=ON");
             m_attached.Clear();
             LoadSavedQueries();
+            m_dataVersion = DataVersion();
         }
 
         public void Close()
@@ -276,6 +278,27 @@ namespace System.Data.OleDb
             }
         }
 
+        private long DataVersion()
+        {
+            return Convert.ToInt64(Query("PRAGMA data_version")[0][0], CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Takes up the saved queries as they are now when another connection has changed the file
+        /// since, as Jet sees a query another connection made or dropped at once.
+        /// </summary>
+        private void RefreshSavedQueries()
+        {
+            long version = DataVersion();
+            if (version == m_dataVersion) return;
+            m_dataVersion = version;
+            foreach (object[] view in Query("SELECT name FROM sqlite_temp_master WHERE type='view'"))
+            {
+                Exec("DROP VIEW temp." + JetToken.Quote(Convert.ToString(view[0])));
+            }
+            LoadSavedQueries();
+        }
+
         private void MakeTempView(SavedQuery q)
         {
             if (q.ParamNames.Count > 0 || !q.IsSelect || HasParametersClause(q.Body)) return;
@@ -356,6 +379,7 @@ namespace System.Data.OleDb
         public DbDataReader Run(OleDbCommand cmd, bool wantReader, CommandBehavior behavior, out int affected)
         {
             affected = 0;
+            RefreshSavedQueries();
             List<object> values = cmd.Parameters.Cast<OleDbParameter>().Select(p => JetTypes.ToStorage(p.Value)).ToList();
             string text = cmd.CommandText ?? string.Empty;
             if (cmd.CommandType == CommandType.StoredProcedure)

@@ -422,7 +422,7 @@ namespace BRISATIX.ECAD.DAL
         /// <returns>family</returns>
         public string HasDeviceFamilySqlMDB(string symbolName)
         {
-            return String.Format(@"select devFamily from DevInfo where devSymName='{0}' or devSymName Like '%;{0}' or devSymName Like '%;{0};%' or devSymName Like '{0};%'", symbolName.Replace("'", "''"));
+            return String.Format(@"select devFamily from DevInfo where (devSymName='{0}' or devSymName Like '%;{0}' or devSymName Like '%;{0};%' or devSymName Like '{0};%')", symbolName.Replace("'", "''"));
         }
         public string HasDeviceFamilySql(string symbolName, int projectid)
         {
