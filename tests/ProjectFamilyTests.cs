@@ -86,6 +86,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.DoesNotContain("PILOT_CONTACT", catalog.GetDeviceComponent(0, otherId, "RELAY", "", db).Rows.Cast<DataRow>().Select(r => r["Symbol"].ToString()));
             Dictionary<int, DataTable> byDevice = catalog.GetDeviceComponent(new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(0, "MOTOR_3PH") }, otherId, new List<string> { "" }, db);
             Assert.Equal("MOTOR", byDevice[0].Rows[0]["Symbol"]);
+            Assert.Equal(components.Rows.Count, catalog.GetDeviceComponent("", "", "K1", projectId, "RELAY", "", db).Rows.Count);
             Assert.Empty(Dialogs.Shown);
         }
 

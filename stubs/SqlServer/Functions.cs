@@ -272,6 +272,7 @@ namespace SqlServerStandIn
                 {
                     string s = ((string)v).Trim();
                     long l;
+                    if (s.Length == 0) return 0L; // as SQL Server converts an empty string
                     if (long.TryParse(s, NumberStyles.Integer, F.Inv, out l)) return t.Name == "bit" ? (l != 0 ? 1L : 0L) : l;
                     if (t.Name == "bit") return Conv.ToLong(s) != 0 ? 1L : 0L;
                     throw new SqlError(245, 16, "Conversion failed when converting the nvarchar value '" + s + "' to data type " + t.Name + ".");
