@@ -162,7 +162,7 @@ namespace MDBProxy
         /// <summary>
         /// Links tables of other .mdb files into the file at mdbPath: each local name becomes a
         /// query over the remote table ("Jet OLEDB:Remote Table Name") of the linked file ("Jet
-        /// OLEDB:Link Datasource").
+        /// OLEDB:Link Datasource"), or of the ODBC source its "Jet OLEDB:Link Provider String" names.
         /// </summary>
         public static void CreateLinkedExternalTable(string mdbPath, List<string> localTableNames, List<Dictionary<string, object>> linkProperties)
         {
@@ -171,8 +171,11 @@ namespace MDBProxy
             {
                 for (int i = 0; i < localTableNames.Count; i++)
                 {
-                    ExecuteSQL(connectionId, string.Format("CREATE VIEW [{0}] AS SELECT * FROM [{1}] IN '{2}'", localTableNames[i],
-                        linkProperties[i]["Jet OLEDB:Remote Table Name"], linkProperties[i]["Jet OLEDB:Link Datasource"].ToString().Replace("'", "''")));
+                    object provider;
+                    string source = linkProperties[i].TryGetValue("Jet OLEDB:Link Provider String", out provider) && !string.IsNullOrEmpty((string)provider)
+                        ? "'' [" + provider + "]" : "'" + linkProperties[i]["Jet OLEDB:Link Datasource"].ToString().Replace("'", "''") + "'";
+                    ExecuteSQL(connectionId, string.Format("CREATE VIEW [{0}] AS SELECT * FROM [{1}] IN {2}", localTableNames[i],
+                        linkProperties[i]["Jet OLEDB:Remote Table Name"], source));
                 }
             }
             finally

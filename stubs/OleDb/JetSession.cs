@@ -169,8 +169,9 @@ namespace System.Data.OleDb
         // ------------------------------------------------------------------ attached files
 
         /// <summary>Attaches a database file named in IN 'path' (or a link) and returns its schema name.</summary>
-        internal string Attach(string path)
+        internal string Attach(string path, string table)
         {
+            if (path != null && path.StartsWith("ODBC;", StringComparison.OrdinalIgnoreCase)) return AttachOdbc(path, table);
             if (string.IsNullOrWhiteSpace(path)) throw new OleDbException("Could not find file '" + path + "'.", -2147467259);
             string local = LocalPath(path);
             string full = Path.GetFullPath(local);
@@ -184,6 +185,44 @@ namespace System.Data.OleDb
             alias = "jetdb" + (m_attached.Count + 1).ToString(CultureInfo.InvariantCulture);
             Exec("ATTACH DATABASE @a1 AS " + alias, full);
             m_attached[full] = alias;
+            return alias;
+        }
+
+        /// <summary>
+        /// A table of an ODBC source (a SQL Server database, as the ODBC driver for SQL Server reaches
+        /// it): read through SqlClient, once per connection, into an in-memory database attached for
+        /// the source; returns its schema name.
+        /// </summary>
+        private string AttachOdbc(string connect, string table)
+        {
+            string alias;
+            if (!m_attached.TryGetValue(connect, out alias))
+            {
+                alias = "jetdb" + (m_attached.Count + 1).ToString(CultureInfo.InvariantCulture);
+                Exec("ATTACH DATABASE ':memory:' AS " + alias);
+                m_attached[connect] = alias;
+            }
+            if (Query("SELECT 1 FROM " + alias + ".sqlite_master WHERE type='table' AND name=@a1 COLLATE NOCASE", table).Count > 0) return alias;
+            // Server, Database, Uid, Pwd and Trusted_Connection mean the same to SqlClient.
+            string sqlClient = string.Join(";", connect.Split(';').Skip(1).Where(p => !p.TrimStart().StartsWith("Driver=", StringComparison.OrdinalIgnoreCase)));
+            using (System.Data.SqlClient.SqlConnection source = new System.Data.SqlClient.SqlConnection(sqlClient))
+            using (System.Data.SqlClient.SqlCommand select = new System.Data.SqlClient.SqlCommand("SELECT * FROM [" + table.Replace("]", "]]") + "]", source))
+            {
+                source.Open();
+                using (System.Data.SqlClient.SqlDataReader reader = select.ExecuteReader())
+                {
+                    string target = alias + "." + JetToken.Quote(table);
+                    IEnumerable<int> columns = Enumerable.Range(0, reader.FieldCount);
+                    Exec("CREATE TABLE " + target + " (" + string.Join(", ", columns.Select(c => JetToken.Quote(reader.GetName(c)) + " " + reader.GetDataTypeName(c))) + ")");
+                    string insert = "INSERT INTO " + target + " VALUES (" + string.Join(", ", columns.Select(c => "@a" + (c + 1).ToString(CultureInfo.InvariantCulture))) + ")";
+                    while (reader.Read())
+                    {
+                        object[] values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        Exec(insert, values);
+                    }
+                }
+            }
             return alias;
         }
 

@@ -38,9 +38,9 @@ namespace System.Data.OleDb
 
         /// <summary>
         /// Rewrites an expression-level statement (SELECT, INSERT, UPDATE, DELETE) in place.
-        /// attach maps an external database path (IN 'path') to the schema name it is attached as.
+        /// attach maps an external database path (IN 'path') or ODBC source, and the table read from it, to the schema name it is attached as.
         /// </summary>
-        public static void TranslateGeneral(List<JetToken> t, Func<string, string> attach)
+        public static void TranslateGeneral(List<JetToken> t, Func<string, string, string> attach)
         {
             Stack<bool> selectStack = new Stack<bool>();
             bool inSelectList = false;
@@ -97,7 +97,7 @@ namespace System.Data.OleDb
             }
         }
 
-        private static int TranslateWord(List<JetToken> t, int i, ref bool inSelectList, Func<string, string> attach)
+        private static int TranslateWord(List<JetToken> t, int i, ref bool inSelectList, Func<string, string, string> attach)
         {
             JetToken tok = t[i];
             int next = JetSqlTokenizer.NextSig(t, i);
@@ -206,14 +206,22 @@ namespace System.Data.OleDb
                 {
                     string connect = t[bracket].Name;
                     int db = connect.IndexOf("DATABASE=", StringComparison.OrdinalIgnoreCase);
-                    if (db < 0)
+                    if (connect.StartsWith("ODBC;", StringComparison.OrdinalIgnoreCase))
+                    {
+                        // an ODBC source: attach takes the connect string itself
+                        path = connect;
+                    }
+                    else if (db < 0)
                     {
                         throw new OleDbException("External data sources other than database files are not supported by this OLE DB stand-in: " + connect);
                     }
-                    path = connect.Substring(db + 9).Split(';')[0];
+                    else
+                    {
+                        path = connect.Substring(db + 9).Split(';')[0];
+                    }
                     last = bracket;
                 }
-                string schema = attach(path);
+                string schema = attach(path, t[prev].Name);
                 t[prev].Text = schema + "." + JetToken.Quote(t[prev].Name);
                 t[prev].Kind = JetTokenKind.Word;
                 t.RemoveRange(i, last - i + 1);
@@ -394,7 +402,7 @@ namespace System.Data.OleDb
                         int open = JetSqlTokenizer.NextSig(def, next);
                         int close = JetSqlTokenizer.MatchClose(def, open);
                         List<JetToken> expr = def.GetRange(next, close - next + 1).Select(x => new JetToken(x.Kind, x.Text)).ToList();
-                        TranslateGeneral(expr, p => { throw new OleDbException("IN 'path' is not allowed in a default value."); });
+                        TranslateGeneral(expr, (p, table) => { throw new OleDbException("IN 'path' is not allowed in a default value."); });
                         text = "(" + JetSqlTokenizer.Join(expr) + ")";
                         end = close + 1;
                     }
@@ -409,7 +417,7 @@ namespace System.Data.OleDb
                     else if (value.Kind == JetTokenKind.Date)
                     {
                         List<JetToken> expr = new List<JetToken> { new JetToken(value.Kind, value.Text) };
-                        TranslateGeneral(expr, p => p);
+                        TranslateGeneral(expr, (p, table) => p);
                         text = expr[0].Text;
                     }
                     else text = value.Text;

@@ -464,6 +464,8 @@ namespace BRISATIX.ECAD.DAL
                 DataTable fileList = Proxy.GetTable(conn, "select * from PageFormat");
                 foreach (DataRow row in fileList.Rows)
                 {
+                    x_min = y_min = x_max = y_max = 0;
+                    lineno_macro = string.Empty;
                     XmlDocument xmlDoc = new XmlDocument();
                     xmlDoc.LoadXml(row["settings"].ToString());
                     XmlNode root = xmlDoc.SelectSingleNode("//PageFormat");
@@ -589,6 +591,7 @@ namespace BRISATIX.ECAD.DAL
                 string toDevId = string.Empty;
                 foreach (DataRow row in cablelist.Rows)
                 {
+                    length = quantity = pn = CableType = Gauge = fromInst = fromLoc = fromDevId = toInst = toLoc = toDevId = string.Empty;
                     if (row["devFamilyXML"].ToString() != string.Empty)
                     {
                         XmlDocument catalogXml = new XmlDocument();
@@ -712,6 +715,7 @@ namespace BRISATIX.ECAD.DAL
                 string toDevId = string.Empty;
                 foreach (DataRow row in fieldwires.Rows)
                 {
+                    CableType = Gauge = fromInst = fromLoc = fromDevId = toInst = toLoc = toDevId = string.Empty;
                     if (row["devFamilyXML"].ToString() != string.Empty)
                     {
                         XmlDocument catalogXml = new XmlDocument();
@@ -819,6 +823,7 @@ namespace BRISATIX.ECAD.DAL
                 DataRow temprow, tempfromrow;
                 foreach (DataRow row in terminalslist.Rows)
                 {
+                    jumper = fromInst = fromLoc = fromDevId = string.Empty;
                     // Only the first jumper that touches this connection point on either side is
                     // reported.
                     DataRow rtemp = Proxy.GetRow(conn, "select name from TerminalJumper where cp1_id=" + row["id"].ToString() + " or cp2_id=" + row["id"].ToString());
