@@ -987,7 +987,7 @@ namespace BRISATIX.ECAD.DAL
                 string[] layerDbModes = { "Schematic Mode", "Panel Layout Mode", "Wiring Diagram Mode", "Hydraulic Mode", "Pneumatic Mode", "Single Line Mode", "Graphical Plan Mode" };
                 foreach (System.Data.DataRow modeName in dt.Rows)
                 {
-                    if (System.Array.IndexOf(layerDbModes, modeName["Mode_Name"].ToString()) > 2)
+                    if (System.Array.IndexOf(layerDbModes, modeName["English"].ToString()) > 2)
                     {
                         try
                         {
@@ -1000,7 +1000,7 @@ namespace BRISATIX.ECAD.DAL
 #endif
                         }
                     }
-                    else if (System.Array.IndexOf(layerDbModes, modeName["Mode_Name"].ToString()) == 2)
+                    else if (System.Array.IndexOf(layerDbModes, modeName["English"].ToString()) == 2)
                     {
                         try
                         {
@@ -1013,7 +1013,7 @@ namespace BRISATIX.ECAD.DAL
 #endif
                         }
                     }
-                    else if (System.Array.IndexOf(layerDbModes, modeName["Mode_Name"].ToString()) == 1)
+                    else if (System.Array.IndexOf(layerDbModes, modeName["English"].ToString()) == 1)
                     {
                         try
                         {
