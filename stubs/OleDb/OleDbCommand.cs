@@ -163,6 +163,10 @@ namespace System.Data.OleDb
                     connection.Jet.ReaderCommand = null;
                     return reader;
                 }
+                if (connection.Excel != null)
+                {
+                    return new OleDbDataReader(connection.Excel.Select(m_text).CreateDataReader(), false, connection, (behavior & CommandBehavior.CloseConnection) != 0);
+                }
                 SqlCommand sql = ToSqlCommand(connection);
                 SqlDataReader sqlReader = sql.ExecuteReader(behavior & ~CommandBehavior.CloseConnection);
                 OleDbDataReader result = new OleDbDataReader(sqlReader, false, connection, (behavior & CommandBehavior.CloseConnection) != 0);

@@ -1,9 +1,9 @@
 // Stand-in for the OLE DB provider: Mono leaves System.Data.OleDb unimplemented, so this
 // replacement is compiled into the DAL on other systems than Windows. This file is the
 // connection: a Jet or ACE provider string opens its Data Source path as an SQLite file
-// (JetSession); a SQLOLEDB (or SQLNCLI, MSOLEDBSQL) string hands on to System.Data.SqlClient.
-// Other providers, and the spreadsheet, text and other ISAM drivers (Extended Properties), are not
-// supported.
+// (JetSession), or with Extended Properties 'Excel ...' a workbook (ExcelWorkbook); a SQLOLEDB
+// (or SQLNCLI, MSOLEDBSQL) string hands on to System.Data.SqlClient. Other providers, and the text
+// and other ISAM drivers (Extended Properties), are not supported.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,6 +20,7 @@ namespace System.Data.OleDb
         private string m_connectionString = string.Empty;
         private ConnectionState m_state = ConnectionState.Closed;
         private JetSession m_jet;
+        private ExcelWorkbook m_excel;
         private SqlConnection m_sql;
         private OleDbTransaction m_transaction;
 
@@ -108,6 +109,8 @@ namespace System.Data.OleDb
 
         internal JetSession Jet { get { return m_jet; } }
 
+        internal ExcelWorkbook Excel { get { return m_excel; } }
+
         internal SqlConnection Sql { get { return m_sql; } }
 
         internal OleDbTransaction CurrentTransaction { get { return m_transaction; } }
@@ -116,9 +119,13 @@ namespace System.Data.OleDb
         {
             if (m_state == ConnectionState.Open) throw new InvalidOperationException("The connection was not closed. The connection's current state is open.");
             Backend kind = Kind;
-            if (kind == Backend.Jet)
+            string extended = Get("Extended Properties");
+            if (kind == Backend.Jet && extended.StartsWith("Excel", StringComparison.OrdinalIgnoreCase))
             {
-                string extended = Get("Extended Properties");
+                m_excel = new ExcelWorkbook(DataSource, extended);
+            }
+            else if (kind == Backend.Jet)
+            {
                 if (extended.Length > 0)
                 {
                     throw new OleDbException("The Extended Properties '" + extended + "' (spreadsheet, text and other ISAM files) are not supported by this OLE DB stand-in.", -2147467259);
@@ -222,6 +229,7 @@ namespace System.Data.OleDb
         {
             if (m_state == ConnectionState.Closed) return;
             m_transaction = null;
+            m_excel = null;
             if (m_jet != null)
             {
                 m_jet.Close();
@@ -301,6 +309,7 @@ namespace System.Data.OleDb
             try
             {
                 if (m_jet != null) return JetSchemaRowsets.Get(m_jet, schema, restrictions);
+                if (m_excel != null) return m_excel.GetSchema(schema, restrictions);
                 return SqlServerSchema(schema, restrictions);
             }
             catch (DbException ex)
