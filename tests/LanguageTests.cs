@@ -33,27 +33,6 @@ namespace BRISATIX.ECAD.DAL.Tests
             return file;
         }
 
-        /// <summary>
-        /// A new Access file made with the given Jet statements.
-        /// </summary>
-        internal static string NewAccessFile(string file, params string[] statements)
-        {
-            File.WriteAllBytes(file, new byte[0]);
-            int id = Proxy.NewConnection_MDB(file);
-            try
-            {
-                foreach (string sql in statements)
-                {
-                    Proxy.ExecuteSQL(id, sql);
-                }
-            }
-            finally
-            {
-                Proxy.CloseConnection(ref id);
-            }
-            return file;
-        }
-
         [Fact]
         public void LanguageDatabaseOfTheSetupGivesModesDialogTextsAndPhrases()
         {
@@ -157,7 +136,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         [Fact]
         public void OldLanguageDatabaseIsUpgradedWhenOpened()
         {
-            string file = NewAccessFile(Path.Combine(m_folder, "old.mdb"),
+            string file = AccessFile.Create(Path.Combine(m_folder, "old.mdb"),
                 "create table Attributes (ID text(255), att_English text(255), att_Chinese text(255), att_German text(255), att_Russian text(255), abbr_English text(255), abbr_Chinese text(255), abbr_German text(255), unit_English text(255), unit_Chinese text(255), unit_German text(255), ask text(50), unique_attr text(50), default_attr text(255), tag text(255))",
                 "insert into Attributes (ID, att_English, abbr_English, unit_English, ask, unique_attr, default_attr, tag) values ('Voltage', 'Voltage', 'U', 'V', 'default', '0', '24', 'Voltage')",
                 "create table Mode (id counter primary key, English text(255), Chinese text(255), German text(255))",
@@ -196,7 +175,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         [Fact]
         public void PhrasesComeFromATextDatabaseAndGoToAnotherFileInChosenLanguages()
         {
-            string texts = NewAccessFile(Path.Combine(m_folder, "texts.mdb"),
+            string texts = AccessFile.Create(Path.Combine(m_folder, "texts.mdb"),
                 "create table [TEXT] (TEXTNO text(255), ANUM text(255), English text(255), German text(255), Spanish text(255))",
                 "insert into [TEXT] values ('1', '', 'Motor unit', 'Motoreinheit', 'Unidad de motor')",
                 "insert into [TEXT] values ('30', '', 'Relay', 'Relais', 'Relé')");
@@ -209,7 +188,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal(new object[] { "1", "011", "Motor unit", "Motoreinheit", "Unidad de motor", DBNull.Value }, converted.Rows[0].ItemArray);
             Assert.Equal(new object[] { "30", "0230", "Relay", "Relais", "Relé", DBNull.Value }, converted.Rows[1].ItemArray);
 
-            string target = NewAccessFile(Path.Combine(m_folder, "target.mdb"), "create table Phrases (Phrase text(255), ANUM text(255))");
+            string target = AccessFile.Create(Path.Combine(m_folder, "target.mdb"), "create table Phrases (Phrase text(255), ANUM text(255))");
             Assert.True(DBDevice.ConvertPhrasesData(language, target, "English", "Spanish", "Klingon"));
             id = Proxy.NewConnection_MDB(target);
             DataTable copied = Proxy.GetTable(id, "select * from Phrases order by Phrase");
