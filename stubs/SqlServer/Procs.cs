@@ -67,12 +67,13 @@ namespace SqlServerStandIn
                         while (!t[k].Is("AS")) k++;
                         var body = t.GetRange(k + 1, t.Count - k - 1);
                         pending = new List<SqliteParameter>();
+                        NamesLinkedTable = false;
                         string sql = new Translator(this).Translate(body);
                         var existing = Scalar("SELECT object_id FROM main.__objects WHERE name=@a0 AND type='V'", name);
                         if (kw == "CREATE" && existing != null && !orAlter) throw new SqlError(2714, 16, "There is already an object named '" + name + "' in the database.");
                         if (existing != null) { Exec("DROP VIEW IF EXISTS main." + Q(name)); Catalog.DropObject(this, Convert.ToInt64(existing), false); }
                         else if (Scalar("SELECT 1 FROM main.__objects WHERE name=@a0 AND parent_object_id=0", name) != null) throw new SqlError(2714, 16, "There is already an object named '" + name + "' in the database.");
-                        Exec("CREATE VIEW main." + Q(name) + (cols != null ? "(" + string.Join(",", cols.Select(Q)) + ")" : "") + " AS " + sql);
+                        Exec("CREATE " + (NamesLinkedTable ? "TEMP VIEW " : "VIEW main.") + Q(name) + (cols != null ? "(" + string.Join(",", cols.Select(Q)) + ")" : "") + " AS " + sql);
                         Exec("INSERT INTO main.__objects(name, type, definition, create_date, modify_date) VALUES(@a0,'V',@a1,@a2,@a2)", name, TokUtil.Text(t), Now());
                         long id = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
                         // columns of the view, for the catalog views
@@ -612,7 +613,9 @@ namespace SqlServerStandIn
                     }
                 case "sp_addrolemember":
                     AddRoleMember(Conv.ToStr(ArgVal(args, 0, "rolename")), Conv.ToStr(ArgVal(args, 1, "membername"))); return 0L;
-                case "sp_addlinkedserver": case "sp_addlinkedsrvlogin": case "sp_dropserver": case "sp_configure": case "sp_serveroption": case "sp_getapplock": case "sp_releaseapplock": case "sp_changedbowner": case "sp_dboption": case "sp_defaultdb":
+                case "sp_addlinkedserver": case "sp_dropserver":
+                    return LinkedServerProc(name.ToLowerInvariant(), args);
+                case "sp_addlinkedsrvlogin": case "sp_configure": case "sp_serveroption": case "sp_getapplock": case "sp_releaseapplock": case "sp_changedbowner": case "sp_dboption": case "sp_defaultdb":
                     return 0L;
                 case "sp_reset_connection": Reset(); return 0L;
             }

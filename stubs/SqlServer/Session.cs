@@ -79,6 +79,7 @@ namespace SqlServerStandIn
             Server.InitCatalog(Db);
             Catalog.CreateTempViews(this);
             procCache.Clear();
+            OpenLinkedServers();
         }
 
         public void Exec(string sql, params object[] args)
@@ -120,6 +121,7 @@ namespace SqlServerStandIn
             Exec("DELETE FROM temp.__tobjects"); Exec("DELETE FROM temp.__tcolumns");
             frame = new Frame(); noCount = false; fmtOnly = false; lastIdentity = null;
             if (!string.Equals(DbName, LoginDb, StringComparison.OrdinalIgnoreCase) && Server.DbExists(LoginDb)) Open(LoginDb);
+            else OpenLinkedServers();
         }
 
         static string Q(string n) { return "\"" + n.Replace("\"", "\"\"") + "\""; }

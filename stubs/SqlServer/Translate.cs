@@ -181,7 +181,7 @@ namespace SqlServerStandIn
                 return p;
             }
             string first = p[0].ToLowerInvariant();
-            if (p.Count >= 4) return new List<string> { p[p.Count - 1] };
+            if (p.Count >= 4) return Session.Current != null && Session.Current.UseLinkedServer(p[0], p[p.Count - 1]) ? new List<string> { p[0], p[p.Count - 1] } : new List<string> { p[p.Count - 1] };
             if (p.Count == 3)
             {
                 string mid = p[1].ToLowerInvariant(), last = p[2];

@@ -43,9 +43,10 @@ namespace BRISATIX.ECAD.DAL
                 SqlCommand cmd = new SqlCommand();
                 cmd.Connection = cn;
                 
-                // The linked server name is fixed, so a second call fails once it exists, and the
-                // error is shown to the user.
-                cmd.CommandText = "EXEC sp_addlinkedserver @server = N'Rw_LinkServer'," + 
+                // The linked server name is fixed, so one left by an earlier call is dropped first
+                // and the server is added anew with this data source.
+                cmd.CommandText = "IF EXISTS (SELECT * FROM sys.servers WHERE name = N'Rw_LinkServer') EXEC sp_dropserver N'Rw_LinkServer', 'droplogins'; " +
+                    "EXEC sp_addlinkedserver @server = N'Rw_LinkServer'," + 
                     "@provider = @providerName," +
                     "@srvproduct = N'Rw_LinkServer'," +
                     "@datasrc = @dataSource";
