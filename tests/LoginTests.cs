@@ -11,7 +11,7 @@ namespace BRISATIX.ECAD.DAL.Tests
 {
     public class LoginTests
     {
-        private static readonly string Thumbprint;
+        internal static readonly string Thumbprint;
         private static readonly string UserFolder = Path.Combine(Path.GetTempPath(), "ecad-logins-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>

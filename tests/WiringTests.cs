@@ -90,7 +90,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         public DataRow PageLink(int cp, int symbol, int target, int page, string group)
         {
             return NewRow(Db, ECTTYPE_ENUM.PageLink, "symbolcpid", cp, "symbolid", symbol, "deviceid", LinkDevice, "parentdeviceid", Link, "type", 1,
-                "group_name", group, "targetcpid", target, "pagepotentialid", 9, "pageid", page, "projectid", ProjectId);
+                "group_name", group, "targetcpid", target, "pagepotentialid", ProjectId, "pageid", page, "projectid", ProjectId);
         }
 
         public DataRow Branch(int cp1, int cp2, int? potential, int page)
@@ -137,7 +137,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             db.SavePageLink(d.PageLink(d.L2, d.LinkSymbol2, d.L1, d.Page2, "1"), Add);
             Assert.Equal(2, db.GetPageLink().Rows.Count);
             Assert.Single(db.GetPageLinkBySymbolid(d.LinkSymbol1).Rows);
-            Assert.Equal(2, db.GetPageLinkByPotential(9).Rows.Count);
+            Assert.Equal(2, db.GetPageLinkByPotential(d.ProjectId).Rows.Count);
             Assert.Equal(2, db.GetPageLinkByParentDevice(d.Link).Rows.Count);
             Assert.Equal(d.L1, Convert.ToInt32(db.GetPageLinkBySymbolCPid(d.L2)["targetcpid"]));
             Assert.Equal(2, db.GetWireLinkUsage(d.Link).Rows.Count);
