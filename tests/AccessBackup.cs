@@ -14,9 +14,12 @@ namespace BRISATIX.ECAD.DAL.Tests
     /// </summary>
     internal static class AccessBackup
     {
-        public static readonly string[] Tables = { "Installation", "Location", "DrawingSet", "Page", "ParentDevice", "Device", "Symbol",
-            "SymbolCP", "SymbolAttribute", "WireProperty", "WireNoText", "Branch", "LogicalLine", "Description", "Device_PartNumber",
-            "Device_ACKPartNumber", "PartNumber", "BlkInfo", "TerminalJumper" };
+        public static readonly string[] Tables = { "Installation", "Location", "DrawingSet", "PageFormat", "Page", "Field", "ParentDevice",
+            "ParentDeviceAttribute", "DevInfo", "BlkInfo", "Device", "Core", "Symbol", "SymbolCP", "SymbolAttribute", "SymbolPartNo", "SymbolBalloonGroup",
+            "CrossRefSymbol", "WireProperty", "WireNoText", "Branch", "PageBranch", "LogicalLine", "PageLink", "ForceConnection",
+            "ForceConnection_GroupIndex", "Parent_Child", "SingalPointCPs", "TerminalJumper", "Description", "PendingCommand", "PartNumber",
+            "PartNumberData", "Device_PartNumber", "Device_ACKPartNumber", "Spare", "SL_AccessoryKit_Prj", "SL_SymbolEx", "RevProject", "RevPage",
+            "RW_Branch2" };
 
         public static string Write(SqlServerProject db, int projectId)
         {

@@ -222,10 +222,10 @@ namespace BRISATIX.ECAD.DAL
                 oRowState = DataRowState.Modified;
             }
 
+            // Copied row by row: Mono does not implement AsDataView over a row query.
             return dt.AsEnumerable()
                 .Where(r => r.RowState == oRowState)
-                .AsDataView()
-                .ToTable();
+                .Aggregate(dt.Clone(), (table, row) => { table.Rows.Add(row.ItemArray); return table; });
         }
 
         private bool PerformDatabaseOperation(DataTable dt, TableNames tableType, out DataTable dtIds)
