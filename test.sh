@@ -6,6 +6,8 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build tests/BRISATIX.ECAD.DAL.Tests.csproj -nologo -v q
 . stubs/SqlServer/start.sh 14331 ECADProjects StandIn-1
+# the login tests put the certificate they make in the current user's store of this run's own folder
+export XDG_CONFIG_HOME=$(mktemp -d)
 runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe)
 rm -rf tests/bin/Debug/net48/UserData
 status=0

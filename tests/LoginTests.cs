@@ -16,15 +16,14 @@ namespace BRISATIX.ECAD.DAL.Tests
 
         /// <summary>
         /// Makes a certificate of its own and puts it, with its private key, in the current user's
-        /// store of a configuration folder of its own; the host's configuration variables name it
-        /// and the folder of logins.xml.
+        /// store (under XDG_CONFIG_HOME, which test.sh points at a folder of the run's own); the
+        /// host's configuration variables name it and the folder of logins.xml.
         /// </summary>
         static LoginTests()
         {
             Directory.CreateDirectory(UserFolder);
             Run("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 2 -subj /CN=ecad-logins");
             Run("openssl", "pkcs12 -export -in cert.pem -inkey key.pem -out cert.pfx -passout pass:logins -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", UserFolder);
             Run("certmgr", "-add -c -p logins My cert.pfx");
             string fingerprint = Run("openssl", "x509 -in cert.pem -noout -fingerprint -sha1");
             Thumbprint = fingerprint.Substring(fingerprint.IndexOf('=') + 1).Replace(":", string.Empty).Trim();
@@ -35,7 +34,6 @@ namespace BRISATIX.ECAD.DAL.Tests
         private static string Run(string program, string arguments)
         {
             ProcessStartInfo start = new ProcessStartInfo(program, arguments) { WorkingDirectory = UserFolder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            start.EnvironmentVariables["XDG_CONFIG_HOME"] = UserFolder;
             using (Process process = Process.Start(start))
             {
                 string output = process.StandardOutput.ReadToEnd();
