@@ -80,7 +80,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             TwoPages d = new TwoPages();
             ElectricalDb.ClearCache();
             int potential = ElectricalDb.TempPotentialFactory.GetNextPotentialID();
-            Assert.Equal(potential, ElectricalDb.TempPotentialFactory.GetTempPotentialByProject(d.ProjectId).Single().id);
+            Assert.Contains(potential, ElectricalDb.TempPotentialFactory.GetTempPotentialByProject(d.ProjectId).Select(p => p.id));
             int line1 = d.Db.SaveLogicalLine(d.Line(d.Page1, potential, null, "1A"), Add);
             int line2 = d.Db.SaveLogicalLine(d.Line(d.Page2, potential, null, "2A"), Add);
             d.Db.SaveWireNoText(d.WireNumber(line1, d.Page1, "W2", "T1"), Add);

@@ -21,7 +21,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         public readonly SqlServerProject Db;
         public readonly int ProjectId, Plant, Cabinet, Page1, Page2;
         public readonly int Lamp, Link, LinkDevice, Cable, LinkSymbol1, LinkSymbol2;
-        public readonly int A1, A2, X1, X2, L1, L2;
+        public readonly int A1, A2, X1, X2, L1, L2, LinkPotential;
 
         public TwoPages()
         {
@@ -43,6 +43,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             L1 = Insert("SymbolCP", "name, symbol_id, project_id", "L", LinkSymbol1, ProjectId);
             LinkSymbol2 = Insert("Symbol", "name, type, handle, page_id, device_id, project_id", "X9", "wirelink", "X9:2", Page2, LinkDevice, ProjectId);
             L2 = Insert("SymbolCP", "name, symbol_id, project_id", "L", LinkSymbol2, ProjectId);
+            LinkPotential = Db.GetNextPotentialID();
         }
 
         private int AddSymbol(int page, string tag, string type, out int parentDevice, out int device)
@@ -90,7 +91,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         public DataRow PageLink(int cp, int symbol, int target, int page, string group)
         {
             return NewRow(Db, ECTTYPE_ENUM.PageLink, "symbolcpid", cp, "symbolid", symbol, "deviceid", LinkDevice, "parentdeviceid", Link, "type", 1,
-                "group_name", group, "targetcpid", target, "pagepotentialid", ProjectId, "pageid", page, "projectid", ProjectId);
+                "group_name", group, "targetcpid", target, "pagepotentialid", LinkPotential, "pageid", page, "projectid", ProjectId);
         }
 
         public DataRow Branch(int cp1, int cp2, int? potential, int page)
@@ -137,7 +138,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             db.SavePageLink(d.PageLink(d.L2, d.LinkSymbol2, d.L1, d.Page2, "1"), Add);
             Assert.Equal(2, db.GetPageLink().Rows.Count);
             Assert.Single(db.GetPageLinkBySymbolid(d.LinkSymbol1).Rows);
-            Assert.Equal(2, db.GetPageLinkByPotential(d.ProjectId).Rows.Count);
+            Assert.Equal(2, db.GetPageLinkByPotential(d.LinkPotential).Rows.Count);
             Assert.Equal(2, db.GetPageLinkByParentDevice(d.Link).Rows.Count);
             Assert.Equal(d.L1, Convert.ToInt32(db.GetPageLinkBySymbolCPid(d.L2)["targetcpid"]));
             Assert.Equal(2, db.GetWireLinkUsage(d.Link).Rows.Count);
