@@ -712,12 +712,15 @@ namespace SqlServerStandIn
                     catch (SqliteException ex) { throw Map(ex); }
                 }
             }
-            if (def != null && def.Cols.Any(x => x.Identity))
-            {
-                lastIdentity = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
-                frame.ScopeIdentity = lastIdentity;
-            }
+            if (def != null && def.Cols.Any(x => x.Identity)) NoteIdentity();
             return n;
+        }
+
+        /// <summary>@@IDENTITY and SCOPE_IDENTITY() take the id of the row just inserted.</summary>
+        void NoteIdentity()
+        {
+            lastIdentity = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
+            frame.ScopeIdentity = lastIdentity;
         }
 
         // ---- INSERT / UPDATE / DELETE
@@ -774,21 +777,13 @@ namespace SqlServerStandIn
             if (returning != null && !dry)
             {
                 var rs = Query(sql + returning, null, pending);
-                if (rs.Rows.Count > 0 && Catalog.HasIdentity(this, real, temp))
-                {
-                    lastIdentity = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
-                    frame.ScopeIdentity = lastIdentity;
-                }
+                if (rs.Rows.Count > 0 && Catalog.HasIdentity(this, real, temp)) NoteIdentity();
                 SendResult(rs);
                 return;
             }
             if (Server.Verbose) Console.Error.WriteLine("  sqlite> " + sql);
             int n = NonQuery(sql, pending);
-            if (n > 0 && Catalog.HasIdentity(this, real, temp))
-            {
-                lastIdentity = Convert.ToInt64(Scalar("SELECT last_insert_rowid()"));
-                frame.ScopeIdentity = lastIdentity;
-            }
+            if (n > 0 && Catalog.HasIdentity(this, real, temp)) NoteIdentity();
             DoneCount(n);
         }
 
