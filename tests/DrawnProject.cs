@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.Linq;
 using BRISATIX.ECAD.DAL;
 using BRISATIX.ECAD.SQLServerDB;
@@ -68,7 +67,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             p.Line1 = p.Insert("LogicalLine", "x1", 0.0, "y1", 20.0, "x2", 100.0, "y2", 20.0, "page_id", p.Page1, "potential_id", p.Potential1, "branch_id", branch1,
                 "cable_id", cable, "wireproperty_id", gauge);
             p.Line2 = p.Insert("LogicalLine", "x1", 0.0, "y1", 40.0, "x2", 100.0, "y2", 40.0, "page_id", p.Page1, "potential_id", potential2, "branch_id", branch2);
-            p.Execute("UPDATE WireNoText SET logicalline_id = @line WHERE id = @id", "line", p.Line1, "id", wire101);
+            ProjectDatabase.Execute("UPDATE WireNoText SET logicalline_id = @line WHERE id = @id", "line", p.Line1, "id", wire101);
 
             int plc = p.Insert("ParentDevice", "name", "PLC1", "anum", "$PLC01", "installation_id", plant, "location_id", cabinet);
             int cpu = p.Insert("Device", "name", "1", "parent_device_id", plc, "devicefamily", "S7", "type", "plc");
@@ -80,7 +79,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             int relayPart = p.Insert("Device_PartNumber", "device_id", relay, "partnumber", "PN-RELAY", "quantity", 1.0, "mainpartnoflag", 1);
             p.Insert("Device_ACKPartNumber", "devicepartnumber_id", relayPart, "ack_name", "KIT", "partnumber", "PN-CLIP");
             p.Insert("Device_PartNumber", "device_id", p.W1Device, "partnumber", "PN-CABLE", "quantity", 25.0, "mainpartnoflag", 1);
-            p.Execute("INSERT INTO PartNumber (part_number, Manufacturer, X, Y, Z, project_id) VALUES (@pn, @maker, @x, @y, @z, @project)",
+            ProjectDatabase.Execute("INSERT INTO PartNumber (part_number, Manufacturer, X, Y, Z, project_id) VALUES (@pn, @maker, @x, @y, @z, @project)",
                 "pn", "PN-RELAY", "maker", "ACME", "x", 45.0, "y", 78.0, "z", 60.0, "project", p.ProjectId);
             return p;
         }
@@ -104,26 +103,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         /// </summary>
         public int Insert(string table, params object[] columnsAndValues)
         {
-            string[] columns = Enumerable.Range(0, columnsAndValues.Length / 2).Select(i => (string)columnsAndValues[2 * i]).ToArray();
-            object id = Execute("INSERT INTO " + table + " (" + string.Join(", ", columns) + ", project_id) VALUES ("
-                + string.Join(", ", columns.Select(c => "@" + c)) + ", @project_id); SELECT CAST(SCOPE_IDENTITY() AS int)",
-                columnsAndValues.Concat(new object[] { "project_id", ProjectId }).ToArray());
-            return (int)id;
-        }
-
-        public object Execute(string sql, params object[] namesAndValues)
-        {
-            using (SqlConnection connection = new SqlConnection("Data Source=" + ProjectDatabase.Server + ";Initial Catalog=" + ProjectDatabase.Name
-                + ";User ID=" + ProjectDatabase.User + ";Password=" + ProjectDatabase.Password))
-            using (SqlCommand command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < namesAndValues.Length; i += 2)
-                {
-                    command.Parameters.AddWithValue("@" + namesAndValues[i], namesAndValues[i + 1]);
-                }
-                connection.Open();
-                return command.ExecuteScalar();
-            }
+            return ProjectDatabase.Insert(table, columnsAndValues.Concat(new object[] { "project_id", ProjectId }).ToArray());
         }
     }
 }

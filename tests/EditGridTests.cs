@@ -13,7 +13,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             DrawnProject p = DrawnProject.Build();
             SqlServerProject db = p.Db;
             p.Insert("Field", "name", "Drive", "page_id", p.Page1);
-            p.Execute("INSERT INTO PageLink (symbolcp_id, symbol_id, device_id, parent_device_id, group_name, page_id, project_id) "
+            ProjectDatabase.Execute("INSERT INTO PageLink (symbolcp_id, symbol_id, device_id, parent_device_id, group_name, page_id, project_id) "
                 + "VALUES (@cp, @symbol, 0, @pdev, 'START', @page, @project)", "cp", p.KA1, "symbol", 0, "pdev", p.K1, "page", p.Page1, "project", p.ProjectId);
 
             DataTable terminals = db.GetEditTerminal();

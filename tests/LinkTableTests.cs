@@ -12,8 +12,7 @@ namespace BRISATIX.ECAD.DAL.Tests
     {
         private readonly string m_file;
         private readonly string m_suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
-        private readonly string m_connection = "Data Source=" + ProjectDatabase.Server + ";Initial Catalog=" + ProjectDatabase.Name
-            + ";User ID=" + ProjectDatabase.User + ";Password=" + ProjectDatabase.Password;
+        private readonly string m_connection = ProjectDatabase.ConnectionString;
 
         public LinkTableTests()
         {

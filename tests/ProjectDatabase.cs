@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using BRISATIX.ECAD.DAL;
 using BRISATIX.ECAD.SQLServerDB;
 
@@ -48,25 +49,40 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         /// <summary>
+        /// The connection string of the tests' database, for SQL run from outside the library.
+        /// </summary>
+        public static string ConnectionString
+        {
+            get { return "Data Source=" + Server + ";Initial Catalog=" + Name + ";User ID=" + User + ";Password=" + Password; }
+        }
+
+        /// <summary>
+        /// Runs SQL from outside the library, as another program would, on a connection of its own,
+        /// with the named values as parameters (name, value, name, value, ...); returns the first
+        /// value of its result.
+        /// </summary>
+        public static object Execute(string sql, params object[] namesAndValues)
+        {
+            using (SqlConnection connection = new SqlConnection(ConnectionString))
+            using (SqlCommand command = new SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < namesAndValues.Length; i += 2)
+                {
+                    command.Parameters.AddWithValue("@" + namesAndValues[i], namesAndValues[i + 1] ?? DBNull.Value);
+                }
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
         /// Inserts a row from outside the library, as drawing data the tests need, and returns its id.
         /// </summary>
         public static int Insert(string table, params object[] columnsAndValues)
         {
-            using (SqlConnection connection = new SqlConnection("Data Source=" + Server + ";Initial Catalog=" + Name + ";User ID=" + User + ";Password=" + Password))
-            using (SqlCommand command = new SqlCommand())
-            {
-                string columns = "", values = "";
-                for (int i = 0; i < columnsAndValues.Length; i += 2)
-                {
-                    columns += (i == 0 ? "" : ", ") + columnsAndValues[i];
-                    values += (i == 0 ? "" : ", ") + "@p" + i;
-                    command.Parameters.AddWithValue("@p" + i, columnsAndValues[i + 1] ?? DBNull.Value);
-                }
-                command.Connection = connection;
-                command.CommandText = "INSERT INTO " + table + " (" + columns + ") VALUES (" + values + "); SELECT SCOPE_IDENTITY()";
-                connection.Open();
-                return Convert.ToInt32(command.ExecuteScalar());
-            }
+            string[] columns = Enumerable.Range(0, columnsAndValues.Length / 2).Select(i => (string)columnsAndValues[2 * i]).ToArray();
+            return Convert.ToInt32(Execute("INSERT INTO " + table + " (" + string.Join(", ", columns) + ") VALUES ("
+                + string.Join(", ", columns.Select(c => "@" + c)) + "); SELECT SCOPE_IDENTITY()", columnsAndValues));
         }
 
         /// <summary>
@@ -76,7 +92,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         public static void SetProperty(string name, string value)
         {
             string target = ", @level0type = N'user', @level0name = N'dbo', @level1type = N'table', @level1name = N'project'";
-            using (SqlConnection connection = new SqlConnection("Data Source=" + Server + ";Initial Catalog=" + Name + ";User ID=" + User + ";Password=" + Password))
+            using (SqlConnection connection = new SqlConnection(ConnectionString))
             using (SqlCommand command = new SqlCommand("IF EXISTS (SELECT value FROM ::fn_listextendedproperty (@name, 'user', 'dbo', 'table', 'project', default, default)) "
                 + "EXEC sp_dropextendedproperty @name = @name" + target, connection))
             {

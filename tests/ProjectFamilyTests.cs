@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using BRISATIX.ECAD.DAL;
 using Xunit;
@@ -20,16 +19,7 @@ namespace BRISATIX.ECAD.DAL.Tests
         /// </summary>
         private static void Write(string sql, params object[] values)
         {
-            using (SqlConnection connection = new SqlConnection("Data Source=" + ProjectDatabase.Server + ";Initial Catalog=" + ProjectDatabase.Name + ";User ID=" + ProjectDatabase.User + ";Password=" + ProjectDatabase.Password))
-            using (SqlCommand command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
+            ProjectDatabase.Execute(sql, values.SelectMany((value, i) => new[] { "p" + i, value }).ToArray());
         }
 
         /// <summary>

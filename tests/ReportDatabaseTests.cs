@@ -24,8 +24,8 @@ namespace BRISATIX.ECAD.DAL.Tests
         private static DrawnProject ReportedProject()
         {
             DrawnProject p = DrawnProject.Build();
-            int w1Symbol = (int)p.Execute("SELECT id FROM Symbol WHERE device_id = @d", "d", p.W1Device);
-            p.Execute("UPDATE Symbol SET subtype = 'Conductor 1.alt.1' WHERE id = @id", "id", w1Symbol);
+            int w1Symbol = (int)ProjectDatabase.Execute("SELECT id FROM Symbol WHERE device_id = @d", "d", p.W1Device);
+            ProjectDatabase.Execute("UPDATE Symbol SET subtype = 'Conductor 1.alt.1' WHERE id = @id", "id", w1Symbol);
             p.Insert("SymbolCP", "name", "BN", "symbol_id", w1Symbol);
             p.Insert("DevInfo", "devFamily", "CAB3", "devFamilyXML",
                 "<deviceFamily><descs><desc name=\"Cable Type\"><![CDATA[H07RN-F]]></desc><desc name=\"Gauge\">1.5</desc></descs></deviceFamily>");
@@ -37,7 +37,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             p.Insert("TerminalJumper", "name", "J1", "cp1_id", p.T[0, 0], "cp2_id", p.T[1, 1]);
             int pin = p.Insert("SymbolCP", "name", "1", "symbol_id", p.PlcSymbol);
             p.Insert("Branch", "potential_id", 9, "cp1_id", pin, "cp2_id", p.KA1, "page_id", p.Page2);
-            p.Execute("UPDATE PageFormat SET settings = @s WHERE project_id = @p", "p", p.ProjectId, "s", "<PF size=\"A3\"><PageFormat><Description>A3 landscape</Description>"
+            ProjectDatabase.Execute("UPDATE PageFormat SET settings = @s WHERE project_id = @p", "p", p.ProjectId, "s", "<PF size=\"A3\"><PageFormat><Description>A3 landscape</Description>"
                 + "<PageSize x1=\"0\" y1=\"0\" x2=\"420\" y2=\"297\" /></PageFormat><Columns><Column><LineNumber symbolPath=\"LINENO\" /></Column></Columns></PF>");
             p.Insert("PageFormat", "name", "Blank", "settings", "<PF size=\"A4\"><PageFormat><Description>Blank</Description></PageFormat></PF>");
             return p;

@@ -19,10 +19,10 @@ namespace BRISATIX.ECAD.DAL.Tests
         public RevisionCompareTests()
         {
             DrawnProject p = DrawnProject.Build();
-            p.Execute("UPDATE Symbol SET handle = 'S' + CAST(id AS nvarchar(20)), zone = 'B3' WHERE project_id = @p", "p", p.ProjectId);
-            p.Execute("UPDATE SymbolCP SET entHandle = 'E' + CAST(id AS nvarchar(20)), x = id, y = 10 WHERE project_id = @p", "p", p.ProjectId);
-            p.Execute("UPDATE WireNoText SET tag = name WHERE project_id = @p", "p", p.ProjectId);
-            p.Execute("UPDATE PartNumber SET Category = 'Relay', Selling_Price = 12.5, Hour_Cost = 40 WHERE project_id = @p", "p", p.ProjectId);
+            ProjectDatabase.Execute("UPDATE Symbol SET handle = 'S' + CAST(id AS nvarchar(20)), zone = 'B3' WHERE project_id = @p", "p", p.ProjectId);
+            ProjectDatabase.Execute("UPDATE SymbolCP SET entHandle = 'E' + CAST(id AS nvarchar(20)), x = id, y = 10 WHERE project_id = @p", "p", p.ProjectId);
+            ProjectDatabase.Execute("UPDATE WireNoText SET tag = name WHERE project_id = @p", "p", p.ProjectId);
+            ProjectDatabase.Execute("UPDATE PartNumber SET Category = 'Relay', Selling_Price = 12.5, Hour_Cost = 40 WHERE project_id = @p", "p", p.ProjectId);
             m_first = AccessBackup.Write(p.Db, p.ProjectId);
             m_second = Path.ChangeExtension(m_first, ".2.mdb");
             File.Copy(m_first, m_second);

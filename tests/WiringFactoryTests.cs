@@ -54,7 +54,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal(new[] { "a", "" }, ElectricalDb.WireNoTextFactory.GetWireNoTextByProject(d.ProjectId).OrderBy(t => t.id).Select(t => t.branchlabel));
 
             int property = TwoPages.Insert("WireProperty", "gauge, color, project_id", "1.5", "BK", d.ProjectId);
-            TwoPages.Scalar("UPDATE LogicalLine SET wireproperty_id = @p0 WHERE potential_id = @p1", property, potential);
+            ProjectDatabase.Execute("UPDATE LogicalLine SET wireproperty_id = @p0 WHERE potential_id = @p1", "p0", property, "p1", potential);
             Assert.Equal("1.5", ElectricalDb.WirePropertyFactory.GetWirePropertyByLineId(line1).gauge);
             Assert.Equal(property, ElectricalDb.WirePropertyFactory.GetWirePropertyByPotentialId(potential).id);
             Assert.Equal(2, ElectricalDb.WirePropertyFactory.GetWirePropertyByLineId(new List<int> { line1, line2 }).Count);
@@ -94,7 +94,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             ElectricalDb.BranchFactory.AddBranch(new Branch { cp1_id = d.A1, cp2_id = d.L1, potential_id = potential, page_id = d.Page1, project_id = d.ProjectId });
             ElectricalDb.BranchFactory.AddBranch(new Branch { cp1_id = d.A2, cp2_id = d.X2, isforce = 1, project_id = d.ProjectId });
             Branch linked = ElectricalDb.BranchFactory.GetBranchByPotential(potential).Single();
-            TwoPages.Scalar("UPDATE LogicalLine SET branch_id = @p0 WHERE id = @p1", linked.id, line1);
+            ProjectDatabase.Execute("UPDATE LogicalLine SET branch_id = @p0 WHERE id = @p1", "p0", linked.id, "p1", line1);
             Assert.Equal(2, ElectricalDb.BranchFactory.GetBranchByProject(d.ProjectId).Count);
             Assert.Equal(d.L1, ElectricalDb.BranchFactory.GetBranchById(linked.id).cp2_id);
             Assert.Equal(linked.id, ElectricalDb.BranchFactory.GetBranchByWireId(line1).id);

@@ -53,27 +53,9 @@ namespace BRISATIX.ECAD.DAL.Tests
             return Insert("Symbol", "name, type, handle, page_id, device_id, project_id", tag, type, tag + ":1", page, device, ProjectId);
         }
 
-        /// <summary>
-        /// Runs SQL with the values as parameters @p0, @p1, ... on a connection of its own.
-        /// </summary>
-        public static object Scalar(string sql, params object[] values)
-        {
-            using (SqlConnection connection = new SqlConnection("Data Source=" + ProjectDatabase.Server + ";Initial Catalog=" + ProjectDatabase.Name + ";User ID=" + ProjectDatabase.User + ";Password=" + ProjectDatabase.Password))
-            using (SqlCommand command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                connection.Open();
-                return command.ExecuteScalar();
-            }
-        }
-
         public static int Insert(string table, string columns, params object[] values)
         {
-            return Convert.ToInt32(Scalar("INSERT INTO " + table + " (" + columns + ") VALUES (" + string.Join(", ", values.Select((v, i) => "@p" + i))
-                + "); SELECT CAST(SCOPE_IDENTITY() AS int)", values));
+            return ProjectDatabase.Insert(table, columns.Split(',').Zip(values, (column, value) => new[] { column.Trim(), value }).SelectMany(pair => pair).ToArray());
         }
 
         public DataRow Line(int page, int? potential, int? branch, string handle, object cable = null)
@@ -186,7 +168,7 @@ namespace BRISATIX.ECAD.DAL.Tests
 
             // the wire number and wire property of a branch come from its potential when it has none
             db.SaveWireNoText(d.WireNumber(line, d.Page1, "W5", "T5"), Add);
-            TwoPages.Scalar("UPDATE LogicalLine SET wireproperty_id = @p0 WHERE id = @p1", TwoPages.Insert("WireProperty", "gauge, project_id", "0.75", d.ProjectId), line);
+            ProjectDatabase.Execute("UPDATE LogicalLine SET wireproperty_id = @p0 WHERE id = @p1", "p0", TwoPages.Insert("WireProperty", "gauge, project_id", "0.75", d.ProjectId), "p1", line);
             Assert.Equal("W5", db.GetWireNoFromBranch(linkToLamp, PotentialBranchMode.PotentialMode)["tag"]);
             Assert.Null(db.GetWireNoFromBranch(linkToLamp, PotentialBranchMode.BranchMode));
             Assert.Equal("0.75", db.GetFullWirePropertyFromBranch(linkToLamp, PotentialBranchMode.PotentialMode)["gauge"]);
