@@ -8796,6 +8796,22 @@ BEGIN
 END
 GO
 
+-- The connection points (xcp) of the project's device family @devicefamily, in the role (symbolRef)
+-- that @subtype names, that stand in the same potential group as its connection point @enthandle.
+CREATE PROCEDURE GetPotentialGroupByDev
+    @devicefamily nvarchar(255),
+    @subtype nvarchar(50),
+    @enthandle nvarchar(255),
+    @projectid int
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT T.c.value('@name', 'nvarchar(255)') AS cpname, T.c.value('@potgrp', 'nvarchar(255)') AS potgrp
+    FROM DevInfo CROSS APPLY devFamilyXML.nodes('deviceFamily/symbolRef[@name = sql:variable("@subtype")]/choice/xcp[@potgrp = ../xcp[@name = sql:variable("@enthandle")]/@potgrp]') AS T(c)
+    WHERE devFamily = @devicefamily AND project_id = @projectid
+END
+GO
+
 CREATE PROCEDURE AddBranch
     @groupindex int,
     @potentialid int,

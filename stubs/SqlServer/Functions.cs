@@ -372,6 +372,29 @@ namespace SqlServerStandIn
         }
     }
 
+    /// <summary>x.nodes('path'): the matched nodes' XML as a JSON array, for a join over json_each.</summary>
+    [SqliteFunction(Name = "tsql_xml_nodes", Arguments = 2, FuncType = FunctionType.Scalar)]
+    public class FXmlNodes : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            var d = XmlF.Doc(a[0]); if (d == null || F.Null(a[1])) return null;
+            return "[" + string.Join(",", d.SelectNodes(XmlF.Path(a[1])).Cast<XmlNode>().Select(n =>
+                "\"" + System.Text.RegularExpressions.Regex.Replace(n.OuterXml, @"[\x00-\x1f""\\]", m => "\\u" + ((int)m.Value[0]).ToString("x4")) + "\"")) + "]";
+        }
+    }
+
+    /// <summary>T.c.value('path','type') on a row of x.nodes(): the path is taken from that node.</summary>
+    [SqliteFunction(Name = "tsql_xml_node_value", Arguments = 3, FuncType = FunctionType.Scalar)]
+    public class FXmlNodeValue : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            var n = XmlF.Doc(a[0]).DocumentElement.FirstChild.SelectSingleNode(F.S(a[1]));
+            return n == null ? null : new FConvert().Invoke(new object[] { a[2], n.InnerText });
+        }
+    }
+
     [SqliteFunction(Name = "tsql_xml_exist", Arguments = 2, FuncType = FunctionType.Scalar)]
     public class FXmlExist : SqliteFunction
     {

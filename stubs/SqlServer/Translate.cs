@@ -40,11 +40,18 @@ namespace SqlServerStandIn
 
         readonly ITranslateContext ctx;
         public List<SelItem> Items;      // select list of the first top-level SELECT
+        readonly HashSet<string> nodeCols = new HashSet<string>(StringComparer.OrdinalIgnoreCase); // the T.c of x.nodes('path') AS T(c)
         public Translator(ITranslateContext c) { ctx = c; }
 
         public string Translate(List<Tok> toks)
         {
             var pre = PrePass(toks);
+            for (int k = 0; k + 1 < pre.Count; k++)
+                if (pre[k].Is("NODES") && pre[k + 1].K == TK.LP)
+                {
+                    int c = TokUtil.Close(pre, k + 1);
+                    if (c + 4 < pre.Count && pre[c + 1].Is("AS")) nodeCols.Add(pre[c + 2].S + "." + pre[c + 4].S);
+                }
             int idx = 0;
             var tree = Build(pre, ref idx, false);
             var outList = Seq(tree, true);
@@ -161,7 +168,14 @@ namespace SqlServerStandIn
                 if (call)
                 {
                     var args = nodes[i + 1].Kids; i++;
-                    o.Add(Call(names, args)); continue;
+                    o.Add(Call(names, args));
+                    // CROSS APPLY x.nodes('path') AS T(c): a join over the matched nodes, one row each
+                    if (names.Count >= 2 && names.Last().ToUpperInvariant() == "NODES")
+                    {
+                        o[o.Count - 2] = new O { S = "JOIN", Kind = 'k', Upper = "JOIN" };
+                        o.Add(new O { S = "AS " + Q(nodes[i + 2].T.S), Kind = 'k' }); i += 3;
+                    }
+                    continue;
                 }
                 var res = ResolveName(names, false);
                 var ob = new O { S = string.Join(".", res.Select(Q)), Kind = 'v', ColumnRef = true, Name = res.Last() };
@@ -244,10 +258,14 @@ namespace SqlServerStandIn
             {
                 var target = ResolveName(names.Take(names.Count - 1).ToList(), false);
                 string col = string.Join(".", target.Select(Q));
+                if (u == "VALUE" && nodeCols.Contains(string.Join(".", target)))
+                    return new O { S = "tsql_xml_node_value(" + Q(target[0]) + ".value," + ArgText(args[0]) + "," + ArgText(args[1]) + ")", Kind = 'v', TypeHint = LitArg(args[1]) };
                 if (u == "VALUE") return new O { S = "tsql_xml_value(" + col + "," + ArgText(args[0]) + "," + ArgText(args[1]) + ")", Kind = 'v', TypeHint = LitArg(args[1]) };
                 if (u == "EXIST") return V("tsql_xml_exist(" + col + "," + ArgText(args[0]) + ")");
                 if (u == "QUERY") return new O { S = "tsql_xml_query(" + col + "," + ArgText(args[0]) + ")", Kind = 'v', TypeHint = "xml" };
-                throw new SqlError(4121, 16, "The xml method 'nodes' is not supported by this server.");
+                // sql:variable("@v") in the path stands for the variable's value as an XPath string
+                var parts = System.Text.RegularExpressions.Regex.Split(LitArg(args[0]), @"sql:variable\(""(@\w+)""\)");
+                return V("json_each(tsql_xml_nodes(" + col + "," + string.Join(" || ", parts.Select((p, k) => k % 2 == 0 ? Lit(p) : "'\"' || " + ctx.Var(p) + " || '\"'")) + "))");
             }
             if (names.Count >= 2 && !(names.Count == 2 && names[0].ToLowerInvariant() == "sys"))
             {
