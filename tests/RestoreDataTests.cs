@@ -24,10 +24,19 @@ namespace BRISATIX.ECAD.DAL.Tests
         {
             DrawnProject p = DrawnProject.Build();
             p.Insert("TerminalJumper", "name", "J1", "cp1_id", p.T[0, 0], "cp2_id", p.T[1, 1]);
+            p.Insert("RevProject", "revno", "A");
+            p.Insert("RevPage", "revno", "A", "page_id", p.Page2);
+            object terminal10 = p.Db.GetTableBySQL2("SELECT device_id FROM Symbol WHERE id = " + p.TerminalSymbols[2]).Rows[0][0];
+            ProjectDatabase.Execute("INSERT INTO Spare (device_id, target1, target2, project_id) VALUES (@d, 'K1:A1', 'M1:U', @p)", "d", terminal10, "p", p.ProjectId);
             string before = DrawnProject.Contents(p.Db, p.ProjectId);
             string backup = AccessBackup.Write(p.Db, p.ProjectId);
 
             int restored = Restorer(backup).Restore(progress => { }, text => { });
+            // The older layout: no Spare table, the spare a device of type SPARE with its targets in descriptions T1 and T2.
+            AccessBackup.Change(backup, "DROP TABLE Spare", "UPDATE Device SET type = 'SPARE' WHERE id = " + terminal10,
+                "INSERT INTO Description (name, description, type, ownerId) VALUES ('T1', 'K1:A1', 'Device', " + terminal10 + ")",
+                "INSERT INTO Description (name, description, type, ownerId) VALUES ('T2', 'M1:U', 'Device', " + terminal10 + ")");
+            int older = Restorer(backup).Restore(progress => { }, text => { });
             File.Delete(backup);
 
             Assert.True(restored > 0 && restored != p.ProjectId);
@@ -39,6 +48,16 @@ namespace BRISATIX.ECAD.DAL.Tests
                 + restored + " OR w.project_id <> " + restored + ")").Rows.Count);
             Assert.Equal(1, p.Db.GetTableBySQL2("SELECT w.id FROM WireNoText w INNER JOIN LogicalLine l ON l.id = w.logicalline_id WHERE w.project_id = " + restored).Rows.Count);
             Assert.Equal("25 m", p.Db.GetTableBySQL2("SELECT d.description FROM Description d INNER JOIN Device v ON v.id = d.ownerId WHERE v.project_id = " + restored).Rows[0][0]);
+            Assert.Equal("A", p.Db.GetRevProject(restored).Rows[0]["revno"]);
+            Assert.Equal("2", p.Db.GetTableBySQL2("SELECT g.name FROM RevPage r INNER JOIN Page g ON g.id = r.page_id WHERE r.project_id = " + restored + " AND g.project_id = " + restored).Rows[0][0]);
+            foreach (int project in new[] { restored, older })
+            {
+                Assert.Equal("10 K1:A1 M1:U", string.Join(" ", p.Db.GetTableBySQL2("SELECT v.name, s.target1, s.target2 FROM Spare s INNER JOIN Device v ON v.id = s.device_id WHERE s.project_id = "
+                    + project + " AND v.project_id = " + project).Rows[0].ItemArray));
+            }
+            DataTable potential = p.Db.GetTableBySQL2("SELECT b.potential_id FROM Branch b INNER JOIN LogicalLine l ON l.potential_id = b.potential_id WHERE l.project_id = " + restored + " AND l.id IN "
+                + "(SELECT logicalline_id FROM WireNoText WHERE project_id = " + restored + ")");
+            Assert.Equal(new object[] { restored }, p.Db.GetBranchByPotential(Convert.ToInt32(potential.Rows[0][0])).AsEnumerable().Select(r => r["projectid"]));
         }
 
         [Fact]

@@ -38,13 +38,18 @@ namespace BRISATIX.ECAD.DAL
             new[] { "CrossRefSymbol", "refsymbol_id=Symbol", "tosymbol_id=Symbol", "device_id=Device", "page_id=Page" },
             new[] { "WireProperty" },
             new[] { "WireNoText", "installation_id=Installation", "location_id=Location", "page_id=Page" },
-            new[] { "Branch", "cp1_id=SymbolCP", "cp2_id=SymbolCP", "page_id=Page", "wirenotext_id=WireNoText", "wireproperty_id=WireProperty" },
+            new[] { "Branch", "cp1_id=SymbolCP", "cp2_id=SymbolCP", "page_id=Page", "wirenotext_id=WireNoText", "wireproperty_id=WireProperty", "potential_id=TempPotential" },
             new[] { "PageBranch", "page_id=Page", "cp1_id=SymbolCP", "cp2_id=SymbolCP" },
-            new[] { "LogicalLine", "page_id=Page", "branch_id=Branch", "PageBranch_id=PageBranch", "wireproperty_id=WireProperty", "cable_id=Symbol" },
+            new[] { "LogicalLine", "page_id=Page", "branch_id=Branch", "PageBranch_id=PageBranch", "wireproperty_id=WireProperty", "cable_id=Symbol", "potential_id=TempPotential" },
             new[] { "PartNumber" },
             new[] { "PartNumberData", "installation_id=Installation", "location_id=Location" },
             new[] { "Device_PartNumber", "device_id=Device" },
             new[] { "Device_ACKPartNumber", "devicepartnumber_id=Device_PartNumber" },
+            new[] { "Spare", "device_id=Device" },
+            new[] { "SL_AccessoryKit_Prj" },
+            new[] { "SL_SymbolEx", "Symbol_ID=Symbol" },
+            new[] { "RevProject" },
+            new[] { "RevPage", "page_id=Page", "oldpage_id=Page" },
         };
 
         /// <summary>
@@ -74,6 +79,7 @@ namespace BRISATIX.ECAD.DAL
                 mBulkInsert.ReverseInsert = AttemptToUseExistingIdsOnInsert;
                 ConvertRows(TableNames.Project, callback_SetProgressText);
                 mBulkInsert.ProjectId = newprojectid;
+                ConvertPotentials();
                 foreach (string[] table in s_rowTables)
                     ConvertRows((TableNames)Enum.Parse(typeof(TableNames), table[0]), callback_SetProgressText, table.Skip(1).ToArray());
                 // Wire numbers come before the lines that name them, so their line ids follow now.
@@ -170,6 +176,34 @@ namespace BRISATIX.ECAD.DAL
             catch (Exception ex)
             {
                 ErrorLog.ShowError(ex, 0, "DB_Restore_" + table);
+            }
+        }
+
+        /// <summary>
+        /// Gives the restored branches and lines potentials of their own, as Save As does: each
+        /// potential id of the backup takes a new TempPotential row of the restored project, so
+        /// rows that shared a potential still share one. When the ids are kept, so are the
+        /// potentials.
+        /// </summary>
+        private void ConvertPotentials()
+        {
+            if (OperationModes.Update == OperationMode)
+                return;
+            try
+            {
+                DataTable rows = Proxy.GetTable(is_conn, "SELECT potential_id AS id FROM Branch WHERE potential_id IS NOT NULL UNION SELECT potential_id FROM LogicalLine WHERE potential_id IS NOT NULL");
+                DataTable ids = rows.Copy();
+                ICmd.Parameters.Clear();
+                AddParameter("@projectid", newprojectid);
+                ICmd.CommandText = "INSERT INTO TempPotential (project_id) VALUES (@projectid); SELECT CAST(SCOPE_IDENTITY() AS int)";
+                if (!AttemptToUseExistingIdsOnInsert)
+                    foreach (DataRow row in ids.Rows)
+                        row[0] = ICmd.ExecuteScalar();
+                AddRefID(TableNames.TempPotential, rows, ids);
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.ShowError(ex, 0, "DB_Restore_" + TableNames.TempPotential);
             }
         }
 
