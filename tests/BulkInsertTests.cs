@@ -142,6 +142,19 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         [Fact]
+        public void DeleteOfATableWithoutIdsFailsAndLeavesTheTableAsItWas()
+        {
+            int projectId;
+            SqlServerProject db = ProjectDatabase.Open(out projectId);
+            BulkInsert bulk = new BulkInsert(db.Connection) { ProjectId = projectId };
+            DataTable cps = new DataTable();
+            cps.Columns.Add("fc_id", typeof(int));
+            cps.Rows.Add(5);
+            Assert.False(bulk.DeleteTable(cps, TableNames.TerminalJumper));
+            Assert.Single(cps.Columns);
+        }
+
+        [Fact]
         public void ConnectionThatIsNotSqlServerDoesNothing()
         {
             Assert.Throws<ArgumentException>(() => new BulkInsert(null));

@@ -42,11 +42,11 @@ namespace BRISATIX.ECAD.DAL.Tests
             catalog.SaveSymbol(ansi, "CR_NO", "Contact", "", "Schematic", "<symbol name=\"CR_NO\" type=\"Schematic\"/>");
             catalog.SaveSymbol(iec, "COIL", "Coil 'A1-A2'", "", "Schematic", "<symbol name=\"COIL\" type=\"Schematic\" mark=\"1\"/>");
             catalog.SaveMacro(ansi, "RUNG2", "Two rungs", "", "<Macro name=\"RUNG2\"/>");
-            catalog.SaveTitleBlock(ansi, "TB_B", "B size", "<TB name=\"TB_B\" width=\"17\"/>");
+            catalog.SaveTitleBlock(ansi, "TB_B", "Owner's B size", "<TB name=\"TB_B\" width=\"17\" title='B'/>");
             Assert.Equal("CR_NO", catalog.GetSymbolXml("CR_NO").Attributes["name"].Value);
             Assert.Equal("Coil 'A1-A2'", catalog.GetSymbolDesc("COIL", new AccessProject(), 0));
             Assert.Equal(ansi.TrimEnd('\\'), catalog.FindMacroPath("RUNG2").TrimEnd('\\'));
-            Assert.Contains("width=\"17\"", catalog.GetTitleBlockInfo("TB_B"));
+            Assert.Contains("width=\"17\" title='B'", catalog.GetTitleBlockInfo("TB_B"));
 
             string familyFile = Path.Combine(root, "CR2.xml");
             File.WriteAllText(familyFile, "<deviceFamily name=\"CR2\" version=\"1.0\" type=\"std\"><descs><desc order=\"1\" name=\"Description\" phraseid=\"7\">Relay</desc></descs>"

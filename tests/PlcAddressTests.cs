@@ -28,6 +28,7 @@ namespace BRISATIX.ECAD.DAL.Tests
                 DataTable addresses = DBDevice.GetInstance().GetPLCAddressInfoByFile(file);
 
                 Assert.Equal(new[] { "I0.00|Start button|||", "I0.01|Stop button|||", "Q0.00|Main contactor of th|||" }, Rows(addresses));
+                File.WriteAllLines(file, new[] { "1 6", "7 27" });
             }
             finally
             {

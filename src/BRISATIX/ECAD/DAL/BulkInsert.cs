@@ -785,14 +785,13 @@ namespace BRISATIX.ECAD.DAL
                return true;
            }
 
-           // Shapes dt to the shared ID table type, whatever the table being deleted; the check
-           // below still requires an "id" column.
-           CheckInsertTableType(dt, TableNames.ID);
-
            if (!dt.Columns.Contains("id"))
            {
                return false; // error
            }
+
+           // Shapes dt to the shared ID table type, whatever the table being deleted.
+           CheckInsertTableType(dt, TableNames.ID);
 
            Initialize();
 

@@ -1125,16 +1125,19 @@ namespace BRISATIX.ECAD.DAL
                     fileName = (string)CallBackPWAPI.Invoke(null, new object[] { EDAL_CALL_PWAPI.GetWorkingFile, fileName });
                 }
                 int connid = MDBProxy.Proxy.NewConnection_MDB(fileName);
+                desc = desc.Replace("'", "''");
+                xml = xml.Replace("'", "''");
+                string tempname = name.Replace("'", "''");
 
-                if (MDBProxy.Proxy.GetTable(connid, "select mcrName from TitleBlockInfo where mcrName='" + name + "'").Rows.Count > 0)
+                if (MDBProxy.Proxy.GetTable(connid, "select mcrName from TitleBlockInfo where mcrName='" + tempname + "'").Rows.Count > 0)
                 {
-                    sqlStr = "update TitleBlockInfo set mcrDesc='" + desc + "',date_modify='" + DateTime.UtcNow.ToString() + "',mcrXML='" + xml + "' where mcrName='" + name + "'";
+                    sqlStr = "update TitleBlockInfo set mcrDesc='" + desc + "',date_modify='" + DateTime.UtcNow.ToString() + "',mcrXML='" + xml + "' where mcrName='" + tempname + "'";
                     MDBProxy.Proxy.ExecuteSQL(connid, sqlStr);
                     SaveLog(connid, CatalogObjectType.TitleBlock, name, CatalogActionType.Update);
                 }
                 else
                 {
-                    sqlStr = "insert into TitleBlockInfo(mcrName,anum,mcrDesc,date_modify,category,mcrXML) values('" + name + "','" + Utility.GetOrderStr(name) + "','" + desc + "','" + DateTime.UtcNow.ToString() + "','TitleBlocks;','" + xml + "')";
+                    sqlStr = "insert into TitleBlockInfo(mcrName,anum,mcrDesc,date_modify,category,mcrXML) values('" + tempname + "','" + Utility.GetOrderStr(name) + "','" + desc + "','" + DateTime.UtcNow.ToString() + "','TitleBlocks;','" + xml + "')";
                     MDBProxy.Proxy.ExecuteSQL(connid, sqlStr);
                     SaveLog(connid, CatalogObjectType.TitleBlock, name, CatalogActionType.Insert);
                 }
@@ -3614,6 +3617,7 @@ namespace BRISATIX.ECAD.DAL
                     row["FunctionText"] = functionText;
                     ret.Rows.Add(row.ItemArray);
                 }
+                reader.Close();
             }
             if (extension == ".xls")
             {
