@@ -26,6 +26,7 @@ namespace BRISATIX.ECAD.DAL.Tests
             p.Insert("TerminalJumper", "name", "J1", "cp1_id", p.T[0, 0], "cp2_id", p.T[1, 1]);
             p.Insert("RevProject", "revno", "A");
             p.Insert("RevPage", "revno", "A", "page_id", p.Page2);
+            p.Insert("RW_Branch2", "cp1_id", p.T[0, 1], "cp2_id", p.MU, "potential_id", p.Potential1);
             object terminal10 = p.Db.GetTableBySQL2("SELECT device_id FROM Symbol WHERE id = " + p.TerminalSymbols[2]).Rows[0][0];
             ProjectDatabase.Execute("INSERT INTO Spare (device_id, target1, target2, project_id) VALUES (@d, 'K1:A1', 'M1:U', @p)", "d", terminal10, "p", p.ProjectId);
             string before = DrawnProject.Contents(p.Db, p.ProjectId);
@@ -57,6 +58,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             }
             DataTable potential = p.Db.GetTableBySQL2("SELECT b.potential_id FROM Branch b INNER JOIN LogicalLine l ON l.potential_id = b.potential_id WHERE l.project_id = " + restored + " AND l.id IN "
                 + "(SELECT logicalline_id FROM WireNoText WHERE project_id = " + restored + ")");
+            Assert.Equal(1, p.Db.GetTableBySQL2("SELECT r.id FROM RW_Branch2 r INNER JOIN Branch b ON b.potential_id = r.potential_id AND b.cp1_id = r.cp1_id AND b.cp2_id = r.cp2_id WHERE r.project_id = "
+                + restored + " AND b.project_id = " + restored).Rows.Count);
             Assert.Equal(new object[] { restored }, p.Db.GetBranchByPotential(Convert.ToInt32(potential.Rows[0][0])).AsEnumerable().Select(r => r["projectid"]));
         }
 

@@ -50,6 +50,8 @@ namespace BRISATIX.ECAD.DAL
             new[] { "SL_SymbolEx", "Symbol_ID=Symbol" },
             new[] { "RevProject" },
             new[] { "RevPage", "page_id=Page", "oldpage_id=Page" },
+            new[] { "RW_Branch2", "cp1_id=SymbolCP", "cp2_id=SymbolCP", "branch_id=Branch", "potential_id=TempPotential" },
+            new[] { "RW_GWay3" },
         };
 
         /// <summary>
@@ -180,7 +182,7 @@ namespace BRISATIX.ECAD.DAL
         }
 
         /// <summary>
-        /// Gives the restored branches and lines potentials of their own, as Save As does: each
+        /// Gives the restored branches, lines and raceway branches potentials of their own, as Save As does: each
         /// potential id of the backup takes a new TempPotential row of the restored project, so
         /// rows that shared a potential still share one. When the ids are kept, so are the
         /// potentials.
@@ -191,7 +193,8 @@ namespace BRISATIX.ECAD.DAL
                 return;
             try
             {
-                DataTable rows = Proxy.GetTable(is_conn, "SELECT potential_id AS id FROM Branch WHERE potential_id IS NOT NULL UNION SELECT potential_id FROM LogicalLine WHERE potential_id IS NOT NULL");
+                DataTable rows = Proxy.GetTable(is_conn, "SELECT potential_id AS id FROM Branch WHERE potential_id IS NOT NULL UNION SELECT potential_id FROM LogicalLine WHERE potential_id IS NOT NULL"
+                    + " UNION SELECT potential_id FROM RW_Branch2 WHERE potential_id IS NOT NULL");
                 DataTable ids = rows.Copy();
                 ICmd.Parameters.Clear();
                 AddParameter("@projectid", newprojectid);
