@@ -182,10 +182,10 @@ namespace BRISATIX.ECAD.DAL
         }
 
         /// <summary>
-        /// Gives the restored branches, lines and raceway branches potentials of their own, as Save As does: each
-        /// potential id of the backup takes a new TempPotential row of the restored project, so
-        /// rows that shared a potential still share one. When the ids are kept, so are the
-        /// potentials.
+        /// Gives the restored branches, lines and raceway branches potentials of their own, as Save
+        /// As does: each potential id of the backup takes a new potential of the restored project
+        /// (AddTempPotential), so rows that shared a potential still share one. When the ids are
+        /// kept, so are the potentials.
         /// </summary>
         private void ConvertPotentials()
         {
@@ -198,7 +198,7 @@ namespace BRISATIX.ECAD.DAL
                 DataTable ids = rows.Copy();
                 ICmd.Parameters.Clear();
                 AddParameter("@projectid", newprojectid);
-                ICmd.CommandText = "INSERT INTO TempPotential (project_id) VALUES (@projectid); SELECT CAST(SCOPE_IDENTITY() AS int)";
+                ICmd.CommandText = "DECLARE @newid int; EXECUTE AddTempPotential @projectid, @newid OUTPUT; SELECT @newid";
                 if (!AttemptToUseExistingIdsOnInsert)
                     foreach (DataRow row in ids.Rows)
                         row[0] = ICmd.ExecuteScalar();
