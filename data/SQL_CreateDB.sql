@@ -8807,7 +8807,7 @@ AS
 BEGIN
     SET NOCOUNT ON
     SELECT T.c.value('@name', 'nvarchar(255)') AS cpname, T.c.value('@potgrp', 'nvarchar(255)') AS potgrp
-    FROM DevInfo CROSS APPLY devFamilyXML.nodes('deviceFamily/symbolRef[@name = sql:variable("@subtype")]/choice/xcp[@potgrp = ../xcp[@name = sql:variable("@enthandle")]/@potgrp]') AS T(c)
+    FROM DevInfo CROSS APPLY devFamilyXML.nodes('deviceFamily/symbolRef/choice[@name = sql:variable("@subtype")]/xcp[@potgrp = ../xcp[@name = sql:variable("@enthandle")]/@potgrp]') AS T(c)
     WHERE devFamily = @devicefamily AND project_id = @projectid
 END
 GO

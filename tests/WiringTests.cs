@@ -201,8 +201,8 @@ namespace BRISATIX.ECAD.DAL.Tests
                 "devfamilyxml", "<deviceFamily><symbolRef name=\"motor\"><choice name=\"motor.alt.1\"><xcp name=\"U1\" potgrp=\"1\" /><xcp name=\"V1\" potgrp=\"2\" />"
                 + "<xcp name=\"T1\" potgrp=\"1\" /></choice></symbolRef><symbolRef name=\"brake\"><choice name=\"brake.alt.1\"><xcp name=\"B1\" potgrp=\"1\" /></choice></symbolRef></deviceFamily>"), Add);
 
-            Assert.Equal(new object[] { "U1", "T1" }, db.GetSamePotentialGroupByDev("Motor3Ph", "motor", "U1").Rows.Cast<DataRow>().Select(r => r["cpname"]));
-            Assert.Empty(db.GetSamePotentialGroupByDev("Pump", "motor", "U1").Rows);
+            Assert.Equal(new object[] { "U1", "T1" }, db.GetSamePotentialGroupByDev("Motor3Ph", "motor.alt.1", "U1").Rows.Cast<DataRow>().Select(r => r["cpname"]));
+            Assert.Empty(db.GetSamePotentialGroupByDev("Pump", "motor.alt.1", "U1").Rows);
         }
 
         [Fact]
