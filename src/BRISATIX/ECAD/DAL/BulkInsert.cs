@@ -164,7 +164,7 @@ namespace BRISATIX.ECAD.DAL
          string sqlQuery = string.Empty;
          if (DatabaseType == DbType.SQLServer)
          {
-            sqlQuery = @"SELECT tt.name as table_type_name, c.name as column_name, st.name as data_type, c.is_nullable, object_definition(c.default_object_id) as default_value FROM sys.table_types tt inner join sys.columns c on tt.type_table_object_id = c.object_id inner join sys.systypes st on c.system_type_id = st.xusertype";
+            sqlQuery = @"SELECT tt.name as table_type_name, c.name as column_name, st.name as data_type, c.is_nullable, object_definition(c.default_object_id) as default_value FROM sys.table_types tt inner join sys.columns c on tt.type_table_object_id = c.object_id inner join sys.systypes st on c.system_type_id = st.xusertype ORDER BY tt.name, c.column_id";
             mdtTableTypes = ExecuteCommand(PrepareQueryCommand(sqlQuery));
          }
       }
