@@ -139,7 +139,6 @@ namespace BRISATIX.ECAD.DAL
             {
                 return;
             }
-            m_LastNetFileTime = lastWriteTime;
             Cursor.Current = Cursors.WaitCursor;
             if (m_cacheConnectionId >= 0)
             {
@@ -154,6 +153,7 @@ namespace BRISATIX.ECAD.DAL
             File.Copy(m_netpath, m_cachepath, true);
             File.SetAttributes(m_cachepath, FileAttributes.Normal);
             m_cacheConnectionId = Proxy.NewConnection_MDB(m_cachepath);
+            m_LastNetFileTime = lastWriteTime;
             Cursor.Current = Cursors.Default;
         }
     
@@ -178,7 +178,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 else if (drs.Length < 5)
                 {
-                    sql = "alter table changelog add column id Int not null PRIMARY KEY)";
+                    sql = "alter table changelog add column id Int not null PRIMARY KEY";
                 }
                 else if (drs[2]["CoLUMN_NAME"].ToString() == "id" && drs[2]["DATA_TYPE"].ToString() != "3")
                 {
@@ -229,7 +229,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 else if (drs.Length < 5)
                 {
-                    sql = "alter table changelog add column id COUNTER PRIMARY KEY)";
+                    sql = "alter table changelog add column id COUNTER PRIMARY KEY";
                 }
                 else if (drs[3]["CoLUMN_NAME"].ToString() == "objectname" && drs[3]["CHARACTER_MAXIMUM_LENGTH"].ToString() != "255")
                 {
@@ -437,11 +437,11 @@ namespace BRISATIX.ECAD.DAL
                 DataRow dr = dtCacheLog.Rows[0];
                 // Only entries newer than the last one the cache applied are replayed, in the
                 // order Select returns them.
-                drs = dtNetLog.Select(string.Format("id>{0}", dr["id"]));
+                drs = dtNetLog.Select(string.Format("id>{0}", dr["id"]), "id asc");
             }
             else
             {
-                drs = dtNetLog.Select();
+                drs = dtNetLog.Select(string.Empty, "id asc");
             }
             bool isConverted = false;
             string strLockFilePath = string.Empty;
