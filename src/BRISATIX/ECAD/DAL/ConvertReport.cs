@@ -5,6 +5,7 @@ using System.Xml;
 using System.Data;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Access;
 
 namespace BRISATIX.ECAD.DAL
@@ -486,7 +487,7 @@ namespace BRISATIX.ECAD.DAL
                     {
                         lineno_macro = xmlDoc.DocumentElement.SelectSingleNode("Columns/Column/LineNumber/@symbolPath").Value.ToString();
                     }
-                    Proxy.ExecuteSQL(conn, "insert into PAGE_FORMAT(NAME,DESCR,X_MIN,Y_MIN,X_MAX,Y_MAX,LINENO_MACRO) values('" + EscapeSql(name) + "','" + EscapeSql(descr) + "'," + x_min + "," + y_min + "," + x_max + "," + y_max + ",'" + EscapeSql(lineno_macro) + "')");
+                    Proxy.ExecuteSQL(conn, "insert into PAGE_FORMAT(NAME,DESCR,X_MIN,Y_MIN,X_MAX,Y_MAX,LINENO_MACRO) values('" + EscapeSql(name) + "','" + EscapeSql(descr) + "'," + x_min.ToString(CultureInfo.InvariantCulture) + "," + y_min.ToString(CultureInfo.InvariantCulture) + "," + x_max.ToString(CultureInfo.InvariantCulture) + "," + y_max.ToString(CultureInfo.InvariantCulture) + ",'" + EscapeSql(lineno_macro) + "')");
                 }
                 Proxy.CloseConnection(ref conn);
                 #endregion
