@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 
@@ -60,8 +61,8 @@ namespace BRISATIX.ECAD.DAL.FileAccess
                     // "$Logo$:10,20,a.dgn" gives X=10, Y=20 and LogoFileName "a.dgn".
                     string logostr = xmlstring.Substring( index + 7 );
                     string[] logoItems = logostr.Split( new char[] { ',' } );
-                    X = Convert.ToDouble( logoItems[0] );
-                    Y = Convert.ToDouble( logoItems[1] );
+                    X = Convert.ToDouble( logoItems[0], CultureInfo.InvariantCulture );
+                    Y = Convert.ToDouble( logoItems[1], CultureInfo.InvariantCulture );
                     // Plus 2 skips both commas, so a logo name may itself contain commas.
                     LogoFileName = logostr.Substring( logoItems[0].Length + logoItems[1].Length + 2 ).Trim();
                     // Everything from the marker on is cut from the content, so the logo line
@@ -97,7 +98,7 @@ namespace BRISATIX.ECAD.DAL.FileAccess
                 sr.WriteLine( content );
             }
             // The logo line is always written last, the place the constructor expects to find it.
-            sr.WriteLine( String.Format( "$Logo$:{0},{1},{2}", X, Y, LogoFileName ) );
+            sr.WriteLine( String.Format( CultureInfo.InvariantCulture, "$Logo$:{0},{1},{2}", X, Y, LogoFileName ) );
             sr.Flush();
             sr.Close();
         }
