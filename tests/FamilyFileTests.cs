@@ -65,6 +65,9 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal("Pump", reread.Name);
             Assert.Equal("P-200", reread.DescList["PartNumber"].Value);
             Assert.Equal("Coil", reread.GetRoleDesc(string.Empty, "coil.alt.1"));
+
+            reread.DescList.Remove(reread.DescList["Description_001"]);
+            Assert.Equal("P-200", reread.DescList["PartNumber"].Value);
         }
     }
 }

@@ -580,14 +580,19 @@ namespace BRISATIX.ECAD.DAL.FileAccess
         }
 
         /// <summary>
-        /// The stored positions are not renumbered here, so after a removal any entry added later
-        /// points one slot too far.
+        /// The stored positions are renumbered after a removal, so both indexes stay in step with
+        /// the list.
         /// </summary>
         public void Remove(FamilyDescription desc)
         {
             this.objList.Remove(desc);
             sortList.Remove(desc.Order);
             indexList.Remove(desc.Name.ToLower());
+            for (int i = 0; i < objList.Count; i++)
+            {
+                sortList[objList[i].Order] = i;
+                indexList[objList[i].Name.ToLower()] = i;
+            }
         }
 
         public void RemoveAll()
@@ -895,14 +900,14 @@ namespace BRISATIX.ECAD.DAL.FileAccess
             indexList.Add(Choice.Name.ToLower(), objList.Count - 1);
         }
 
-        /// <summary>
-        /// Stored positions are not renumbered on removal, so later lookups by name can point to
-        /// the wrong entry.
-        /// </summary>
         public void Remove(FamilyChoice Choice)
         {
             this.objList.Remove(Choice);
             indexList.Remove(Choice.Name.ToLower());
+            for (int i = 0; i < objList.Count; i++)
+            {
+                indexList[objList[i].Name.ToLower()] = i;
+            }
         }
 
         public void RemoveAll()
@@ -1031,6 +1036,10 @@ namespace BRISATIX.ECAD.DAL.FileAccess
         {
             this.objList.Remove(SymbolRef);
             indexList.Remove(SymbolRef.Name.ToLower());
+            for (int i = 0; i < objList.Count; i++)
+            {
+                indexList[objList[i].Name.ToLower()] = i;
+            }
         }
 
         public void RemoveAll()
@@ -1223,6 +1232,10 @@ namespace BRISATIX.ECAD.DAL.FileAccess
         {
             this.objList.Remove(core);
             indexList.Remove(core.Name.ToLower());
+            for (int i = 0; i < objList.Count; i++)
+            {
+                indexList[objList[i].Name.ToLower()] = i;
+            }
         }
 
         public void RemoveAll()
