@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Windows.Forms;
 using System.Data.OleDb;
@@ -173,7 +174,7 @@ namespace BRISATIX.ECAD.DAL
                     "WireNoText" , null});
                 if (tbl.Select("column_name='branchlabel'").Length != 1)
                 {
-                    SQLText = "ALTER TABLE Project ADD COLUMN branchlabel varchar(50) NULL";
+                    SQLText = "ALTER TABLE WireNoText ADD COLUMN branchlabel varchar(50) NULL";
                     MDBProxy.Proxy.ExecuteSQL(is_conn, SQLText);
                 }
                 //update WireNoText table
@@ -801,9 +802,9 @@ namespace BRISATIX.ECAD.DAL
                     {
                         // The range tests assume y1<=y2 and x1<=x2. Example: a cable at (10,5)
                         // matches a wire from (10,0) to (10,20). The coordinates are inserted as
-                        // ToString() text, so the filter depends on how the current culture
-                        // formats decimals.
-                        drs = wires.Select(string.Format("(x1={0} and y1<={1} and y2>={1}) or (x1<={0} and x2>={0} and y1={1})",dr["x"].ToString(),dr["y"].ToString()));
+                        // invariant-culture text. A cable without coordinates is skipped.
+                        if (dr["x"] == DBNull.Value || dr["y"] == DBNull.Value) continue;
+                        drs = wires.Select(string.Format("(x1={0} and y1<={1} and y2>={1}) or (x1<={0} and x2>={0} and y1={1})",Convert.ToString(dr["x"], CultureInfo.InvariantCulture),Convert.ToString(dr["y"], CultureInfo.InvariantCulture)));
                         // Only an exact single match is stored. A cable on no wire, or on a
                         // crossing of two wires, leaves cable_id null.
                         if(drs != null && drs.Length==1)
