@@ -713,7 +713,7 @@ namespace BRISATIX.ECAD.DAL
         /// Formats a numeric column value as SQL text that does not depend on the thread culture,
         /// so a decimal comma never splits one value into two in the VALUES list. Integral and
         /// floating types are written with invariant culture (2.5 becomes "2.5" even under a
-        /// culture that writes "2,5"); booleans are returned as their ToString text; any other
+        /// culture that writes "2,5"); booleans are returned as 1 or 0; any other
         /// value is accepted only if its text parses as an invariant-culture decimal.
         /// </summary>
         private static string ToSqlNumber(object value)
@@ -724,7 +724,7 @@ namespace BRISATIX.ECAD.DAL
                 switch (convertible.GetTypeCode())
                 {
                     case TypeCode.Boolean:
-                        return value.ToString();
+                        return convertible.ToBoolean(CultureInfo.InvariantCulture) ? "1" : "0";
                     case TypeCode.SByte:
                     case TypeCode.Byte:
                     case TypeCode.Int16:
