@@ -105,13 +105,13 @@ namespace BRISATIX.ECAD.DAL
                         }
 
                         // Text values have single quotes doubled because they are put straight
-                        // into the SQL; a null value becomes the quoted text 'null', not SQL NULL.
+                        // into the SQL; a null value becomes SQL NULL.
                         ICmd.CommandText = string.Format("insert into SymbolBalloonGroup(symbol_id, page_id, modelHandle, balloonGroup, project_id) " +
-                                                         "values({0},{1},N'{2}',N'{3}',{4})",
+                                                         "values({0},{1},{2},{3},{4})",
                                                          nNewSymbolId,
                                                          nNewPageId,
-                                                         oRow["modelHandle"] == DBNull.Value ? "null" : oRow["modelHandle"].ToString().Replace("'", "''"),
-                                                         oRow["balloonGroup"] == DBNull.Value ? "null" : oRow["balloonGroup"].ToString().Replace("'", "''"),
+                                                         oRow["modelHandle"] == DBNull.Value ? "NULL" : "N'" + oRow["modelHandle"].ToString().Replace("'", "''") + "'",
+                                                         oRow["balloonGroup"] == DBNull.Value ? "NULL" : "N'" + oRow["balloonGroup"].ToString().Replace("'", "''") + "'",
                                                          CalculateProjectId(oRow));
 
                         ICmd.ExecuteNonQuery();
