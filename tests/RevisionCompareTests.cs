@@ -22,6 +22,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             ProjectDatabase.Execute("UPDATE Symbol SET handle = 'S' + CAST(id AS nvarchar(20)), zone = 'B3' WHERE project_id = @p", "p", p.ProjectId);
             ProjectDatabase.Execute("UPDATE SymbolCP SET entHandle = 'E' + CAST(id AS nvarchar(20)), x = id, y = 10 WHERE project_id = @p", "p", p.ProjectId);
             ProjectDatabase.Execute("UPDATE WireNoText SET tag = name WHERE project_id = @p", "p", p.ProjectId);
+            // A wire tag may hold an apostrophe; wire 1'01 is alike in both revisions.
+            ProjectDatabase.Execute("UPDATE WireNoText SET tag = '1''01' WHERE tag = '101' AND project_id = @p", "p", p.ProjectId);
             ProjectDatabase.Execute("UPDATE PartNumber SET Category = 'Relay', Selling_Price = 12.5, Hour_Cost = 40 WHERE project_id = @p", "p", p.ProjectId);
             m_first = AccessBackup.Write(p.Db, p.ProjectId);
             m_second = Path.ChangeExtension(m_first, ".2.mdb");

@@ -3,6 +3,7 @@ using MDBProxy;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.Sql;
+using System.Globalization;
 using BaseUtility;
 
 namespace BRISATIX.ECAD.DAL
@@ -99,14 +100,14 @@ namespace BRISATIX.ECAD.DAL
                     // point as its second point. Example: a row with tag 101 and CP1 "A1" at
                     // (10,20) matches a row with tag 101 whose CP2 is "A1" at (10,20), so reversed
                     // branch ends are not reported.
-                    string s = string.Format("((tag='{0}' and CP1='{1}' and x1={2} and y1={3}) or (tag='{0}' and CP2='{1}' and x2={2} and y2={3}) or (tag='{0}' and CP2='{4}' and x2={5} and y2={6}))", dr["tag"], dr["CP1"], dr["x1"], dr["y1"], dr["CP2"], dr["x2"], dr["y2"]);
+                    string s = string.Format("((tag='{0}' and CP1='{1}' and x1={2} and y1={3}) or (tag='{0}' and CP2='{1}' and x2={2} and y2={3}) or (tag='{0}' and CP2='{4}' and x2={5} and y2={6}))", SqlQuote(dr["tag"]), SqlQuote(dr["CP1"]), Convert.ToString(dr["x1"], CultureInfo.InvariantCulture), Convert.ToString(dr["y1"], CultureInfo.InvariantCulture), SqlQuote(dr["CP2"]), Convert.ToString(dr["x2"], CultureInfo.InvariantCulture), Convert.ToString(dr["y2"], CultureInfo.InvariantCulture));
                     // Zero matches means the wire connection is missing from the second revision.
                     if (dt_q2.Select(s).Length == 0)
                     {
                         // The location details come from the first end point (id1) and are looked
                         // up in the revision that holds the row. A point id from one database does
                         // not identify anything in the other.
-                        dr_qq = GetRowBySQL("SELECT DrawingSet.name AS DrawingSet,ParentDevice.name AS DeviceTag, SymbolCP.name AS CP, Page.name AS Page, Symbol.line_no, [Symbol.zone] FROM ((((Symbol INNER JOIN Device ON Symbol.device_id = Device.id) INNER JOIN ParentDevice ON Device.parent_device_id = ParentDevice.id) INNER JOIN Page ON Symbol.page_id = Page.id) INNER JOIN SymbolCP ON Symbol.id = SymbolCP.symbol_id) INNER JOIN DrawingSet ON Page.document_id = DrawingSet.id WHERE SymbolCP.id=" + dr["id1"].ToString(), iConn1);
+                        dr_qq = GetRowBySQL("SELECT DrawingSet.name AS DrawingSet,ParentDevice.name AS DeviceTag, SymbolCP.name AS CP, Page.name AS Page, Symbol.line_no, [Symbol.zone] FROM ((((Symbol INNER JOIN Device ON Symbol.device_id = Device.id) INNER JOIN ParentDevice ON Device.parent_device_id = ParentDevice.id) INNER JOIN Page ON Symbol.page_id = Page.id) INNER JOIN SymbolCP ON Symbol.id = SymbolCP.symbol_id) INNER JOIN DrawingSet ON Page.document_id = DrawingSet.id WHERE SymbolCP.id=" + dr["id1"].ToString(), iConn1) ?? EmptyDetailRow();
                         dr_add = t.NewRow();
                         dr_add["Wire Number"] = dr["tag"];
                         dr_add["Wire Number_ANUM"] = Utility.GetOrderStr(dr["tag"].ToString());
@@ -129,12 +130,12 @@ namespace BRISATIX.ECAD.DAL
                 // additions. Each pass uses its own connection for the detail lookup.
                 foreach (DataRow dr in dt_q2.Rows)
                 {
-                    string s = string.Format("((tag='{0}' and CP1='{1}' and x1={2} and y1={3}) or (tag='{0}' and CP2='{1}' and x2={2} and y2={3}) or (tag='{0}' and CP2='{4}' and x2={5} and y2={6}))", dr["tag"], dr["CP1"], dr["x1"], dr["y1"], dr["CP2"], dr["x2"], dr["y2"]);
+                    string s = string.Format("((tag='{0}' and CP1='{1}' and x1={2} and y1={3}) or (tag='{0}' and CP2='{1}' and x2={2} and y2={3}) or (tag='{0}' and CP2='{4}' and x2={5} and y2={6}))", SqlQuote(dr["tag"]), SqlQuote(dr["CP1"]), Convert.ToString(dr["x1"], CultureInfo.InvariantCulture), Convert.ToString(dr["y1"], CultureInfo.InvariantCulture), SqlQuote(dr["CP2"]), Convert.ToString(dr["x2"], CultureInfo.InvariantCulture), Convert.ToString(dr["y2"], CultureInfo.InvariantCulture));
                     if (dt_q1.Select(s).Length == 0)
                     {
                         // The query runs against the second revision because id1 here comes from
                         // the second database.
-                        dr_qq = GetRowBySQL("SELECT DrawingSet.name AS DrawingSet,ParentDevice.name AS DeviceTag, SymbolCP.name AS CP, Page.name AS Page, Symbol.line_no, [Symbol.zone] FROM ((((Symbol INNER JOIN Device ON Symbol.device_id = Device.id) INNER JOIN ParentDevice ON Device.parent_device_id = ParentDevice.id) INNER JOIN Page ON Symbol.page_id = Page.id) INNER JOIN SymbolCP ON Symbol.id = SymbolCP.symbol_id) INNER JOIN DrawingSet ON Page.document_id = DrawingSet.id WHERE SymbolCP.id=" + dr["id1"].ToString(), iConn2);
+                        dr_qq = GetRowBySQL("SELECT DrawingSet.name AS DrawingSet,ParentDevice.name AS DeviceTag, SymbolCP.name AS CP, Page.name AS Page, Symbol.line_no, [Symbol.zone] FROM ((((Symbol INNER JOIN Device ON Symbol.device_id = Device.id) INNER JOIN ParentDevice ON Device.parent_device_id = ParentDevice.id) INNER JOIN Page ON Symbol.page_id = Page.id) INNER JOIN SymbolCP ON Symbol.id = SymbolCP.symbol_id) INNER JOIN DrawingSet ON Page.document_id = DrawingSet.id WHERE SymbolCP.id=" + dr["id1"].ToString(), iConn2) ?? EmptyDetailRow();
                         dr_add = t.NewRow();
                         dr_add["Wire Number"] = dr["tag"];
                         dr_add["Wire Number_ANUM"] = Utility.GetOrderStr(dr["tag"].ToString());
@@ -198,7 +199,7 @@ namespace BRISATIX.ECAD.DAL
                     DataTable dt_q2 = GetTableBySQL("SELECT Installation.name AS Installation, Location.name AS Location, ParentDevice.name AS DeviceTag, ParentDevice.id FROM Location INNER JOIN (Installation INNER JOIN ParentDevice ON Installation.id = ParentDevice.installation_id) ON Location.id = ParentDevice.location_id", iConn2);
                     foreach (DataRow dr_1 in dt_q1.Rows)
                     {
-                        if (dt_q2.Select("Installation='" + dr_1["Installation"] + "' and Location='" + dr_1["Location"] + "' and DeviceTag='" + dr_1["DeviceTag"] + "'").Length == 0)
+                        if (dt_q2.Select("Installation='" + SqlQuote(dr_1["Installation"]) + "' and Location='" + SqlQuote(dr_1["Location"]) + "' and DeviceTag='" + SqlQuote(dr_1["DeviceTag"]) + "'").Length == 0)
                         {
                             DataRow dr_add = t.NewRow();
                             dr_add["Installation"] = dr_1["Installation"].ToString();
@@ -231,7 +232,7 @@ namespace BRISATIX.ECAD.DAL
                     // Mirror pass for devices that exist only in the second revision.
                     foreach (DataRow dr_2 in dt_q2.Rows)
                     {
-                        if (dt_q1.Select("Installation='" + dr_2["Installation"] + "' and Location='" + dr_2["Location"] + "' and DeviceTag='" + dr_2["DeviceTag"] + "'").Length == 0)
+                        if (dt_q1.Select("Installation='" + SqlQuote(dr_2["Installation"]) + "' and Location='" + SqlQuote(dr_2["Location"]) + "' and DeviceTag='" + SqlQuote(dr_2["DeviceTag"]) + "'").Length == 0)
                         {
                             DataRow dr_add = t.NewRow();
                             dr_add["Installation"] = dr_2["Installation"].ToString();
@@ -523,7 +524,7 @@ namespace BRISATIX.ECAD.DAL
                             // Attributes are paired by name. An attribute missing from the new
                             // revision, or one whose name appears more than once there, is not
                             // reported.
-                            DataRow[] dr11 = dt_q2.Select("name='" + dr1["name"].ToString() + "'");
+                            DataRow[] dr11 = dt_q2.Select("name='" + SqlQuote(dr1["name"]) + "'");
                             if (dr11.Length == 1)
                             {
                                 // Index 1 is the value column, by the SELECT order of name then
@@ -811,6 +812,18 @@ namespace BRISATIX.ECAD.DAL
         private static string SqlQuote(object value)
         {
             return value == null ? string.Empty : value.ToString().Replace("'", "''");
+        }
+        /// <summary>
+        /// A detached row with the connection detail columns, all empty.
+        /// </summary>
+        private static DataRow EmptyDetailRow()
+        {
+            DataTable dt = new DataTable("MyTable");
+            foreach (string col in new string[] { "DrawingSet", "DeviceTag", "CP", "Page", "line_no", "Symbol.zone" })
+            {
+                dt.Columns.Add(col, typeof(string));
+            }
+            return dt.NewRow();
         }
         /// <summary>
         /// Returns every part number of the named device at the named location, joined by ";".
