@@ -106,6 +106,7 @@ namespace BRISATIX.ECAD.DAL
                     // the method returns 0 without rethrowing. Exceptions that are not
                     // SqlException propagate to the caller. There is no cap on the number of
                     // passes, so each retry depends on CheckConn returning true.
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
@@ -186,6 +187,7 @@ namespace BRISATIX.ECAD.DAL
                 {
                     // Same retry rule as SaveDevice: a connection drop that CheckConn recognises
                     // leads to a reconnect and a repeat of the whole action.
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
@@ -267,6 +269,7 @@ namespace BRISATIX.ECAD.DAL
                 {
                     // Same retry rule as SaveDevice. A retried add may repeat an insert if the
                     // first attempt reached the server before the connection dropped.
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
@@ -343,6 +346,7 @@ namespace BRISATIX.ECAD.DAL
                 {
                     // Same retry rule as SaveDevice. Errors that CheckConn does not recognise
                     // return 0 silently.
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
@@ -450,6 +454,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
@@ -570,6 +575,7 @@ namespace BRISATIX.ECAD.DAL
                 catch (SqlException ex)
                 {
                     // Same retry rule as SaveDevice, applied to symbols.
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
@@ -650,6 +656,7 @@ namespace BRISATIX.ECAD.DAL
                 catch (SqlException ex)
                 {
                     // Same retry rule as SaveDevice, applied to branches.
+                    refreshConn = false;
                     if (CheckConn(ex))
                     {
                         refreshConn = true;
