@@ -89,6 +89,7 @@ namespace BRISATIX.ECAD.DAL
                     // Only connection errors lead to another pass. Any other SqlException leaves
                     // the loop and the method returns 0 with no retry; other exception types are
                     // not caught here.
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
@@ -156,6 +157,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
@@ -241,6 +243,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
@@ -315,6 +318,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
@@ -350,6 +354,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
@@ -426,6 +431,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
@@ -490,6 +496,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
+                    outofconn = false;
                     if (CheckConn(ex))
                         outofconn = true;
                 }
