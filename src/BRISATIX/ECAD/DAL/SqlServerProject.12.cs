@@ -113,7 +113,7 @@ namespace BRISATIX.ECAD.DAL
                 try
                 {
                     //数据库连接如果中断,重连数据库
-                    if (bReopen)
+                    if (bReopen || _Conn.State == System.Data.ConnectionState.Closed)
                         this.OpenConnection(m_projectId);
 
                     cmd.Parameters.Clear();
