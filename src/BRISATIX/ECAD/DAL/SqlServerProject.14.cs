@@ -26,6 +26,7 @@ namespace BRISATIX.ECAD.DAL
             // The repeat flag drives the retry loop. It is set only when CheckConn accepts the
             // SqlException, and cleared once the whole switch has completed.
             bool repeat = false;
+            int added = 0;
             do
             {
                 try
@@ -51,8 +52,9 @@ namespace BRISATIX.ECAD.DAL
 
                                 // Each row is sent with its own stored procedure call. An empty
                                 // table makes no call at all.
-                                foreach (DataRow dr in SymbolAttribute.Rows)
+                                for (; added < SymbolAttribute.Rows.Count; added++)
                                 {
+                                    DataRow dr = SymbolAttribute.Rows[added];
                                     // Parameters from the previous row, or from an earlier method
                                     // on the shared command, must be cleared. Otherwise the
                                     // procedure would receive duplicate or foreign arguments.
@@ -132,8 +134,8 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (SqlException ex)
                 {
-                    // Only errors that CheckConn accepts start a retry. On a retry the switch runs
-                    // again from the first row of the table.
+                    // Only errors that CheckConn accepts start a retry. On a retry an add resumes
+                    // after the last row it saved; other actions run again from the first row.
                     if (CheckConn(ex))
                         repeat = true;
                 }
@@ -156,6 +158,7 @@ namespace BRISATIX.ECAD.DAL
             // traced.
             ErrorLog.OutDB("SaveSymbolTable", "actionId=" + actionId, true);
             bool repeat = false;
+            int added = 0;
             do
             {
                 try
@@ -175,8 +178,9 @@ namespace BRISATIX.ECAD.DAL
                                 cmd.CommandType = CommandType.StoredProcedure;
 
                                 // Symbols are saved one call per row, in table order.
-                                foreach (DataRow dr in Symbol.Rows)
+                                for (; added < Symbol.Rows.Count; added++)
                                 {
+                                    DataRow dr = Symbol.Rows[added];
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.Add(new SqlParameter("@name", dr["name"]));
                                     cmd.Parameters.Add(new SqlParameter("@x", dr["x"]));
@@ -303,6 +307,7 @@ namespace BRISATIX.ECAD.DAL
             // be traced.
             ErrorLog.OutDB("SaveCrossRefSymbolTable", "actionId=" + actionId, true);
             bool repeat = false;
+            int added = 0;
             do
             {
                 try
@@ -322,8 +327,9 @@ namespace BRISATIX.ECAD.DAL
                                 cmd.CommandText = "AddCrossRefSymbol";
                                 cmd.CommandType = CommandType.StoredProcedure;
 
-                                foreach (DataRow dr in crossreftable.Rows)
+                                for (; added < crossreftable.Rows.Count; added++)
                                 {
+                                    DataRow dr = crossreftable.Rows[added];
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.Add(new SqlParameter("@name", dr["name"]));
                                     cmd.Parameters.Add(new SqlParameter("@isabs", dr["isabs"]));
@@ -433,6 +439,7 @@ namespace BRISATIX.ECAD.DAL
             // traced.
             ErrorLog.OutDB("SaveSymbolPartNoTable", "actionId=" + actionId, true);
             bool repeat = false;
+            int added = 0;
             do
             {
                 try
@@ -450,8 +457,9 @@ namespace BRISATIX.ECAD.DAL
                                 // has to be added first to have an id.
                                 cmd.CommandText = "AddSymbolPartNo";
                                 cmd.CommandType = CommandType.StoredProcedure;
-                                foreach (DataRow dr in tabsymbolpartno.Rows)
+                                for (; added < tabsymbolpartno.Rows.Count; added++)
                                 {
+                                    DataRow dr = tabsymbolpartno.Rows[added];
                                     cmd.Parameters.Clear();
                                     // The command text and type are set again inside the loop. The
                                     // result is the same as setting them once before the loop.
@@ -537,6 +545,7 @@ namespace BRISATIX.ECAD.DAL
             // can be traced.
             ErrorLog.OutDB("SaveSymbolCPTable", "actionId=" + actionId, true);
             bool repeat = false;
+            int added = 0;
             do
             {
                 try
@@ -555,8 +564,9 @@ namespace BRISATIX.ECAD.DAL
                                 cmd.CommandText = "AddSymbolCP";
                                 cmd.CommandType = CommandType.StoredProcedure;
 
-                                foreach (DataRow dr in symbolcp.Rows)
+                                for (; added < symbolcp.Rows.Count; added++)
                                 {
+                                    DataRow dr = symbolcp.Rows[added];
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.Add(new SqlParameter("@name", dr["name"]));
                                     cmd.Parameters.Add(new SqlParameter("@x", dr["x"]));
@@ -650,6 +660,7 @@ namespace BRISATIX.ECAD.DAL
             // can be traced.
             ErrorLog.OutDB("SaveParentDeviceAttributeTable", "actionId=" + actionId, true);
             bool repeat = false;
+            int added = 0;
             do
             {
                 try
@@ -667,8 +678,9 @@ namespace BRISATIX.ECAD.DAL
                                 cmd.CommandText = "AddParentDeviceAttribute";
                                 cmd.CommandType = CommandType.StoredProcedure;
 
-                                foreach (DataRow dr in PAttribute.Rows)
+                                for (; added < PAttribute.Rows.Count; added++)
                                 {
+                                    DataRow dr = PAttribute.Rows[added];
                                     cmd.Parameters.Clear();
                                     cmd.Parameters.Add(new SqlParameter("@name", dr["name"]));
                                     cmd.Parameters.Add(new SqlParameter("@parentdeviceid", dr["parentdeviceid"]));
