@@ -77,6 +77,14 @@ namespace BRISATIX.ECAD.DAL.Tests
 
             db.SaveDescription(NewRow(db, ECTTYPE_ENUM.Description, "id", site, "name", "Site", "description", "South", "lanno", "", "type", "Installation", "ownerid", plant, "serialno", 1), Update);
             Assert.Equal("South", db.GetDescriptionById(site)["description"]);
+            // The installation descriptions are written back as a whole; a row that names no
+            // installation leaves those stored before.
+            DataTable rewrite = new DataTable();
+            foreach (string column in new[] { "ins", "name", "entry", "serialno" })
+                rewrite.Columns.Add(column);
+            rewrite.Rows.Add("NOWHERE", "Site", "East", 1);
+            Assert.Throws<IndexOutOfRangeException>(() => db.SaveInstallationDesc(rewrite));
+            Assert.Equal("South", db.GetDescriptionById(site)["description"]);
             int page = AddPage(db, "1", plant, null, db.SaveDrawingSet(NewRow(db, ECTTYPE_ENUM.DrawingSet, "name", "Schematics", "serialno", 1), Add));
             DataTable attributes = new DataTable();
             attributes.Columns.Add("name");

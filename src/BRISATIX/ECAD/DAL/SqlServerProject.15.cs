@@ -34,6 +34,7 @@ namespace BRISATIX.ECAD.DAL
                     }                   
                 cmd.Parameters.Clear();
 
+                cmd.Transaction = _Conn.BeginTransaction();
                 cmd.CommandType = CommandType.Text;
                 // All DrawingSet descriptions of the project are deleted first and the table is
                 // written back in full, so rows left out of the DataTable are removed; an empty
@@ -48,8 +49,8 @@ namespace BRISATIX.ECAD.DAL
 
                     cmd.CommandType = CommandType.Text;
                     // The drawing set is found by name within the project; if none matches,
-                    // Rows[0] throws IndexOutOfRangeException, which is not a SqlException and
-                    // leaves the descriptions already deleted.
+                    // Rows[0] throws IndexOutOfRangeException, which is not a SqlException; the
+                    // delete is then rolled back.
                     cmd.CommandText = "select id from DrawingSet where name = @ds and project_id=" + m_projectId;
                     cmd.Parameters.Add(new SqlParameter("@ds", dr["ds"].ToString()));
                     DataTable temp = new DataTable();
@@ -73,6 +74,7 @@ namespace BRISATIX.ECAD.DAL
                     cmd.ExecuteNonQuery();
 
                 }
+                cmd.Transaction.Commit();
                 bol = false;
             }
             catch (SqlException e)
@@ -82,6 +84,17 @@ namespace BRISATIX.ECAD.DAL
                 if (CheckConn(e))
                 {
                     bol = true;
+                }
+            }
+            finally
+            {
+                if (cmd.Transaction != null)
+                {
+                    if (cmd.Transaction.Connection != null)
+                    {
+                        cmd.Transaction.Rollback();
+                    }
+                    cmd.Transaction = null;
                 }
             }
         } while (bol);
@@ -345,10 +358,11 @@ namespace BRISATIX.ECAD.DAL
                     }
                     cmd.Parameters.Clear();
 
+                    cmd.Transaction = _Conn.BeginTransaction();
                     cmd.CommandType = CommandType.Text;
                     // As with drawing sets, every Installation description of the project is
                     // replaced by the rows of the table, and a row naming an unknown installation
-                    // throws after the delete.
+                    // throws, which rolls the delete back.
                     cmd.CommandText = "delete from Description where type = 'Installation' and project_id=" + m_projectId;
                     cmd.ExecuteNonQuery();
 
@@ -374,6 +388,7 @@ namespace BRISATIX.ECAD.DAL
                         cmd.CommandType = CommandType.Text;
                         cmd.ExecuteNonQuery();
                     }
+                    cmd.Transaction.Commit();
                     bol = false;
                 }
                 catch (SqlException e)
@@ -381,6 +396,17 @@ namespace BRISATIX.ECAD.DAL
                     if (CheckConn(e))
                     {
                         bol = true;
+                    }
+                }
+                finally
+                {
+                    if (cmd.Transaction != null)
+                    {
+                        if (cmd.Transaction.Connection != null)
+                        {
+                            cmd.Transaction.Rollback();
+                        }
+                        cmd.Transaction = null;
                     }
                 }
             } while (bol);
@@ -407,10 +433,11 @@ namespace BRISATIX.ECAD.DAL
                     }
                     cmd.Parameters.Clear();
 
+                    cmd.Transaction = _Conn.BeginTransaction();
                     cmd.CommandType = CommandType.Text;
                     // Locations are looked up by installation id and name, since the same location
-                    // name can appear under different installations; an unmatched row throws after
-                    // the delete.
+                    // name can appear under different installations; an unmatched row throws, which
+                    // rolls the delete back.
                     cmd.CommandText = "delete from Description where type = 'Location' and project_id=" + m_projectId;
 
                     cmd.ExecuteNonQuery();
@@ -440,6 +467,7 @@ namespace BRISATIX.ECAD.DAL
                         cmd.CommandType = CommandType.Text;
                         cmd.ExecuteNonQuery();
                     }
+                    cmd.Transaction.Commit();
                     bol = false;
                 }
                 catch (SqlException e)
@@ -447,6 +475,17 @@ namespace BRISATIX.ECAD.DAL
                     if (CheckConn(e))
                     {
                         bol = true;
+                    }
+                }
+                finally
+                {
+                    if (cmd.Transaction != null)
+                    {
+                        if (cmd.Transaction.Connection != null)
+                        {
+                            cmd.Transaction.Rollback();
+                        }
+                        cmd.Transaction = null;
                     }
                 }
             } while (bol);
