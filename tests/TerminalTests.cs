@@ -59,6 +59,11 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal(2, db.GetTerminalJumper().Rows.Count);
             db.SaveTerminalJumper(jumper, (int)OperatorDB.Action.Delete);
             Assert.Equal(new object[] { "J2" }, Column(db.GetTerminalJumper(), "name"));
+
+            // A terminal without connection points is listed too, with no cable.
+            int bare = p.Insert("Device", "name", "11", "parent_device_id", p.X1, "devicefamily", "TB", "type", "terminal");
+            p.Insert("Symbol", "name", "TERM", "type", "terminal", "page_id", p.Page2, "device_id", bare, "terminalno", "11", "tmlno_anum", Utility.GetOrderStr("11"));
+            Assert.Equal(new object[] { "W1", "", "", "" }, Column(db.GetTerminalofCable(), "cab_deviceid"));
             Assert.Empty(Dialogs.Shown);
         }
 

@@ -90,6 +90,7 @@ namespace BRISATIX.ECAD.DAL
                     // call below drops the trailing comma to give "12,15" for the IN clauses.
                     strCPs += r1[0].ToString() + ",";
                 }
+                if (strCPs.Length == 0) continue;
                 strCPs = strCPs.Substring(0, strCPs.Length - 1);
                 //2.logicallineid by cpid
                 dt = GetTableBySQL2("select x1,x2,y1,y2,page_id from LogicalLine where branch_id in (select id from branch where cp1_id in (" + strCPs + ") or cp2_id in (" + strCPs + "))");
