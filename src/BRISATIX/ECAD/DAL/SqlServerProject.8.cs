@@ -56,6 +56,10 @@ namespace BRISATIX.ECAD.DAL
                     {
                         loop = true;
                     }
+                    else
+                    {
+                        loop = false;
+                    }
                 }
             } while (loop);
             return dt;
