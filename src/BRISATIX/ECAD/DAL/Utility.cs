@@ -85,12 +85,12 @@ namespace BRISATIX.ECAD.DAL
             }
             catch
             {
-                // On failure the error is swallowed and the empty "MyTable" table is returned, so
-                // callers cannot tell a failed query from one that found no rows.
+                // On failure the connection is closed and the error is passed on to the caller.
                 if ( conn != -1 )
                 {
                     Proxy.CloseConnection( ref conn );
                 }
+                throw;
             }
             return dt;
         }
