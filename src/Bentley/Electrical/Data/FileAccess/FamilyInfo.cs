@@ -69,11 +69,14 @@ namespace Bentley.Electrical.Data.FileAccess
             catch
             { }
 
-            // A missing file leaves m_familyFile as set before, which is null here because only
-            // the parameterless constructor assigns it.
+            // A missing file leaves m_familyFile as an empty document.
             if (File.Exists(familyFilePath))
             {
                 this.m_familyFile = XDocument.Load(familyFilePath);
+            }
+            else
+            {
+                this.m_familyFile = new XDocument();
             }
             
             try
