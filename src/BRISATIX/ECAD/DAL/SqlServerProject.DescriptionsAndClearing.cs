@@ -88,14 +88,7 @@ namespace BRISATIX.ECAD.DAL
             }
             finally
             {
-                if (cmd.Transaction != null)
-                {
-                    if (cmd.Transaction.Connection != null)
-                    {
-                        cmd.Transaction.Rollback();
-                    }
-                    cmd.Transaction = null;
-                }
+                EndDescriptionTransaction();
             }
         } while (bol);
 
@@ -400,14 +393,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 finally
                 {
-                    if (cmd.Transaction != null)
-                    {
-                        if (cmd.Transaction.Connection != null)
-                        {
-                            cmd.Transaction.Rollback();
-                        }
-                        cmd.Transaction = null;
-                    }
+                    EndDescriptionTransaction();
                 }
             } while (bol);
 
@@ -479,14 +465,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 finally
                 {
-                    if (cmd.Transaction != null)
-                    {
-                        if (cmd.Transaction.Connection != null)
-                        {
-                            cmd.Transaction.Rollback();
-                        }
-                        cmd.Transaction = null;
-                    }
+                    EndDescriptionTransaction();
                 }
             } while (bol);
         }
@@ -1126,6 +1105,22 @@ namespace BRISATIX.ECAD.DAL
         #endregion
 
         #region private function
+        /// <summary>
+        /// Rolls back the description rewrite's transaction unless it was committed, and takes it
+        /// off the shared command.
+        /// </summary>
+        private void EndDescriptionTransaction()
+        {
+            if (cmd.Transaction != null)
+            {
+                if (cmd.Transaction.Connection != null)
+                {
+                    cmd.Transaction.Rollback();
+                }
+                cmd.Transaction = null;
+            }
+        }
+
         /// <summary>
         /// 文本属性列表
         /// </summary>
