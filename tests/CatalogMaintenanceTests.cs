@@ -47,6 +47,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal("Coil 'A1-A2'", catalog.GetSymbolDesc("COIL", new AccessProject(), 0));
             Assert.Equal(ansi.TrimEnd('\\'), catalog.FindMacroPath("RUNG2").TrimEnd('\\'));
             Assert.Contains("width=\"17\" title='B'", catalog.GetTitleBlockInfo("TB_B"));
+            catalog.SaveTitleBlock(ansi, "TB_O'B", "", "<TB/>");
+            Assert.Equal("$TB_O'B", catalog.GetTableBySQL(Connection(ansi), "select anum from TitleBlockInfo where mcrName='TB_O''B'").Rows[0][0]);
 
             string familyFile = Path.Combine(root, "CR2.xml");
             File.WriteAllText(familyFile, "<deviceFamily name=\"CR2\" version=\"1.0\" type=\"std\"><descs><desc order=\"1\" name=\"Description\" phraseid=\"7\">Relay</desc></descs>"
@@ -54,6 +56,8 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.True(catalog.SaveDeviceFamilyXml(Connection(ansi), familyFile));
             Assert.True(catalog.HasFamily("CR2", "CR_COIL"));
             Assert.Equal("Description: Relay", catalog.GetFirstDevInfo("CR2")["devDesc"]);
+            Assert.True(catalog.DoesFamilyExist(ansi.TrimEnd('\\'), "CR2"));
+            Assert.False(catalog.DoesFamilyExist(missing, "CR2"));
             Assert.True(catalog.ExecuteSQL(Connection(ansi), "delete from MacroInfo where mcrName='RUNG2'", CatalogObjectType.Macro, "RUNG2", CatalogActionType.Delete));
             Assert.Null(catalog.GetFirstMacroInfo_2("RUNG2"));
 

@@ -81,6 +81,23 @@ namespace BRISATIX.ECAD.DAL.Tests
         }
 
         [Fact]
+        public void DevicesWithoutAFamilyOrSymbolsKeepTheirPlaceInABatch()
+        {
+            DBDevice catalog = CatalogTests.OpenCatalog();
+            DrawnProject p = DrawnProject.Build();
+            int terminal = (int)ProjectDatabase.Execute("SELECT device_id FROM Symbol WHERE id = @s", "s", p.TerminalSymbols[0]);
+            int bare = p.Insert("Device", "name", "2", "parent_device_id", p.K1, "devicefamily", "NONE", "type", "coil");
+
+            Dictionary<int, DataTable> components = catalog.GetDeviceComponent(new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(terminal, ""),
+                new KeyValuePair<int, string>(bare, "NONE") }, p.ProjectId, new List<string> { "", "" }, p.Db);
+            Assert.Contains("TERM", components[terminal].Rows.Cast<DataRow>().Select(r => r["Symbol"]));
+            Assert.Empty(components[bare].Rows);
+            components = catalog.GetDeviceComponent(new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(terminal, "") }, p.ProjectId, new List<string> { "" }, p.Db);
+            Assert.Contains("TERM", components[terminal].Rows.Cast<DataRow>().Select(r => r["Symbol"]));
+            Assert.Empty(Dialogs.Shown);
+        }
+
+        [Fact]
         public void ChangedProjectCopiesAreListedAgainstTheCatalog()
         {
             DBDevice catalog = CatalogTests.OpenCatalog();

@@ -1137,7 +1137,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 else
                 {
-                    sqlStr = "insert into TitleBlockInfo(mcrName,anum,mcrDesc,date_modify,category,mcrXML) values('" + tempname + "','" + Utility.GetOrderStr(name) + "','" + desc + "','" + DateTime.UtcNow.ToString() + "','TitleBlocks;','" + xml + "')";
+                    sqlStr = "insert into TitleBlockInfo(mcrName,anum,mcrDesc,date_modify,category,mcrXML) values('" + tempname + "','" + Utility.GetOrderStr(name).Replace("'", "''") + "','" + desc + "','" + DateTime.UtcNow.ToString() + "','TitleBlocks;','" + xml + "')";
                     MDBProxy.Proxy.ExecuteSQL(connid, sqlStr);
                     SaveLog(connid, CatalogObjectType.TitleBlock, name, CatalogActionType.Insert);
                 }
@@ -1363,7 +1363,7 @@ namespace BRISATIX.ECAD.DAL
             }
             if (familyrow == null)
             {
-                if (syms == null) return;
+                if (syms == null || syms.Length == 0) return;
                 DataRow[] tmpSchSymbols = tempDt.Select("drawingmode='Schematic Mode'");
                 for (int i = 0; i < tmpSchSymbols.Length; i++)
                 {
@@ -1957,9 +1957,9 @@ namespace BRISATIX.ECAD.DAL
                 }
                 strSym = buildINString("devFamily", familyHash);
                 DataTable dtFamily = null;
-                if (familyHash.Count > 0)
+                if (lsDevidFamily.Count > 0)
                 {
-                    string strSqlFamily = string.Format("select devFamily, devFamilyXML from DevInfo where project_id={0} and {1}", projectid.ToString(), strSym);
+                    string strSqlFamily = string.Format("select devFamily, devFamilyXML from DevInfo where project_id={0} and {1}", projectid.ToString(), familyHash.Count > 0 ? strSym : "1=0");
                     List<string> sqls = new List<string>();
                     sqls.Add(sql);
                     sqls.Add(strSqlFamily);
@@ -3271,7 +3271,7 @@ namespace BRISATIX.ECAD.DAL
         public bool DoesFamilyExist(string catalogPath, string familyName)
         {
             string strSql = string.Format("select id from FileInfo where filename='{0}'", catalogPath);
-            int fileInfoID = Convert.ToInt32(GetObjectBySQL(strSql).ToString());
+            int fileInfoID = Convert.ToInt32(GetObjectBySQL(strSql));
             if (GetDeviceFamilyXml(familyName, fileInfoID) == null)
             {
                 return false;
