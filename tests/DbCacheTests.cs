@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using BRISATIX.ECAD.DAL;
 using Bentley.Electrical.Data.Db;
@@ -76,6 +77,26 @@ namespace BRISATIX.ECAD.DAL.Tests
             cache.Query(TableNames.Symbol, byProject, null);
             DataTable onPage = cache.Query(TableNames.Symbol, onForeignPage, t => t.AsEnumerable().Where(r => (int)r["page_id"] == page + 2));
             Assert.Equal(foreign, (int)onPage.Rows.Cast<DataRow>().Single()["id"]);
+        }
+
+        [Fact]
+        public void QueriesWithoutOptionsCallbackOrResultAndAfterAFailedQueryAreAnswered()
+        {
+            int projectId;
+            SqlServerProject db = ProjectDatabase.Open(out projectId);
+            int symbol = AddSymbol(db, "-K1", projectId * 100, 5, projectId);
+            DbCache cache = DbCache.GetInstance();
+            cache.ClearCache();
+
+            Assert.Throws<SqlException>(() => cache.QueryEx1(TableNames.Symbol, "SELECT * FROM NoSuchTable", null));
+            Assert.Null(cache.QueryEx1(TableNames.Symbol, "SELECT * FROM Symbol WHERE id = " + symbol, null));
+            cache.ClearCache(TableNames.Symbol);
+            DataTable whole = cache.Query(TableNames.Symbol, new DbCacheQueryOptions(DbCacheFilterOption.Id, symbol), t => null);
+            Assert.Same(cache.GetTable(TableNames.Symbol), whole);
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal("-K1", cache.Query(TableNames.Symbol, null, t => t.AsEnumerable().Where(r => (int)r["id"] == symbol)).Rows[0]["name"]);
+            }
         }
 
         [Fact]

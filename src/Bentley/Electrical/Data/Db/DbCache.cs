@@ -603,6 +603,9 @@ namespace Bentley.Electrical.Data.Db
         /// </summary>
         public DataTable Query(TableNames queryTable, DbCacheQueryOptions options, Func<DataTable, IEnumerable<DataRow>> queryFunction) 
         {
+            // No options ask for the whole table, as None does, and are logged as None.
+            if (options == null)
+                options = new DbCacheQueryOptions(DbCacheFilterOption.None);
             DataTable dt = GetTable(queryTable);
             if (dt != null && queryFunction != null && IsInCache(queryTable, options)) 
             {
@@ -647,6 +650,8 @@ namespace Bentley.Electrical.Data.Db
             if (dt != null && queryFunction != null) 
             {   
                 var result = queryFunction(dt);
+                if (result == null)
+                    return dt;
                 if (result.Any()) 
                 {
                     return result.CopyToDataTable();
@@ -688,7 +693,7 @@ namespace Bentley.Electrical.Data.Db
 
             // get the queried table and perform queryFunction
             dt = GetTable(queryTable);
-            if (dt != null) 
+            if (dt != null && queryFunction != null) 
             {
                 var result = queryFunction(dt);
                 if (result.Any()) 
@@ -803,7 +808,11 @@ namespace Bentley.Electrical.Data.Db
         /// </summary>
         private void _ProcessRequests() 
         {
-            foreach (DbCacheRequest request in _requests) 
+            // The queue is emptied before the requests run, so a request that fails is not sent
+            // again with every later query.
+            List<DbCacheRequest> requests = new List<DbCacheRequest>(_requests);
+            _requests.Clear();
+            foreach (DbCacheRequest request in requests) 
             {
                 DataTable dtNew =  BRISATIX.ECAD.DAL.Utility.s_db.GetTableBySQL2(request.Sql);
                 string primaryKey = null;
@@ -834,8 +843,6 @@ namespace Bentley.Electrical.Data.Db
                     dt.Merge(dtNew, true);
                 }
             }
-
-            _requests.Clear();
         }
 
         /// <summary>
