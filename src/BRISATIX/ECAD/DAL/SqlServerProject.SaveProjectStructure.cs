@@ -100,10 +100,11 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
-                    // Any SqlException is absorbed here and not rethrown. When CheckConn does not
-                    // report a connection loss, the flag keeps its current value and the loop ends
-                    // on the while test. In that case the caller gets result as it stood, 0 for a
-                    // failed Add.
+                    // CheckConn rethrows every error that is not a lost connection or a deadlock.
+                    // When it declines a retry (a deadlock the user aborts), the flag is cleared,
+                    // even after an earlier retry, and the loop ends on the while test. In that
+                    // case the caller gets result as it stood, 0 for a failed Add.
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -178,6 +179,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -269,6 +271,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -337,6 +340,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -412,6 +416,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -511,6 +516,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -665,6 +671,7 @@ namespace BRISATIX.ECAD.DAL
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
@@ -727,6 +734,7 @@ namespace BRISATIX.ECAD.DAL
                 {
                     // There is no continue and no return inside the try, so after the catch the
                     // while test alone decides whether to retry.
+                    isNewConn = false;
                     if (CheckConn(ex))
                     {
                         isNewConn = true;
