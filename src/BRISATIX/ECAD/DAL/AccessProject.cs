@@ -307,6 +307,7 @@ namespace BRISATIX.ECAD.DAL
             }
 
             OleDbCommand com = new OleDbCommand(sql, _Conn);
+            com.Transaction = tran;
             // OLE DB binds the ? placeholders by position, so the "@name" label has no effect. A
             // null name is sent as an empty string, which matches only rows with an empty name,
             // never rows with a NULL name.
