@@ -277,7 +277,7 @@ namespace BRISATIX.ECAD.DAL
                 string updatePath = BaseUtility.Utility.ElectricalSqlScriptsPath + "\\SQL_UpdateDB.sql";
                 if (File.Exists(updatePath))
                 {
-                    string argument = " -S \"" + sServerName + "\" -U \"" + sUserName + "\" -P \"" + sPassword + "\" -d ECADDemoDB -i \"" + updatePath + "\"";
+                    string argument = " -S \"" + sServerName + "\" -U \"" + sUserName + "\" -P \"" + sPassword + "\" -d \"" + sDatabaseName + "\" -i \"" + updatePath + "\"";
                     ProcessStartInfo processinfo = new ProcessStartInfo(@"osql", argument);
                     Process process = new Process();
                     process.StartInfo = processinfo;
