@@ -633,8 +633,7 @@ namespace Bentley.Electrical.Data.Db
             string tableName = Enum.GetName(typeof(TableNames), queryTable);
             StringBuilder selectStatement = new StringBuilder();
             selectStatement.Append(string.Format("Select * from {0}", tableName));
-            if (options != null)
-                selectStatement.Append(options.GenerateWhereStatement());
+            selectStatement.Append(options.GenerateWhereStatement());
             DbCacheRequest request = new DbCacheRequest(queryTable, selectStatement.ToString());
 
             // place in request queue
