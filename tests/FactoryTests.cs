@@ -47,6 +47,13 @@ namespace BRISATIX.ECAD.DAL.Tests
             Assert.Equal("CAB1", ElectricalDb.LocationFactory.GetLocationById(cabinet).name);
             Assert.Single(ElectricalDb.LocationFactory.GetLocationByInstallation(ElectricalDb.InstallationFactory.GetInstallationById(plant)));
 
+            // a location outside any installation and a page outside any location are passed over
+            db.SaveLocation(NewRow(db, ECTTYPE_ENUM.Location, "name", "LOOSE"), Add);
+            AddPage(db, "2", null, null, set);
+            Assert.Single(ElectricalDb.LocationFactory.GetLocationByInstallation(ElectricalDb.InstallationFactory.GetInstallationById(plant)));
+            Assert.Equal(page, ElectricalDb.PageFactory.GetPageByLocation(cabinet).Single().id);
+            Assert.Equal(page, ElectricalDb.PageFactory.GetPageByInstallation(plant).Single().id);
+
             // another project's rows, while this project is the current one
             Assert.Equal("Other set", ElectricalDb.DrawingSetFactory.GetDrawingSetByProject(other).Single().name);
             Assert.Equal(otherPlant, ElectricalDb.InstallationFactory.GetInstallationByName("OTHER", other).id);

@@ -1474,7 +1474,7 @@ namespace Bentley.Electrical.Data.Db
             DataTable table = DbCache.GetInstance().Query(TableNames.Location, new DbCacheQueryOptions(DbCacheFilterOption.Project, installation.project_id),
                 LocationTable =>
                     (from myRow in LocationTable.AsEnumerable()
-                     where myRow.Field<int>("installation_id") == installation.id 
+                     where myRow.Field<int?>("installation_id") == installation.id 
                      select myRow));
 
             if (table != null)
@@ -1912,7 +1912,7 @@ namespace Bentley.Electrical.Data.Db
             DataTable table = DbCache.GetInstance().Query(TableNames.Page, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId),
                 t =>
                     (from myRow in t.AsEnumerable()
-                     where myRow.Field<int>("location_id") == locationId && myRow.Field<int>("project_id") > 0
+                     where myRow.Field<int?>("location_id") == locationId && myRow.Field<int>("project_id") > 0
                      select myRow));
 
             if (table != null)
@@ -1934,7 +1934,7 @@ namespace Bentley.Electrical.Data.Db
             DataTable table = DbCache.GetInstance().Query(TableNames.Page, new DbCacheQueryOptions(DbCacheFilterOption.Project, ProjectId),
                 t =>
                     (from myRow in t.AsEnumerable()
-                     where myRow.Field<int>("installation_id") == installationId && myRow.Field<int>("project_id") > 0
+                     where myRow.Field<int?>("installation_id") == installationId && myRow.Field<int>("project_id") > 0
                      select myRow));
 
             if (table != null)
