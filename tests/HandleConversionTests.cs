@@ -22,6 +22,7 @@ namespace BRISATIX.ECAD.DAL.Tests
                 "create table Page (id counter primary key, fileName text(255), titleblock memo)",
                 "insert into Page (fileName, titleblock) values ('P1.DGN', '<TB><Text handle=\"255\" /><Text handle=\"4096\" /><Text handle=\"\" /></TB>')",
                 "insert into Page (fileName, titleblock) values ('P2.DGN', '')",
+                "insert into Page (fileName, titleblock) values ('Owner''s.DGN', '<TB><Text handle=\"16\" value=\"Owner''s\" /></TB>')",
                 "create table Symbol (id counter primary key, name text(255), handle text(50), balloongroup text(50))",
                 "insert into Symbol (name, handle, balloongroup) values ('RELAY', '300', 'balloon400')",
                 "insert into Symbol (name, handle, balloongroup) values ('BOX', '1000', '')",
@@ -37,6 +38,7 @@ namespace BRISATIX.ECAD.DAL.Tests
                 "create table LogicalLine (id counter primary key, page_id integer, handle text(50))",
                 "insert into LogicalLine (page_id, handle) values (1, '500')",
                 "insert into LogicalLine (page_id, handle) values (1, 'V')",
+                "insert into LogicalLine (page_id, handle) values (3, '500')",
                 "create table WireNoText (id counter primary key, page_id integer, handle text(50))",
                 "insert into WireNoText (page_id, handle) values (1, '600')",
                 "insert into WireNoText (page_id, handle) values (1, '')",
@@ -89,11 +91,12 @@ namespace BRISATIX.ECAD.DAL.Tests
 
             DBDevice.GetInstance().ConvertMstDataToAutoCAD(m_file);
 
-            Assert.Equal(new[] { "P1.DWG|<TB><Text handle=\"FF\" /><Text handle=\"1000\" /><Text handle=\"\" /></TB>", "P2.DWG|" }, Column("select fileName, titleblock from Page order by id"));
+            Assert.Equal(new[] { "P1.DWG|<TB><Text handle=\"FF\" /><Text handle=\"1000\" /><Text handle=\"\" /></TB>", "P2.DWG|",
+                "Owner's.DWG|<TB><Text handle=\"10\" value=\"Owner's\" /></TB>" }, Column("select fileName, titleblock from Page order by id"));
             Assert.Equal(new[] { "12C|balloon190", "3E8|", "V|balloon12" }, Column("select handle, balloongroup from Symbol order by id"));
             Assert.Equal(new[] { "11", "12", "V", "99" }, Column("select config from SymbolCP order by id"));
             Assert.Equal(new[] { "A|B", "FF|100" }, Column("select handle, texthandle from Field order by id"));
-            Assert.Equal(new[] { "1F4", "V" }, Column("select handle from LogicalLine order by id"));
+            Assert.Equal(new[] { "1F4", "V", "1F4" }, Column("select handle from LogicalLine order by id"));
             Assert.Equal(new[] { "258", "", "V" }, Column("select handle from WireNoText order by id"));
             Assert.Equal(new[] { "1234|10|", "||ABCD", "|10;20|", "|10,20|", "|10;20,30|" }, Column("select paras, attname, attvalue from CrossRefSymbol order by id"));
             Assert.Equal(new[] { "|FF", "10;20|K1|", "|10|20|Voltage", "30|10|20", "W1|10|2", "40|", "|10|20|3", "|11", "99|99" }, Column("select description, type from [description] order by id"));
@@ -109,13 +112,16 @@ namespace BRISATIX.ECAD.DAL.Tests
                 + "<factor type=\"20\" oldHandle=\"600\" newHandle=\"2C\" /><factor type=\"7\" oldHandle=\"11\" newHandle=\"2D\" /></Root>";
 
             DBDevice.GetInstance().ConvertMstDataToAutoCADofPage(m_file, "P9.DGN", remap);
-            Assert.Equal(new[] { "500", "V" }, Column("select handle from LogicalLine order by id"));
+            Assert.Equal(new[] { "500", "V", "500" }, Column("select handle from LogicalLine order by id"));
 
             DBDevice.GetInstance().ConvertMstDataToAutoCADofPage(m_file, "P1.DGN", remap);
 
-            Assert.Equal(new[] { "2A", "V" }, Column("select handle from LogicalLine order by id"));
+            Assert.Equal(new[] { "2A", "V", "500" }, Column("select handle from LogicalLine order by id"));
             Assert.Equal(new[] { "2B|11", "255|256" }, Column("select handle, texthandle from Field order by id"));
             Assert.Equal(new[] { "2C", "", "V" }, Column("select handle from WireNoText order by id"));
+
+            DBDevice.GetInstance().ConvertMstDataToAutoCADofPage(m_file, "Owner's.DGN", remap);
+            Assert.Equal(new[] { "2A", "V", "2A" }, Column("select handle from LogicalLine order by id"));
         }
     }
 }

@@ -3670,7 +3670,7 @@ namespace BRISATIX.ECAD.DAL
                 DataTable dt = MDBProxy.Proxy.GetTable(connid, "select id,fileName,titleblock from page");
                 foreach (DataRow row in dt.Rows)
                 {
-                    MDBProxy.Proxy.ExecuteSQL(connid, "update Page set fileName = '" + row["fileName"].ToString().Replace(".DGN", ".DWG") + "' where id = " + row["id"].ToString());
+                    MDBProxy.Proxy.ExecuteSQL(connid, "update Page set fileName = '" + row["fileName"].ToString().Replace(".DGN", ".DWG").Replace("'", "''") + "' where id = " + row["id"].ToString());
                     if (row["titleblock"].ToString().Trim().Length > 0)
                     {
                         XmlDocument titleXml = new XmlDocument();
@@ -3682,7 +3682,7 @@ namespace BRISATIX.ECAD.DAL
                                 handleNode.Value = int.Parse(handleNode.Value).ToString("X");
                             }
                         }
-                        MDBProxy.Proxy.ExecuteSQL(connid, "Update page Set titleblock='" + titleXml.OuterXml + "' Where id = " + row["id"].ToString());
+                        MDBProxy.Proxy.ExecuteSQL(connid, "Update page Set titleblock='" + titleXml.OuterXml.Replace("'", "''") + "' Where id = " + row["id"].ToString());
                     }
                 }
                 dt.Reset();
@@ -3930,7 +3930,7 @@ namespace BRISATIX.ECAD.DAL
             try
             {
                 int pageId = -1;
-                object obj = MDBProxy.Proxy.GetObject(connid, "select id from Page where fileName='" + PgFileName + "'");
+                object obj = MDBProxy.Proxy.GetObject(connid, "select id from Page where fileName='" + PgFileName.Replace("'", "''") + "'");
                 if (obj == null) return;
                 pageId = (int)obj;
                 XmlDocument handleXml = new XmlDocument();
